@@ -1,0 +1,175 @@
+using System;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Support.V4.App;
+using Android.Text;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Widget;
+using JobServe.API;
+using JobServe.API.Events;
+using com.lanvoto.app.Resources;
+
+namespace com.lanvoto.app.Fragments
+{
+	public partial class CandidateMain : BaseFragment
+	{
+		private HomeMainLayout _layoutHelper;
+		private Task _signInTask;
+		private bool _signInUIIsUpdating;
+
+		public HomeMainLayout Layout
+		{
+			get { return _layoutHelper ?? HomeMainLayout.Invalid; }
+		}
+
+		public override View OnCreateView (LayoutInflater p0, ViewGroup p1, Android.OS.Bundle p2)
+		{
+			this.LogEventVerbose();
+			var view = p0.Inflate (Resource.Layout.CandidateMain, p1, false);
+			_layoutHelper = new HomeMainLayout(view);
+			Layout.lblLoginStatusSecond.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
+			Layout.btnLogin.Click += btnLogin_Click;
+			Layout.btnLogout.Click += btnLogout_Click;
+			Layout.txtEmail.TextChanged += credentialsChangedHandler;
+			Layout.txtPassword.TextChanged += credentialsChangedHandler;
+			Layout.txtPassword.EditorAction += txtPassword_EditorAction;
+
+			if (Activity.Intent.GetBooleanExtra ("forsignin", false) && this.AppModel.SignedInCandidate == null) {
+				Layout.txtEmail.RequestFocus();
+			}
+
+			return view;
+		}
+
+		public override void OnDestroyView ()
+		{
+			base.OnDestroyView ();
+			Layout.Dispose ();
+		}
+
+		public override void OnResume ()
+		{
+			base.OnResume ();
+			UpdateSignInUI ();
+			Client.PropertyChanged += Client_PropertyChanged;
+			this.AppModel.PropertyChanged += AppModel_PropertyChanged;
+		}
+
+		public override void OnPause ()
+		{
+			base.OnPause ();
+			Client.PropertyChanged -= Client_PropertyChanged;
+			this.AppModel.PropertyChanged -= AppModel_PropertyChanged;
+		}
+
+		private void txtPassword_EditorAction (object sender, TextView.EditorActionEventArgs e)
+		{
+			if (e.ActionId == global::Android.Views.InputMethods.ImeAction.Go || (e.ActionId == global::Android.Views.InputMethods.ImeAction.Unspecified && e.Event != null && e.Event.Action == global::Android.Views.KeyEventActions.Down && e.Event.KeyCode == global::Android.Views.Keycode.Enter))
+			{
+				if (this.ValidateCredentials())
+				{
+					this.Login();
+				}
+			}
+		}
+
+		void btnLogout_Click (object sender, EventArgs e)
+		{
+			Layout.txtEmail.Text = "";
+			Layout.txtPassword.Text = "";
+			Client.CandidateSignOut();
+		}
+
+		void AppModel_PropertyChanged (object sender, PropertyChangedEventArgs e)
+		{
+			if ("".Equals(e.PropertyName) || "SignedInCandidate".Equals(e.PropertyName) || "LoadingSignedInCandidate".Equals(e.PropertyName))
+			{
+				this.UpdateSignInUI();
+			}
+			else if ("CandidateMessages".Equals(e.PropertyName) || "LoadingCandidateMessages".Equals(e.PropertyName) || "SavedJobSearches".Equals(e.PropertyName) || "LoadingSavedJobSearches".Equals(e.PropertyName))
+			{
+				this.UpdateActions();
+			}
+		}
+
+		private void credentialsChangedHandler (object sender, TextChangedEventArgs e)
+		{
+			EnableDisableLoginRegisterButtons ();
+		}
+
+		private void EnableDisableLoginRegisterButtons()
+		{
+			var enableButtons = ValidateCredentials() && !APIClient.Client.CandidateIsSigningIn && !APIClient.Client.CandidateIsSignedIn;
+			Layout.btnLogin.Enabled = enableButtons;
+			Layout.btnRegister.Enabled = enableButtons;
+		}
+
+		private void EnableDisableCredsBoxes()
+		{
+			if (APIClient.Client.CandidateIsSignedIn || APIClient.Client.CandidateIsSigningIn || this.AppModel.SignedInCandidate != null || this.AppModel.LoadingSignedInCandidate)
+			{
+				Layout.txtEmail.Enabled = false;
+				Layout.txtPassword.Enabled = false;
+			}
+			else
+			{
+				Layout.txtEmail.Enabled = true;
+				Layout.txtPassword.Enabled = true;
+			}
+		}
+			
+		private void Login()
+		{
+			this.HideSoftKeyboard();
+
+			if (_signInTask != null || APIClient.Client.CandidateIsSignedIn)
+			{
+				return;
+			}
+
+			AppModel.SyncJobBasketOnSignInOrOut = false;
+			var currentJobBasket = AppModel.JobBasket;
+			this._signInTask = APIClient.Client.CandidateSignIn (Layout.txtEmail.Text.Trim(), Layout.txtPassword.Text.Trim())
+				.ContinueWith(t =>
+				{
+					AppModel.SyncJobBasketOnSignInOrOut = true;
+					if (!t.IsFaulted && t.Result)
+					{
+						LogVerbose("Getting up to date basket...");
+						AppModel.RefreshJobBasket();
+						AppModel.JobBasketTask.Wait();
+
+						if (currentJobBasket.Count != 0)
+						{
+							LogVerbose("Re-adding all jobs that were previously in the basket...");
+
+							// hacky way to add multiple jobs that the user may have added as basket items before doing the sign in/confirmation process
+							AppModel.AddToJobBasket(currentJobBasket);
+						}
+					}
+
+					this.Activity.RunOnUiThread(() =>
+						{
+							if (t.IsFaulted || !t.Result)
+							{
+								if (ConnectivityAwareMessageHandler.IsConnected)
+								{
+									Toast toast = Toast.MakeText(this.Activity, Resource.String.cannot_connect_to_jobserve, ToastLength.Long);
+									toast.Show();
+								}
+							}
+						
+							this._signInTask = null;						
+						});
+				});
+		}
+
+		private void btnLogin_Click (object sender, EventArgs e)
+		{
+			Login();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace com.lanvoto.app.Activities
+{
+    public class ActivityTracker
+    {
+        public bool IsActive { get; set; }
+    }
+}

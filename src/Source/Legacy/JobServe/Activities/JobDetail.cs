@@ -1,0 +1,183 @@
+using System;
+
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Support.V4.App;
+using Android.Support.V4.View;
+using Android.Views;
+using Android.Widget;
+using AMG.Core.Infrastructure;
+using AMG.Core.Entities;
+using AMG.Core.Services;
+using com.lanvoto.app.Fragments;
+using com.lanvoto.app.Listeners;
+using com.lanvoto.app.Services;
+using JobServe.API;
+using LegacyBar.Library.BarActions;
+using Android.Util;
+
+namespace com.lanvoto.app.Activities
+{
+	[Activity(Label = "@string/ActivityLabel_JobDetail")]
+	[Preserve(AllMembers = true)]
+	public partial class JobDetail : BaseFragmentActivity
+	{
+		public const string IntentDataHost = "JobDetail";
+		internal static readonly ActivityTracker Tracker = new ActivityTracker();
+
+		private class resultAdapter : FragmentStatePagerAdapter
+		{
+			SearchModel _search;
+
+			public resultAdapter(FragmentManager p0, SearchModel search) : base(p0)
+			{
+				_search = search;
+			}
+
+			protected resultAdapter(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+			{
+			}
+
+			public override int Count
+			{
+				get { return this._search.ResultCount; }
+			}
+
+			public override Android.Support.V4.App.Fragment GetItem(int p0)
+			{
+				this._search.EnsurePageLoaded(5 + p0);
+
+				return JobDetailItem.CreateForSearchResult(this._search.ID, p0);
+			}
+		}
+
+		private class basketAdapter : FragmentStatePagerAdapter
+		{
+			public basketAdapter(FragmentManager p0) : base(p0)
+			{
+			}
+
+			public override int Count
+			{
+				get { return com.lanvoto.app.AppModel.Instance.JobBasket.Count; }
+			}
+
+			public override Android.Support.V4.App.Fragment GetItem(int position)
+			{
+				return JobDetailItem.CreateForBasket(position);
+			}
+		}
+
+		private class singleJobAdapter : FragmentStatePagerAdapter
+		{
+			private readonly JobServe.API.Job Job;
+
+			public singleJobAdapter(FragmentManager p0, JobServe.API.Job job) : base(p0)
+			{
+				Job = job;
+			}
+
+			public override int Count
+			{
+				get { return 1; }
+			}
+
+			public override Android.Support.V4.App.Fragment GetItem(int position)
+			{
+				return JobDetailItem.CreateForJob(Job);
+			}
+		}
+
+		ActionLegacyBarAction _applyAction;
+
+		protected override void TrackResumed()
+		{
+			Tracker.IsActive = true;
+		}
+
+		protected override void TrackPaused()
+		{
+			Tracker.IsActive = false;
+		}
+
+
+		protected override bool HasBottomActionBar { get { return true; } }
+
+		internal void EnabledDisableApplyAction(bool enabled)
+		{
+			BottomActionBar.EnableDisableActionButton(_applyAction, enabled);
+		}
+
+		SearchModel _search;
+		ViewPager _viewPager;
+
+		JobDetailItem _currentDetailItem;
+		internal JobDetailItem CurrentDetailItem
+		{
+			get
+			{
+				return _currentDetailItem;
+			}
+			set
+			{
+				_currentDetailItem = value;
+			}
+		}
+
+		protected override int GetContentViewID()
+		{
+			return Resource.Layout.JobDetail;
+		}
+
+		private void ApplyForCurrentJob()
+		{
+			var jobDetailItem = _currentDetailItem;
+			if (jobDetailItem == null)
+				return;
+
+			jobDetailItem.ApplyIfCan();
+		}
+
+		public override void OnBackPressed()
+		{
+			if (_search != null)
+			{
+				var intent = new Intent();
+				intent.PutExtra("position", _viewPager.CurrentItem);
+				SetResult(Result.Ok, intent);
+				this.Finish();
+			}
+			else
+				base.OnBackPressed();
+		}
+
+		private bool GetIsShareAvailable()
+		{
+			var textIntent = new Intent(Intent.ActionSend);
+			textIntent.PutExtra(Intent.ExtraText, "Job on website: title, http://www.publisher.example");
+			textIntent.SetType("text/plain");
+			if (this.PackageManager != null)
+			{
+				var l = this.PackageManager.QueryIntentActivities(textIntent, 0);
+				return l != null && l.Count > 0;
+			}
+			else
+				return true;
+		}
+
+		private void OnApplyClicked()
+		{
+			this.ApplyForCurrentJob();
+		}
+
+		private void OnShareClicked()
+		{
+			var intent = this.GetShareIntentForCurrentJob();
+			if (intent != null)
+				this.RunOnUiThreadIfRequired(() => this.StartActivity(Intent.CreateChooser(intent, "Send to...")));
+		}
+	}
+}

@@ -1,0 +1,188 @@
+using System;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using Android.Util;
+using LanvoTo.API;
+using Android.App;
+
+using Android.Net;
+using Android.Content.Res;
+using Android.Runtime;
+using Java.Lang;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using AMG.Core;
+using System.Net.Http.Handlers;
+
+
+
+namespace com.lanvoto.app.Views
+{
+    public partial class UploadControl : RelativeLayout
+    {
+        public enum UploadFileMode
+        {
+            CV,
+            CoverLetter
+        }
+        public UploadFileMode FileMode { get; private set; }
+        public event EventHandler FileValueChanged;
+
+        UploadFileMode _mode;
+        bool _uploadFailed;
+
+        public UploadControl(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+
+        protected UploadControl(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public UploadControl(Context context, IAttributeSet attrs, int defStyle)
+            : base(context, attrs, defStyle)
+        {
+        }
+
+        protected override void OnFinishInflate()
+        {
+            base.OnFinishInflate();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_btnAddRemove != null)
+                _btnAddRemove.Dispose();
+            
+            if (_prgUpload != null)
+                _prgUpload.Dispose();
+
+            if (_txtStatus != null)
+                _txtStatus.Dispose();
+
+
+
+            base.Dispose(disposing);
+        }
+
+        private class ProgressClientFactory : ConnectivityAwareClientFactory
+        {
+            public event EventHandler<ProgressMessageHandler> HandlerCreated;
+
+            protected void OnHandlerCreated (ProgressMessageHandler handler)
+            {
+                var ev = HandlerCreated;
+                if (ev != null)
+                    ev (this, handler);
+            }
+
+            protected override System.Net.Http.HttpMessageHandler CreateMessageHandler (LanvoTo.API.WebRequestParameters parameters)
+            {
+                var handler = new ProgressMessageHandler (base.CreateMessageHandler (parameters));
+                OnHandlerCreated (handler);
+                return handler;
+            }
+        }
+
+        public void  AttachToField (FormFileField fileField)
+        {
+            FileField = fileField;
+
+            // this.Tag is what we use to help find Field objects later on
+            if (Tag != null)
+            {
+                Tag.Dispose();
+                Tag = null;
+            }
+               
+            if (FileField != null)
+            {
+                Tag = new Java.Lang.String(FileField.ID);
+
+                if ("cv".Equals(fileField.FieldSubType, StringComparison.OrdinalIgnoreCase))
+                    FileMode = UploadFileMode.CV;
+                else
+                    FileMode = UploadFileMode.CoverLetter;
+            }
+
+            
+            Post(() =>
+                {
+                    Bind();
+                });
+        }
+
+        public FormFieldFileValue FileValue
+        {
+            get
+            {
+                return (FileField != null) ? FileField.Value as FormFieldFileValue : null;
+            }
+            private set
+            {
+                if (FileField != null)
+                {
+                    FileField.Value = value;
+                }
+                else
+                {
+                    throw new InvalidOperationException("You must first attach a FileField using AttachToField");
+                }
+                Bind();
+            }
+        }
+
+        FormFileField FileField { get; set; }
+
+        TextView _txtStatus=null;
+        TextView txtStatus { 
+            get { 
+                if( _txtStatus == null )
+                    this.FindViewById<TextView>( out _txtStatus, Resource.Id.txtStatus );
+        
+                return _txtStatus;
+            } 
+        }
+        ProgressBar _prgUpload = null;
+        ProgressBar prgUpload { 
+            get { 
+                if( _prgUpload == null )
+                    this.FindViewById<ProgressBar>( out _prgUpload, Resource.Id.prgUpload );
+
+                return _prgUpload;
+            } 
+        }
+
+        Button _btnAddRemove = null;
+        Button btnAddRemove { 
+            get { 
+                if( _btnAddRemove == null ) {
+                    this.FindViewById<Button>( out _btnAddRemove, Resource.Id.btnAddRemove );
+                    _btnAddRemove.Click += btnAddRemove_Click;
+                }
+
+                return _btnAddRemove;
+            } 
+        }
+
+        void btnAddRemove_Click (object sender, EventArgs e)
+        {
+
+
+            if (FileValue != null)
+            {
+                FileValue = null;
+            }
+            else
+            {
+                Activities.Apply apply = (Activities.Apply)this.Context;
+                apply.ChooseFile(this);
+            }
+
+        }
+
+    }
+}
