@@ -9,7 +9,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using System.IO;
-using AMG.Components;
 
 
 namespace com.lanvoto.app.Fragments

@@ -1,5 +1,4 @@
 using LanvoTo.API;
-using SQLiteData;
 
 namespace com.lanvoto.app
 {

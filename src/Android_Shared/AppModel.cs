@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Net;
 using Android.Provider;
 using Android.Preferences;
-using Com.AMG.TaskHelpers;
 using Gcm.Client;
 using LanvoTo.API;
 using System.Linq;
@@ -64,6 +63,10 @@ namespace com.lanvoto.app {
 			}
 		}
 		private readonly ConcurrentDictionary<string, SearchModel> SearchCache;
+
+		private string MakeSearchID () {
+			return string.Format ("local-search-{0}", GetNextSearchCacheCounter ());
+		}
 
 		#region Core Data
 		#region Core Data Task
@@ -217,6 +220,22 @@ namespace com.lanvoto.app {
 			var sm = new SearchModel (MakeSearchID ());
 			SearchCache.TryAdd (sm.ID, sm);
 			return sm.ID;
+		}
+
+		public string AddLastSearchOrDefault () {
+			var lastSearch = ClientSettings.GetLocal<string> ("LastSearch", null);
+			if (lastSearch != null) {
+				try {
+					var search = APITypes.FromString<JobSearch> (lastSearch);
+					if (search != null) {
+						return AddSearchToCache (search);
+					}
+				} catch (Exception ex) {
+					Logger.LogError ("Could not read the last search, using the default search; exception follows");
+					Logger.LogException (ex);
+				}
+			}
+			return AddDefaultSearch ();
 		}
 
 		public string AddSearchToCache (SavedJobSearch search) {
@@ -553,8 +572,8 @@ namespace com.lanvoto.app {
 				lock (_jobBasketLocker) {
 					if (value == null || value.Count == 0) {
 						if (_jobBasket.Count != 0) {
-							_jobBasketLookup.Clear ();
-							_jobBasket.Clear ();
+							_jobBasketLookup = new HashSet<string> ();
+							_jobBasket = new IDCollection ();
 							changed = true;
 						}
 					} else {
@@ -601,6 +620,29 @@ namespace com.lanvoto.app {
 
 		public Task AddToJobBasket (string permanentID) {
 			return AddToJobBasket (new string[] { permanentID });
+		}
+
+		public Task AddToJobBasket (IEnumerable<string> permanentIDs) {
+			_jobBasketTask.EnsureHasRun ();
+			return _jobBasketTask.Task.ContinueWith (t => {
+				IDCollection basket;
+				lock (_jobBasketLocker) {
+					bool chg = false;
+					foreach (var pi in permanentIDs) {
+						if (!_jobBasketLookup.Contains (pi)) {
+							_jobBasket.Add (pi);
+							_jobBasketLookup.Add (pi);
+							chg = true;
+						}
+					}
+					if (!chg) {
+						return TaskHelpers.CompletedTask;
+					}
+					basket = new IDCollection (_jobBasket);
+				}
+				OnJobBasketChanged ();
+				return APIClient.Client.SetJobBasket (basket);
+			}).Unwrap ();
 		}
 
 		public Task RemoveFromJobBasket (params string [] permanentIDs) {
@@ -938,6 +980,20 @@ namespace com.lanvoto.app {
 
 		private IClientSettings ClientSettings {
 			get { return APIClient.ClientSettings; }
+		}
+
+		private void Client_PropertyChanged (object sender, PropertyChangedEventArgs e) {
+			if (!string.IsNullOrEmpty (e.PropertyName) && e.PropertyName != "CandidateIsSignedIn") {
+				return;
+			}
+			Logger.LogVerbose ("Client sign-in state changed; signed in is {0}", Client.CandidateIsSignedIn);
+			if (Client.CandidateIsSignedIn == (_signedInCandidateDetails != null)) {
+				return;
+			}
+			_signedInCandidateDetailsTask.Reset (true);
+			if (SyncJobBasketOnSignInOrOut) {
+				_jobBasketTask.Reset (true);
+			}
 		}
 
 		#region Push Notify Session

@@ -10,7 +10,7 @@ namespace com.lanvoto.app.Fragments
   using Android.OS;
   using Android.Views;
   using Android.Widget;
-  using APIClient;
+  using static APIClient;
   using LanvoTo.API;
 
   public class PushNotificationDialogFragment : AlertConfigurationDialogFragmentBase<SavedJobSearchPushNotifyConfiguration, Resources.Dialog_PushNotifyLayout>

@@ -4,13 +4,14 @@ namespace com.lanvoto.app.Fragments
 using System.ComponentModel;
 using System.Threading.Tasks;
   using Activities;
+  using Candidate = Activities.Candidate;
   using Android.App;
   using Android.Content;
   using Android.OS;
   using Android.Runtime;
   using Android.Views;
   using Android.Widget;
-  using APIClient;
+  using static APIClient;
   using LanvoTo.API;
 
   public class SavedSearches : BaseListFragment

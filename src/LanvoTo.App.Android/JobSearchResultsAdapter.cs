@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Support.V4.View;
 using Android.Views;
 using Android.Widget;
-using com.lanvoto.app.widget;
 using LanvoTo.API;
 using System.Threading.Tasks;
 

@@ -22,6 +22,34 @@ namespace com.lanvoto.app
             var holder = new JavaHolder(value);
             return holder;
         }
+
+        public static void ThrowIfNull<TObject>(this TObject value, string paramName, string message = null)
+        {
+            if (value == null)
+                throw message == null ? new ArgumentNullException(paramName) : new ArgumentNullException(paramName, message);
+        }
+
+        public static void ThrowIf<TObject>(this TObject value, Func<TObject, bool> predicate, string paramName, string message = null)
+        {
+            if (predicate(value))
+                throw new ArgumentException(message ?? "argument is not valid", paramName);
+        }
+
+        /// <summary>
+        /// Reads an API object from its XML string (see APITypes)
+        /// </summary>
+        public static TObject FromString<TObject>(this string value, bool verifyObjectName = true)
+        {
+            return APITypes.FromString<TObject>(value, verifyObjectName);
+        }
+
+        /// <summary>
+        /// Writes an API object as its XML string (see APITypes)
+        /// </summary>
+        public static string ToString<TObject>(this TObject value, bool xmlDeclaration) where TObject : class
+        {
+            return APITypes.ToString(value, xmlDeclaration);
+        }
     }
     internal class JavaHolder : Java.Lang.Object
     {

@@ -43,6 +43,12 @@ namespace com.lanvoto.app
 
 		public const string DEFAULT_DBNAME = "db.sqlite";
 		public string DBName { get; private set; }
+
+		public SQLiteAPIRepository (string dbName = DEFAULT_DBNAME)
+		{
+			DBName = dbName ?? DEFAULT_DBNAME;
+			InitialiseDBTask = new Lazy<Task> (() => InitialiseDB ());
+		}
 		
 		public virtual string DBPath {
 			get {

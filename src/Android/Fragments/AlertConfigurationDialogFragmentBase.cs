@@ -2,7 +2,7 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using JobServe.API;
+using LanvoTo.API;
 
 namespace com.lanvoto.app.Fragments
 {

@@ -3,7 +3,7 @@ using Android.Support.V4.App;
 using Android.Views;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
-using JobServe.API;
+using LanvoTo.API;
 
 namespace com.lanvoto.app.Fragments
 {

@@ -8,8 +8,7 @@ using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using JobServe.API;
-using JobServe.API.Events;
+using LanvoTo.API;
 using com.lanvoto.app.Resources;
 
 namespace com.lanvoto.app.Fragments
@@ -93,6 +92,97 @@ namespace com.lanvoto.app.Fragments
 			{
 				this.UpdateActions();
 			}
+		}
+
+		void Client_PropertyChanged (object sender, PropertyChangedEventArgs e)
+		{
+			if ("".Equals(e.PropertyName) || "CandidateIsSigningIn".Equals(e.PropertyName) || "CandidateIsSignedIn".Equals(e.PropertyName))
+			{
+				this.UpdateSignInUI();
+			}
+		}
+
+		private void UpdateSignInUI ()
+		{
+			RunOnUiThread(() =>
+			{
+				if (_signInUIIsUpdating || Activity == null || Layout.IsInvalid)
+				{
+					return;
+				}
+
+				_signInUIIsUpdating = true;
+				var candidate = this.AppModel.SignedInCandidate;
+				if (candidate != null)
+				{
+					Layout.lblLoginStatus.Text = string.Format(Resources.GetString(Resource.String.LoggedIn), candidate.DisplayName);
+				}
+				else if (APIClient.Client.CandidateIsSigningIn)
+				{
+					Layout.lblLoginStatus.SetText(Resource.String.SigningIn);
+				}
+				else if (this.AppModel.LoadingSignedInCandidate)
+				{
+					Layout.lblLoginStatus.SetText(Resource.String.LoadingProfile);
+				}
+				else
+				{
+					Layout.lblLoginStatus.SetText(Resource.String.NotLoggedIn);
+				}
+
+				var signedIn = candidate != null || APIClient.Client.CandidateIsSignedIn;
+				Layout.btnLogin.Visibility = signedIn ? ViewStates.Gone : ViewStates.Visible;
+				Layout.btnRegister.Visibility = signedIn ? ViewStates.Gone : ViewStates.Visible;
+				Layout.btnLogout.Visibility = signedIn ? ViewStates.Visible : ViewStates.Gone;
+				EnableDisableCredsBoxes ();
+				EnableDisableLoginRegisterButtons ();
+				_signInUIIsUpdating = false;
+
+				UpdateActions ();
+			});
+		}
+
+		private void UpdateActions ()
+		{
+			RunOnUiThread(() =>
+			{
+				if (Activity == null || Layout.IsInvalid)
+				{
+					return;
+				}
+
+				string html;
+				var msgs = this.AppModel.CandidateMessages;
+				var searches = this.AppModel.SavedJobSearches;
+				if (this.AppModel.SignedInCandidate == null)
+				{
+					html = Resources.GetString(Resource.String.CandidateAction_NotLoggedIn);
+				}
+				else if (msgs != null && msgs.HasUnreadMessages)
+				{
+					html = string.Format(Resources.GetString(msgs.UnreadMessageCount == 1 ? Resource.String.CandidateAction_UnreadNotifications_Format1 : Resource.String.CandidateAction_UnreadNotifications_FormatMulti), msgs.UnreadMessageCount);
+				}
+				else if (searches == null || searches.Count == 0)
+				{
+					html = Resources.GetString(Resource.String.CandidateAction_RunASearch);
+				}
+				else if (!searches.Exists(s => s.PushNotifyConfiguration != null))
+				{
+					html = Resources.GetString(Resource.String.CandidateAction_EnableNotifications);
+				}
+				else
+				{
+					html = Resources.GetString(Resource.String.CandidateAction_ViewApps);
+				}
+
+				Layout.lblLoginStatusSecond.SetText(Html.FromHtml(html), TextView.BufferType.Normal);
+			});
+		}
+
+		private bool ValidateCredentials ()
+		{
+			var email = Layout.txtEmail.Text.Trim();
+			return System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$") && Layout.txtPassword.Text.Trim().Length > 0;
 		}
 
 		private void credentialsChangedHandler (object sender, TextChangedEventArgs e)

@@ -15,9 +15,7 @@ using LanvoTo.Shared;
 using LanvoTo.Shared.API;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using ModernHttpClient;
 using System.Runtime.CompilerServices;
-using AMG.Core;
 
 namespace com.lanvoto.app
 {

@@ -10,7 +10,6 @@ using Android.Widget;
 using Android.OS;
 
 using LanvoTo.API;
-using com.refractored.widget;
 using Android.Support.V4.App;
 using Android.Util;
 

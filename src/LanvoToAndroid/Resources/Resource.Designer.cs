@@ -273,6 +273,8 @@ namespace com.lanvoto.app {
 				resources ["PageSize_Values"] = PageSize_Values;
 				resources ["PushNotification_Frequency_Options"] = PushNotification_Frequency_Options;
 				resources ["PushNotification_Frequency_Values"] = PushNotification_Frequency_Values;
+				resources ["frequency"] = frequency;
+				resources ["frequency_values"] = frequency_values;
 				return resources;
 			}
 			
@@ -316,6 +318,12 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f090003
 			public const int PushNotification_Frequency_Values = 2131296259;
+			
+			// aapt resource value: 0x7f090008
+			public const int frequency = 2131296264;
+			
+			// aapt resource value: 0x7f090009
+			public const int frequency_values = 2131296265;
 		}
 		
 		public class Attribute {
@@ -453,8 +461,10 @@ namespace com.lanvoto.app {
 			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
 			{
 				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["DefaultAlertEmailPlainText"] = DefaultAlertEmailPlainText;
 				resources ["IsFirstVersion"] = IsFirstVersion;
 				resources ["Preference_Default_PlainText"] = Preference_Default_PlainText;
+				resources ["is_debug"] = is_debug;
 				return resources;
 			}
 			
@@ -475,11 +485,17 @@ namespace com.lanvoto.app {
 				return resourceId;
 			}
 			
+			// aapt resource value: 0x7f0a0002
+			public const int DefaultAlertEmailPlainText = 2131361794;
+			
 			// aapt resource value: 0x7f0a0001
 			public const int IsFirstVersion = 2131361793;
 			
 			// aapt resource value: 0x7f0a0000
 			public const int Preference_Default_PlainText = 2131361792;
+			
+			// aapt resource value: 0x7f0a0003
+			public const int is_debug = 2131361795;
 		}
 		
 		public class Color {
@@ -501,6 +517,7 @@ namespace com.lanvoto.app {
 			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
 			{
 				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["HairlineColor"] = HairlineColor;
 				resources ["Red"] = Red;
 				resources ["actionbar_accentcolor_black"] = actionbar_accentcolor_black;
 				resources ["actionbar_accentcolor_blue"] = actionbar_accentcolor_blue;
@@ -562,6 +579,7 @@ namespace com.lanvoto.app {
 				resources ["pager_blue"] = pager_blue;
 				resources ["pager_darkgray"] = pager_darkgray;
 				resources ["pager_lightgray"] = pager_lightgray;
+				resources ["primary"] = primary;
 				resources ["red"] = red;
 				resources ["splash_background"] = splash_background;
 				resources ["tabs_background"] = tabs_background;
@@ -588,6 +606,9 @@ namespace com.lanvoto.app {
 				}
 				return resourceId;
 			}
+			
+			// aapt resource value: 0x7f040044
+			public const int HairlineColor = 2130968644;
 			
 			// aapt resource value: 0x7f04003a
 			public const int Red = 2130968634;
@@ -772,6 +793,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f04001a
 			public const int pager_lightgray = 2130968602;
 			
+			// aapt resource value: 0x7f040045
+			public const int primary = 2130968645;
+			
 			// aapt resource value: 0x7f040036
 			public const int red = 2130968630;
 			
@@ -893,6 +917,9 @@ namespace com.lanvoto.app {
 			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
 			{
 				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["ab_icon_settings"] = ab_icon_settings;
+				resources ["abs__ic_menu_moreoverflow_normal_holo_dark"] = abs__ic_menu_moreoverflow_normal_holo_dark;
+				resources ["action_contact_alert"] = action_contact_alert;
 				resources ["actionbar_back_indicator"] = actionbar_back_indicator;
 				resources ["actionbar_back_indicator_dark"] = actionbar_back_indicator_dark;
 				resources ["actionbar_background"] = actionbar_background;
@@ -919,6 +946,7 @@ namespace com.lanvoto.app {
 				resources ["apply"] = apply;
 				resources ["apply_disabled"] = apply_disabled;
 				resources ["apply_pressed"] = apply_pressed;
+				resources ["basket"] = basket;
 				resources ["bottomactionbar_background"] = bottomactionbar_background;
 				resources ["bottomactionbar_background_black"] = bottomactionbar_background_black;
 				resources ["bottomactionbar_background_blue"] = bottomactionbar_background_blue;
@@ -949,10 +977,13 @@ namespace com.lanvoto.app {
 				resources ["btn_ic_action_send"] = btn_ic_action_send;
 				resources ["btn_listitemdelete"] = btn_listitemdelete;
 				resources ["btn_savedsearch_alert"] = btn_savedsearch_alert;
+				resources ["collections_add_to_photos"] = collections_add_to_photos;
 				resources ["content_copy"] = content_copy;
 				resources ["content_delete"] = content_delete;
+				resources ["delete"] = delete;
 				resources ["device_access_location_found"] = device_access_location_found;
 				resources ["device_access_location_searching"] = device_access_location_searching;
+				resources ["document"] = document;
 				resources ["filelist_item"] = filelist_item;
 				resources ["filelist_item_background"] = filelist_item_background;
 				resources ["filelist_item_normal"] = filelist_item_normal;
@@ -961,7 +992,10 @@ namespace com.lanvoto.app {
 				resources ["FilePicker_File"] = FilePicker_File;
 				resources ["FilePicker_Folder"] = FilePicker_Folder;
 				resources ["FilePicker_Folder_Up"] = FilePicker_Folder_Up;
+				resources ["folder"] = folder;
 				resources ["help_actionbar_snapshot_right"] = help_actionbar_snapshot_right;
+				resources ["home_icon"] = home_icon;
+				resources ["home_launcher"] = home_launcher;
 				resources ["ic_action_apply"] = ic_action_apply;
 				resources ["ic_action_apply_disabled"] = ic_action_apply_disabled;
 				resources ["ic_action_basket"] = ic_action_basket;
@@ -972,10 +1006,12 @@ namespace com.lanvoto.app {
 				resources ["ic_action_check_none"] = ic_action_check_none;
 				resources ["ic_action_check_none_disabled"] = ic_action_check_none_disabled;
 				resources ["ic_action_clear"] = ic_action_clear;
+				resources ["ic_action_contact"] = ic_action_contact;
 				resources ["ic_action_delete"] = ic_action_delete;
 				resources ["ic_action_delete_disabled"] = ic_action_delete_disabled;
 				resources ["ic_action_overflow"] = ic_action_overflow;
 				resources ["ic_action_overflow_dark"] = ic_action_overflow_dark;
+				resources ["ic_action_preferences"] = ic_action_preferences;
 				resources ["ic_action_refresh"] = ic_action_refresh;
 				resources ["ic_action_save"] = ic_action_save;
 				resources ["ic_action_search"] = ic_action_search;
@@ -984,14 +1020,30 @@ namespace com.lanvoto.app {
 				resources ["ic_action_settings"] = ic_action_settings;
 				resources ["ic_action_share"] = ic_action_share;
 				resources ["ic_launcher"] = ic_launcher;
+				resources ["ic_tab_recent_search"] = ic_tab_recent_search;
+				resources ["ic_tab_search"] = ic_tab_search;
+				resources ["job_list"] = job_list;
+				resources ["jobservelogo_bar"] = jobservelogo_bar;
 				resources ["listitemdelete"] = listitemdelete;
 				resources ["listitemdelete_pressed"] = listitemdelete_pressed;
+				resources ["location_actions_apply_active"] = location_actions_apply_active;
+				resources ["logo"] = logo;
+				resources ["navigation_cancel"] = navigation_cancel;
+				resources ["navigation_refresh"] = navigation_refresh;
 				resources ["pagerslidingtabstrip_background_tab"] = pagerslidingtabstrip_background_tab;
+				resources ["profile"] = profile;
+				resources ["profile_button"] = profile_button;
+				resources ["profile_button_notification"] = profile_button_notification;
+				resources ["profilewithmail"] = profilewithmail;
 				resources ["savedsearchitem_alert"] = savedsearchitem_alert;
 				resources ["savedsearchitem_alert_pressed"] = savedsearchitem_alert_pressed;
 				resources ["savedsearchitem_search"] = savedsearchitem_search;
+				resources ["settings_button"] = settings_button;
 				resources ["splash_logo"] = splash_logo;
 				resources ["tabdivider"] = tabdivider;
+				resources ["toggle_check_box"] = toggle_check_box;
+				resources ["toggle_check_box_outline_blank"] = toggle_check_box_outline_blank;
+				resources ["up"] = up;
 				return resources;
 			}
 			
@@ -1011,6 +1063,15 @@ namespace com.lanvoto.app {
 				}
 				return resourceId;
 			}
+			
+			// aapt resource value: 0x7f020063
+			public const int ab_icon_settings = 2130837603;
+			
+			// aapt resource value: 0x7f020064
+			public const int abs__ic_menu_moreoverflow_normal_holo_dark = 2130837604;
+			
+			// aapt resource value: 0x7f020065
+			public const int action_contact_alert = 2130837605;
 			
 			// aapt resource value: 0x7f020000
 			public const int actionbar_back_indicator = 2130837504;
@@ -1089,6 +1150,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f020019
 			public const int apply_pressed = 2130837529;
+			
+			// aapt resource value: 0x7f020066
+			public const int basket = 2130837606;
 			
 			// aapt resource value: 0x7f02001a
 			public const int bottomactionbar_background = 2130837530;
@@ -1180,17 +1244,26 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f020037
 			public const int btn_savedsearch_alert = 2130837559;
 			
+			// aapt resource value: 0x7f020067
+			public const int collections_add_to_photos = 2130837607;
+			
 			// aapt resource value: 0x7f020038
 			public const int content_copy = 2130837560;
 			
 			// aapt resource value: 0x7f020039
 			public const int content_delete = 2130837561;
 			
+			// aapt resource value: 0x7f020068
+			public const int delete = 2130837608;
+			
 			// aapt resource value: 0x7f02003a
 			public const int device_access_location_found = 2130837562;
 			
 			// aapt resource value: 0x7f02003b
 			public const int device_access_location_searching = 2130837563;
+			
+			// aapt resource value: 0x7f020069
+			public const int document = 2130837609;
 			
 			// aapt resource value: 0x7f02003c
 			public const int filelist_item = 2130837564;
@@ -1216,8 +1289,17 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f020043
 			public const int FilePicker_Folder_Up = 2130837571;
 			
+			// aapt resource value: 0x7f02006a
+			public const int folder = 2130837610;
+			
 			// aapt resource value: 0x7f020044
 			public const int help_actionbar_snapshot_right = 2130837572;
+			
+			// aapt resource value: 0x7f02006b
+			public const int home_icon = 2130837611;
+			
+			// aapt resource value: 0x7f02006c
+			public const int home_launcher = 2130837612;
 			
 			// aapt resource value: 0x7f020045
 			public const int ic_action_apply = 2130837573;
@@ -1249,6 +1331,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f02004e
 			public const int ic_action_clear = 2130837582;
 			
+			// aapt resource value: 0x7f02006d
+			public const int ic_action_contact = 2130837613;
+			
 			// aapt resource value: 0x7f02004f
 			public const int ic_action_delete = 2130837583;
 			
@@ -1260,6 +1345,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f020052
 			public const int ic_action_overflow_dark = 2130837586;
+			
+			// aapt resource value: 0x7f02006e
+			public const int ic_action_preferences = 2130837614;
 			
 			// aapt resource value: 0x7f020053
 			public const int ic_action_refresh = 2130837587;
@@ -1285,14 +1373,50 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f02005a
 			public const int ic_launcher = 2130837594;
 			
+			// aapt resource value: 0x7f02006f
+			public const int ic_tab_recent_search = 2130837615;
+			
+			// aapt resource value: 0x7f020070
+			public const int ic_tab_search = 2130837616;
+			
+			// aapt resource value: 0x7f020071
+			public const int job_list = 2130837617;
+			
+			// aapt resource value: 0x7f020072
+			public const int jobservelogo_bar = 2130837618;
+			
 			// aapt resource value: 0x7f02005b
 			public const int listitemdelete = 2130837595;
 			
 			// aapt resource value: 0x7f02005c
 			public const int listitemdelete_pressed = 2130837596;
 			
+			// aapt resource value: 0x7f020073
+			public const int location_actions_apply_active = 2130837619;
+			
+			// aapt resource value: 0x7f020074
+			public const int logo = 2130837620;
+			
+			// aapt resource value: 0x7f020075
+			public const int navigation_cancel = 2130837621;
+			
+			// aapt resource value: 0x7f020076
+			public const int navigation_refresh = 2130837622;
+			
 			// aapt resource value: 0x7f02005d
 			public const int pagerslidingtabstrip_background_tab = 2130837597;
+			
+			// aapt resource value: 0x7f020077
+			public const int profile = 2130837623;
+			
+			// aapt resource value: 0x7f020078
+			public const int profile_button = 2130837624;
+			
+			// aapt resource value: 0x7f020079
+			public const int profile_button_notification = 2130837625;
+			
+			// aapt resource value: 0x7f02007a
+			public const int profilewithmail = 2130837626;
 			
 			// aapt resource value: 0x7f02005e
 			public const int savedsearchitem_alert = 2130837598;
@@ -1303,11 +1427,23 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f020060
 			public const int savedsearchitem_search = 2130837600;
 			
+			// aapt resource value: 0x7f02007b
+			public const int settings_button = 2130837627;
+			
 			// aapt resource value: 0x7f020061
 			public const int splash_logo = 2130837601;
 			
 			// aapt resource value: 0x7f020062
 			public const int tabdivider = 2130837602;
+			
+			// aapt resource value: 0x7f02007c
+			public const int toggle_check_box = 2130837628;
+			
+			// aapt resource value: 0x7f02007d
+			public const int toggle_check_box_outline_blank = 2130837629;
+			
+			// aapt resource value: 0x7f02007e
+			public const int up = 2130837630;
 		}
 		
 		public class Id {
@@ -1329,6 +1465,23 @@ namespace com.lanvoto.app {
 			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
 			{
 				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["ActionBarHold"] = ActionBarHold;
+				resources ["Action_Preferences"] = Action_Preferences;
+				resources ["Action_Profile"] = Action_Profile;
+				resources ["BottomActionBar"] = BottomActionBar;
+				resources ["Candidate"] = Candidate;
+				resources ["D_SaveSearch_LblExisting"] = D_SaveSearch_LblExisting;
+				resources ["D_SaveSearch_LblInProgress"] = D_SaveSearch_LblInProgress;
+				resources ["D_SaveSearch_LblNewName"] = D_SaveSearch_LblNewName;
+				resources ["D_SaveSearch_LblNewNameError"] = D_SaveSearch_LblNewNameError;
+				resources ["D_SaveSearch_PrgSaving"] = D_SaveSearch_PrgSaving;
+				resources ["D_SaveSearch_SpnExisting"] = D_SaveSearch_SpnExisting;
+				resources ["D_SaveSearch_TxtNewName"] = D_SaveSearch_TxtNewName;
+				resources ["LegacyActionBar"] = LegacyActionBar;
+				resources ["LegacyBar"] = LegacyBar;
+				resources ["Preferences"] = Preferences;
+				resources ["PreferencesMenuItem"] = PreferencesMenuItem;
+				resources ["ProfileMenuItem"] = ProfileMenuItem;
 				resources ["TabViewPager"] = TabViewPager;
 				resources ["actionbar"] = actionbar;
 				resources ["actionbar_actions"] = actionbar_actions;
@@ -1338,9 +1491,22 @@ namespace com.lanvoto.app {
 				resources ["actionbar_home_is_back"] = actionbar_home_is_back;
 				resources ["actionbar_home_logo"] = actionbar_home_logo;
 				resources ["actionbar_item"] = actionbar_item;
+				resources ["actionbar_items_container"] = actionbar_items_container;
 				resources ["actionbar_progress"] = actionbar_progress;
 				resources ["actionbar_title"] = actionbar_title;
 				resources ["actionbar_title_layout"] = actionbar_title_layout;
+				resources ["app__Apply_MandatoryPanel"] = app__Apply_MandatoryPanel;
+				resources ["app__Apply_MandatoryQuestions"] = app__Apply_MandatoryQuestions;
+				resources ["app__Apply_OptionalPanel"] = app__Apply_OptionalPanel;
+				resources ["app__Apply_OptionalQuestions"] = app__Apply_OptionalQuestions;
+				resources ["app__Apply_Questions"] = app__Apply_Questions;
+				resources ["app__Apply_lblInProgress"] = app__Apply_lblInProgress;
+				resources ["app__Apply_pnlInProgress"] = app__Apply_pnlInProgress;
+				resources ["app__Apply_prgInProgress"] = app__Apply_prgInProgress;
+				resources ["app__Apply_txtApplyingFor"] = app__Apply_txtApplyingFor;
+				resources ["app__Apply_txtApplyingForExtra"] = app__Apply_txtApplyingForExtra;
+				resources ["app__Apply_txtErrorFetchingForm"] = app__Apply_txtErrorFetchingForm;
+				resources ["app__Apply_txtGeneralError"] = app__Apply_txtGeneralError;
 				resources ["apply_inProgressPanel"] = apply_inProgressPanel;
 				resources ["apply_lblInProgress"] = apply_lblInProgress;
 				resources ["apply_mandatoryPanel"] = apply_mandatoryPanel;
@@ -1355,6 +1521,7 @@ namespace com.lanvoto.app {
 				resources ["apply_txtErrorFetchingForm"] = apply_txtErrorFetchingForm;
 				resources ["apply_txtGeneralError"] = apply_txtGeneralError;
 				resources ["bottomactionbar"] = bottomactionbar;
+				resources ["btnAddRemove"] = btnAddRemove;
 				resources ["btnAlerts"] = btnAlerts;
 				resources ["btnDelete"] = btnDelete;
 				resources ["btnFindLocation"] = btnFindLocation;
@@ -1364,22 +1531,31 @@ namespace com.lanvoto.app {
 				resources ["btnRegister"] = btnRegister;
 				resources ["btnResetSearch"] = btnResetSearch;
 				resources ["btnRetry"] = btnRetry;
+				resources ["btnSelectFile"] = btnSelectFile;
 				resources ["btnSelectIndustries"] = btnSelectIndustries;
 				resources ["btnSettings"] = btnSettings;
+				resources ["btnSplashRetry"] = btnSplashRetry;
 				resources ["changeLog_WebView"] = changeLog_WebView;
+				resources ["chkDontRemind"] = chkDontRemind;
 				resources ["chkPlainText"] = chkPlainText;
+				resources ["chkSelected"] = chkSelected;
 				resources ["chkUnknownSalaries"] = chkUnknownSalaries;
 				resources ["confirmDialog_chkDontRemind"] = confirmDialog_chkDontRemind;
 				resources ["confirmDialog_txtMessage"] = confirmDialog_txtMessage;
+				resources ["contact_preferences_change_log_webview"] = contact_preferences_change_log_webview;
 				resources ["custom"] = custom;
 				resources ["divider1"] = divider1;
 				resources ["divider2"] = divider2;
+				resources ["fileList"] = fileList;
 				resources ["filePicker_btnSelectFile"] = filePicker_btnSelectFile;
 				resources ["filePicker_fragment"] = filePicker_fragment;
 				resources ["filePicker_txtCurrentDirectory"] = filePicker_txtCurrentDirectory;
 				resources ["file_picker_check"] = file_picker_check;
 				resources ["file_picker_image"] = file_picker_image;
 				resources ["file_picker_text"] = file_picker_text;
+				resources ["footer_button_retry"] = footer_button_retry;
+				resources ["footer_progress"] = footer_progress;
+				resources ["footer_txt_status"] = footer_txt_status;
 				resources ["holo_black"] = holo_black;
 				resources ["holo_blue"] = holo_blue;
 				resources ["holo_gray"] = holo_gray;
@@ -1394,6 +1570,7 @@ namespace com.lanvoto.app {
 				resources ["job_btnApply"] = job_btnApply;
 				resources ["job_chkInBasket"] = job_chkInBasket;
 				resources ["job_contact"] = job_contact;
+				resources ["job_detail_type_location_salary"] = job_detail_type_location_salary;
 				resources ["job_divider1"] = job_divider1;
 				resources ["job_divider2"] = job_divider2;
 				resources ["job_duration"] = job_duration;
@@ -1413,6 +1590,7 @@ namespace com.lanvoto.app {
 				resources ["job_lytLoading"] = job_lytLoading;
 				resources ["job_reference"] = job_reference;
 				resources ["job_startdate"] = job_startdate;
+				resources ["job_summary"] = job_summary;
 				resources ["job_tel"] = job_tel;
 				resources ["job_txtApplied"] = job_txtApplied;
 				resources ["job_txtExpiredJob"] = job_txtExpiredJob;
@@ -1436,16 +1614,25 @@ namespace com.lanvoto.app {
 				resources ["lblSalaryRateHeader"] = lblSalaryRateHeader;
 				resources ["lblSkills"] = lblSkills;
 				resources ["lblSortOrder"] = lblSortOrder;
+				resources ["list"] = list;
+				resources ["list_files_image"] = list_files_image;
+				resources ["list_files_name"] = list_files_name;
 				resources ["lnkSwitchMode"] = lnkSwitchMode;
 				resources ["lytParameters"] = lytParameters;
 				resources ["lytSavedSearch"] = lytSavedSearch;
 				resources ["mainmenu_options"] = mainmenu_options;
 				resources ["mainmenu_profile"] = mainmenu_profile;
+				resources ["menu_refresh"] = menu_refresh;
 				resources ["overflow_spinner"] = overflow_spinner;
 				resources ["pager"] = pager;
+				resources ["position"] = position;
+				resources ["posted"] = posted;
 				resources ["prgFindingLocation"] = prgFindingLocation;
 				resources ["prgNextPage"] = prgNextPage;
 				resources ["prgSaving"] = prgSaving;
+				resources ["prgSplash"] = prgSplash;
+				resources ["prgUpload"] = prgUpload;
+				resources ["progDa"] = progDa;
 				resources ["progressbar"] = progressbar;
 				resources ["rngSalary"] = rngSalary;
 				resources ["saveSearch_lblExisting"] = saveSearch_lblExisting;
@@ -1459,10 +1646,16 @@ namespace com.lanvoto.app {
 				resources ["savedsearchmenu_run"] = savedsearchmenu_run;
 				resources ["screen"] = screen;
 				resources ["scrollView"] = scrollView;
+				resources ["search_action_bar"] = search_action_bar;
 				resources ["search_btnAllIndustries"] = search_btnAllIndustries;
 				resources ["search_btnNoIndustries"] = search_btnNoIndustries;
 				resources ["search_chkIndustrySelection"] = search_chkIndustrySelection;
 				resources ["search_lstIndustries"] = search_lstIndustries;
+				resources ["search_title"] = search_title;
+				resources ["searchactivity_tabs"] = searchactivity_tabs;
+				resources ["searchactivity_viewpager"] = searchactivity_viewpager;
+				resources ["select_all"] = select_all;
+				resources ["select_none"] = select_none;
 				resources ["spinner1"] = spinner1;
 				resources ["spinner2"] = spinner2;
 				resources ["splash_txtStatus"] = splash_txtStatus;
@@ -1480,17 +1673,23 @@ namespace com.lanvoto.app {
 				resources ["textView4"] = textView4;
 				resources ["timeFrom"] = timeFrom;
 				resources ["timeTo"] = timeTo;
+				resources ["txtChanges"] = txtChanges;
+				resources ["txtCurrentDirectory"] = txtCurrentDirectory;
 				resources ["txtEmail"] = txtEmail;
 				resources ["txtIsSavedSearchNotice"] = txtIsSavedSearchNotice;
 				resources ["txtJobSearchFooter"] = txtJobSearchFooter;
 				resources ["txtLocationText"] = txtLocationText;
+				resources ["txtMessage"] = txtMessage;
 				resources ["txtPassword"] = txtPassword;
 				resources ["txtRole"] = txtRole;
 				resources ["txtSalary"] = txtSalary;
 				resources ["txtSkills"] = txtSkills;
+				resources ["txtSplashStatus"] = txtSplashStatus;
+				resources ["txtStatus"] = txtStatus;
 				resources ["upload_btnAddRemove"] = upload_btnAddRemove;
 				resources ["upload_prgUpload"] = upload_prgUpload;
 				resources ["upload_txtStatus"] = upload_txtStatus;
+				resources ["viewPager"] = viewPager;
 				return resources;
 			}
 			
@@ -1510,6 +1709,57 @@ namespace com.lanvoto.app {
 				}
 				return resourceId;
 			}
+			
+			// aapt resource value: 0x7f0600a2
+			public const int ActionBarHold = 2131099810;
+			
+			// aapt resource value: 0x7f0600a3
+			public const int Action_Preferences = 2131099811;
+			
+			// aapt resource value: 0x7f0600a4
+			public const int Action_Profile = 2131099812;
+			
+			// aapt resource value: 0x7f0600a5
+			public const int BottomActionBar = 2131099813;
+			
+			// aapt resource value: 0x7f0600a6
+			public const int Candidate = 2131099814;
+			
+			// aapt resource value: 0x7f0600a7
+			public const int D_SaveSearch_LblExisting = 2131099815;
+			
+			// aapt resource value: 0x7f0600a8
+			public const int D_SaveSearch_LblInProgress = 2131099816;
+			
+			// aapt resource value: 0x7f0600a9
+			public const int D_SaveSearch_LblNewName = 2131099817;
+			
+			// aapt resource value: 0x7f0600aa
+			public const int D_SaveSearch_LblNewNameError = 2131099818;
+			
+			// aapt resource value: 0x7f0600ab
+			public const int D_SaveSearch_PrgSaving = 2131099819;
+			
+			// aapt resource value: 0x7f0600ac
+			public const int D_SaveSearch_SpnExisting = 2131099820;
+			
+			// aapt resource value: 0x7f0600ad
+			public const int D_SaveSearch_TxtNewName = 2131099821;
+			
+			// aapt resource value: 0x7f0600ae
+			public const int LegacyActionBar = 2131099822;
+			
+			// aapt resource value: 0x7f0600af
+			public const int LegacyBar = 2131099823;
+			
+			// aapt resource value: 0x7f0600b0
+			public const int Preferences = 2131099824;
+			
+			// aapt resource value: 0x7f0600b1
+			public const int PreferencesMenuItem = 2131099825;
+			
+			// aapt resource value: 0x7f0600b2
+			public const int ProfileMenuItem = 2131099826;
 			
 			// aapt resource value: 0x7f06003c
 			public const int TabViewPager = 2131099708;
@@ -1538,6 +1788,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f06000f
 			public const int actionbar_item = 2131099663;
 			
+			// aapt resource value: 0x7f0600b3
+			public const int actionbar_items_container = 2131099827;
+			
 			// aapt resource value: 0x7f06000d
 			public const int actionbar_progress = 2131099661;
 			
@@ -1546,6 +1799,42 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f06000c
 			public const int actionbar_title_layout = 2131099660;
+			
+			// aapt resource value: 0x7f0600b4
+			public const int app__Apply_MandatoryPanel = 2131099828;
+			
+			// aapt resource value: 0x7f0600b5
+			public const int app__Apply_MandatoryQuestions = 2131099829;
+			
+			// aapt resource value: 0x7f0600b6
+			public const int app__Apply_OptionalPanel = 2131099830;
+			
+			// aapt resource value: 0x7f0600b7
+			public const int app__Apply_OptionalQuestions = 2131099831;
+			
+			// aapt resource value: 0x7f0600b8
+			public const int app__Apply_Questions = 2131099832;
+			
+			// aapt resource value: 0x7f0600b9
+			public const int app__Apply_lblInProgress = 2131099833;
+			
+			// aapt resource value: 0x7f0600ba
+			public const int app__Apply_pnlInProgress = 2131099834;
+			
+			// aapt resource value: 0x7f0600bb
+			public const int app__Apply_prgInProgress = 2131099835;
+			
+			// aapt resource value: 0x7f0600bc
+			public const int app__Apply_txtApplyingFor = 2131099836;
+			
+			// aapt resource value: 0x7f0600bd
+			public const int app__Apply_txtApplyingForExtra = 2131099837;
+			
+			// aapt resource value: 0x7f0600be
+			public const int app__Apply_txtErrorFetchingForm = 2131099838;
+			
+			// aapt resource value: 0x7f0600bf
+			public const int app__Apply_txtGeneralError = 2131099839;
 			
 			// aapt resource value: 0x7f060012
 			public const int apply_inProgressPanel = 2131099666;
@@ -1589,6 +1878,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f06001e
 			public const int bottomactionbar = 2131099678;
 			
+			// aapt resource value: 0x7f0600c0
+			public const int btnAddRemove = 2131099840;
+			
 			// aapt resource value: 0x7f060052
 			public const int btnAlerts = 2131099730;
 			
@@ -1616,17 +1908,29 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f060033
 			public const int btnRetry = 2131099699;
 			
+			// aapt resource value: 0x7f0600c1
+			public const int btnSelectFile = 2131099841;
+			
 			// aapt resource value: 0x7f06008f
 			public const int btnSelectIndustries = 2131099791;
 			
 			// aapt resource value: 0x7f060034
 			public const int btnSettings = 2131099700;
 			
+			// aapt resource value: 0x7f0600c2
+			public const int btnSplashRetry = 2131099842;
+			
 			// aapt resource value: 0x7f06001f
 			public const int changeLog_WebView = 2131099679;
 			
+			// aapt resource value: 0x7f0600c3
+			public const int chkDontRemind = 2131099843;
+			
 			// aapt resource value: 0x7f060025
 			public const int chkPlainText = 2131099685;
+			
+			// aapt resource value: 0x7f0600c4
+			public const int chkSelected = 2131099844;
 			
 			// aapt resource value: 0x7f060093
 			public const int chkUnknownSalaries = 2131099795;
@@ -1637,6 +1941,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f060020
 			public const int confirmDialog_txtMessage = 2131099680;
 			
+			// aapt resource value: 0x7f0600c5
+			public const int contact_preferences_change_log_webview = 2131099845;
+			
 			// aapt resource value: 0x7f060000
 			public const int custom = 2131099648;
 			
@@ -1645,6 +1952,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f060038
 			public const int divider2 = 2131099704;
+			
+			// aapt resource value: 0x7f0600c6
+			public const int fileList = 2131099846;
 			
 			// aapt resource value: 0x7f060039
 			public const int filePicker_btnSelectFile = 2131099705;
@@ -1663,6 +1973,15 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f060045
 			public const int file_picker_text = 2131099717;
+			
+			// aapt resource value: 0x7f0600c7
+			public const int footer_button_retry = 2131099847;
+			
+			// aapt resource value: 0x7f0600c8
+			public const int footer_progress = 2131099848;
+			
+			// aapt resource value: 0x7f0600c9
+			public const int footer_txt_status = 2131099849;
 			
 			// aapt resource value: 0x7f060003
 			public const int holo_black = 2131099651;
@@ -1705,6 +2024,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f060070
 			public const int job_contact = 2131099760;
+			
+			// aapt resource value: 0x7f0600ca
+			public const int job_detail_type_location_salary = 2131099850;
 			
 			// aapt resource value: 0x7f06005f
 			public const int job_divider1 = 2131099743;
@@ -1762,6 +2084,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f060066
 			public const int job_startdate = 2131099750;
+			
+			// aapt resource value: 0x7f0600cb
+			public const int job_summary = 2131099851;
 			
 			// aapt resource value: 0x7f060072
 			public const int job_tel = 2131099762;
@@ -1832,6 +2157,15 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f060096
 			public const int lblSortOrder = 2131099798;
 			
+			// aapt resource value: 0x7f0600cc
+			public const int list = 2131099852;
+			
+			// aapt resource value: 0x7f0600cd
+			public const int list_files_image = 2131099853;
+			
+			// aapt resource value: 0x7f0600ce
+			public const int list_files_name = 2131099854;
+			
 			// aapt resource value: 0x7f060080
 			public const int lnkSwitchMode = 2131099776;
 			
@@ -1847,11 +2181,20 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f060076
 			public const int mainmenu_profile = 2131099766;
 			
+			// aapt resource value: 0x7f0600cf
+			public const int menu_refresh = 2131099855;
+			
 			// aapt resource value: 0x7f060077
 			public const int overflow_spinner = 2131099767;
 			
 			// aapt resource value: 0x7f060055
 			public const int pager = 2131099733;
+			
+			// aapt resource value: 0x7f0600d0
+			public const int position = 2131099856;
+			
+			// aapt resource value: 0x7f0600d1
+			public const int posted = 2131099857;
 			
 			// aapt resource value: 0x7f060089
 			public const int prgFindingLocation = 2131099785;
@@ -1861,6 +2204,15 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f060053
 			public const int prgSaving = 2131099731;
+			
+			// aapt resource value: 0x7f0600d2
+			public const int prgSplash = 2131099858;
+			
+			// aapt resource value: 0x7f0600d3
+			public const int prgUpload = 2131099859;
+			
+			// aapt resource value: 0x7f0600d4
+			public const int progDa = 2131099860;
 			
 			// aapt resource value: 0x7f060031
 			public const int progressbar = 2131099697;
@@ -1901,6 +2253,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f06007f
 			public const int scrollView = 2131099775;
 			
+			// aapt resource value: 0x7f0600d5
+			public const int search_action_bar = 2131099861;
+			
 			// aapt resource value: 0x7f06007b
 			public const int search_btnAllIndustries = 2131099771;
 			
@@ -1912,6 +2267,21 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f06007d
 			public const int search_lstIndustries = 2131099773;
+			
+			// aapt resource value: 0x7f0600d6
+			public const int search_title = 2131099862;
+			
+			// aapt resource value: 0x7f0600d7
+			public const int searchactivity_tabs = 2131099863;
+			
+			// aapt resource value: 0x7f0600d8
+			public const int searchactivity_viewpager = 2131099864;
+			
+			// aapt resource value: 0x7f0600d9
+			public const int select_all = 2131099865;
+			
+			// aapt resource value: 0x7f0600da
+			public const int select_none = 2131099866;
 			
 			// aapt resource value: 0x7f060024
 			public const int spinner1 = 2131099684;
@@ -1964,6 +2334,12 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f060029
 			public const int timeTo = 2131099689;
 			
+			// aapt resource value: 0x7f0600db
+			public const int txtChanges = 2131099867;
+			
+			// aapt resource value: 0x7f0600dc
+			public const int txtCurrentDirectory = 2131099868;
+			
 			// aapt resource value: 0x7f060023
 			public const int txtEmail = 2131099683;
 			
@@ -1975,6 +2351,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f06008a
 			public const int txtLocationText = 2131099786;
+			
+			// aapt resource value: 0x7f0600dd
+			public const int txtMessage = 2131099869;
 			
 			// aapt resource value: 0x7f06003e
 			public const int txtPassword = 2131099710;
@@ -1988,6 +2367,12 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f060084
 			public const int txtSkills = 2131099780;
 			
+			// aapt resource value: 0x7f0600de
+			public const int txtSplashStatus = 2131099870;
+			
+			// aapt resource value: 0x7f0600df
+			public const int txtStatus = 2131099871;
+			
 			// aapt resource value: 0x7f0600a1
 			public const int upload_btnAddRemove = 2131099809;
 			
@@ -1996,6 +2381,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f06009f
 			public const int upload_txtStatus = 2131099807;
+			
+			// aapt resource value: 0x7f0600e0
+			public const int viewPager = 2131099872;
 		}
 		
 		public class Integer {
@@ -2017,6 +2405,9 @@ namespace com.lanvoto.app {
 			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
 			{
 				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["DefaultAlertEmailMaxJobs"] = DefaultAlertEmailMaxJobs;
+				resources ["DefaultAlertEmailPushInterval"] = DefaultAlertEmailPushInterval;
+				resources ["DefaultAlertPushInterval"] = DefaultAlertPushInterval;
 				resources ["DefaultPageSizeMobile"] = DefaultPageSizeMobile;
 				resources ["DefaultPageSizeWifi"] = DefaultPageSizeWifi;
 				resources ["Preference_Default_EmailInterval"] = Preference_Default_EmailInterval;
@@ -2041,6 +2432,15 @@ namespace com.lanvoto.app {
 				}
 				return resourceId;
 			}
+			
+			// aapt resource value: 0x7f0b0005
+			public const int DefaultAlertEmailMaxJobs = 2131427333;
+			
+			// aapt resource value: 0x7f0b0006
+			public const int DefaultAlertEmailPushInterval = 2131427334;
+			
+			// aapt resource value: 0x7f0b0007
+			public const int DefaultAlertPushInterval = 2131427335;
 			
 			// aapt resource value: 0x7f0b0001
 			public const int DefaultPageSizeMobile = 2131427329;
@@ -2079,16 +2479,28 @@ namespace com.lanvoto.app {
 				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
 				resources ["actionbar"] = actionbar;
 				resources ["actionbar_item"] = actionbar_item;
+				resources ["activity_apply"] = activity_apply;
+				resources ["ActivityCandidateMain"] = ActivityCandidateMain;
+				resources ["ActivityDisconnected"] = ActivityDisconnected;
+				resources ["ActivityFilePicker"] = ActivityFilePicker;
 				resources ["Apply"] = Apply;
+				resources ["area_list_item"] = area_list_item;
 				resources ["blankspinner"] = blankspinner;
+				resources ["CandidateMain"] = CandidateMain;
 				resources ["CandidateMessages"] = CandidateMessages;
+				resources ["control_apply_error_text"] = control_apply_error_text;
+				resources ["D_SaveSearch"] = D_SaveSearch;
 				resources ["Dialog_ChangeLog"] = Dialog_ChangeLog;
 				resources ["Dialog_Confirm"] = Dialog_Confirm;
+				resources ["Dialog_Confirmation"] = Dialog_Confirmation;
 				resources ["Dialog_EmailAlerts"] = Dialog_EmailAlerts;
+				resources ["dialog_open_sources"] = dialog_open_sources;
 				resources ["Dialog_PushNotify"] = Dialog_PushNotify;
+				resources ["dialog_pushnotify"] = dialog_pushnotify;
 				resources ["Dialog_QuietHoursPreference"] = Dialog_QuietHoursPreference;
 				resources ["Dialog_SaveSearch"] = Dialog_SaveSearch;
 				resources ["Disconnected"] = Disconnected;
+				resources ["FileListItem"] = FileListItem;
 				resources ["FilePicker"] = FilePicker;
 				resources ["FormDivider"] = FormDivider;
 				resources ["FormFieldLabel"] = FormFieldLabel;
@@ -2098,9 +2510,12 @@ namespace com.lanvoto.app {
 				resources ["FormSelectionField"] = FormSelectionField;
 				resources ["FormTextField"] = FormTextField;
 				resources ["FormTextField_MultiLine"] = FormTextField_MultiLine;
+				resources ["Fragment_CandidateMessages"] = Fragment_CandidateMessages;
+				resources ["FragmentSearchResults"] = FragmentSearchResults;
 				resources ["Help_JobDetail"] = Help_JobDetail;
 				resources ["Home"] = Home;
 				resources ["HomeMain"] = HomeMain;
+				resources ["industries_list"] = industries_list;
 				resources ["IndustrySelection"] = IndustrySelection;
 				resources ["Item_FilePickerItem"] = Item_FilePickerItem;
 				resources ["item_JobBasketJob"] = item_JobBasketJob;
@@ -2110,9 +2525,12 @@ namespace com.lanvoto.app {
 				resources ["item_Message"] = item_Message;
 				resources ["item_SavedJobSearch"] = item_SavedJobSearch;
 				resources ["item_SimpleSpinner"] = item_SimpleSpinner;
+				resources ["jb_job_item"] = jb_job_item;
 				resources ["JobBasket"] = JobBasket;
 				resources ["JobDetail"] = JobDetail;
 				resources ["JobDetailItem"] = JobDetailItem;
+				resources ["LBListItem"] = LBListItem;
+				resources ["ListFooter"] = ListFooter;
 				resources ["MainMenu"] = MainMenu;
 				resources ["overflowactionbar_item"] = overflowactionbar_item;
 				resources ["OverflowMenu"] = OverflowMenu;
@@ -2121,15 +2539,21 @@ namespace com.lanvoto.app {
 				resources ["PreferenceComments"] = PreferenceComments;
 				resources ["PreferenceMain"] = PreferenceMain;
 				resources ["SavedSearches"] = SavedSearches;
+				resources ["SavedSearchesLayout"] = SavedSearchesLayout;
 				resources ["SavedSearchMenu"] = SavedSearchMenu;
 				resources ["Search"] = Search;
+				resources ["searchactivity"] = searchactivity;
+				resources ["searchactivity_resultstab"] = searchactivity_resultstab;
 				resources ["SearchIndustries"] = SearchIndustries;
 				resources ["SearchParameters"] = SearchParameters;
+				resources ["SearchResult"] = SearchResult;
 				resources ["SearchResults"] = SearchResults;
 				resources ["spinneritem"] = spinneritem;
 				resources ["Splash"] = Splash;
+				resources ["SplashView"] = SplashView;
 				resources ["Text_Tab"] = Text_Tab;
 				resources ["Text_Tab_WithProgress"] = Text_Tab_WithProgress;
+				resources ["TextTab"] = TextTab;
 				resources ["UploadControl"] = UploadControl;
 				return resources;
 			}
@@ -2157,14 +2581,38 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f030001
 			public const int actionbar_item = 2130903041;
 			
+			// aapt resource value: 0x7f030036
+			public const int activity_apply = 2130903094;
+			
+			// aapt resource value: 0x7f030037
+			public const int ActivityCandidateMain = 2130903095;
+			
+			// aapt resource value: 0x7f030038
+			public const int ActivityDisconnected = 2130903096;
+			
+			// aapt resource value: 0x7f030039
+			public const int ActivityFilePicker = 2130903097;
+			
 			// aapt resource value: 0x7f030002
 			public const int Apply = 2130903042;
+			
+			// aapt resource value: 0x7f03003a
+			public const int area_list_item = 2130903098;
 			
 			// aapt resource value: 0x7f030003
 			public const int blankspinner = 2130903043;
 			
+			// aapt resource value: 0x7f03003b
+			public const int CandidateMain = 2130903099;
+			
 			// aapt resource value: 0x7f030004
 			public const int CandidateMessages = 2130903044;
+			
+			// aapt resource value: 0x7f03003c
+			public const int control_apply_error_text = 2130903100;
+			
+			// aapt resource value: 0x7f03003d
+			public const int D_SaveSearch = 2130903101;
 			
 			// aapt resource value: 0x7f030005
 			public const int Dialog_ChangeLog = 2130903045;
@@ -2172,11 +2620,20 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f030006
 			public const int Dialog_Confirm = 2130903046;
 			
+			// aapt resource value: 0x7f03003e
+			public const int Dialog_Confirmation = 2130903102;
+			
 			// aapt resource value: 0x7f030007
 			public const int Dialog_EmailAlerts = 2130903047;
 			
+			// aapt resource value: 0x7f03003f
+			public const int dialog_open_sources = 2130903103;
+			
 			// aapt resource value: 0x7f030008
 			public const int Dialog_PushNotify = 2130903048;
+			
+			// aapt resource value: 0x7f030040
+			public const int dialog_pushnotify = 2130903104;
 			
 			// aapt resource value: 0x7f030009
 			public const int Dialog_QuietHoursPreference = 2130903049;
@@ -2186,6 +2643,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f03000b
 			public const int Disconnected = 2130903051;
+			
+			// aapt resource value: 0x7f030041
+			public const int FileListItem = 2130903105;
 			
 			// aapt resource value: 0x7f03000c
 			public const int FilePicker = 2130903052;
@@ -2214,6 +2674,12 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f030014
 			public const int FormTextField_MultiLine = 2130903060;
 			
+			// aapt resource value: 0x7f030042
+			public const int Fragment_CandidateMessages = 2130903106;
+			
+			// aapt resource value: 0x7f030043
+			public const int FragmentSearchResults = 2130903107;
+			
 			// aapt resource value: 0x7f030015
 			public const int Help_JobDetail = 2130903061;
 			
@@ -2222,6 +2688,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f030017
 			public const int HomeMain = 2130903063;
+			
+			// aapt resource value: 0x7f030044
+			public const int industries_list = 2130903108;
 			
 			// aapt resource value: 0x7f030018
 			public const int IndustrySelection = 2130903064;
@@ -2250,6 +2719,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f030020
 			public const int item_SimpleSpinner = 2130903072;
 			
+			// aapt resource value: 0x7f030045
+			public const int jb_job_item = 2130903109;
+			
 			// aapt resource value: 0x7f030021
 			public const int JobBasket = 2130903073;
 			
@@ -2258,6 +2730,12 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f030023
 			public const int JobDetailItem = 2130903075;
+			
+			// aapt resource value: 0x7f030046
+			public const int LBListItem = 2130903110;
+			
+			// aapt resource value: 0x7f030047
+			public const int ListFooter = 2130903111;
 			
 			// aapt resource value: 0x7f030024
 			public const int MainMenu = 2130903076;
@@ -2283,17 +2761,29 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f03002b
 			public const int SavedSearches = 2130903083;
 			
+			// aapt resource value: 0x7f030048
+			public const int SavedSearchesLayout = 2130903112;
+			
 			// aapt resource value: 0x7f03002c
 			public const int SavedSearchMenu = 2130903084;
 			
 			// aapt resource value: 0x7f03002d
 			public const int Search = 2130903085;
 			
+			// aapt resource value: 0x7f030049
+			public const int searchactivity = 2130903113;
+			
+			// aapt resource value: 0x7f03004a
+			public const int searchactivity_resultstab = 2130903114;
+			
 			// aapt resource value: 0x7f03002e
 			public const int SearchIndustries = 2130903086;
 			
 			// aapt resource value: 0x7f03002f
 			public const int SearchParameters = 2130903087;
+			
+			// aapt resource value: 0x7f03004b
+			public const int SearchResult = 2130903115;
 			
 			// aapt resource value: 0x7f030030
 			public const int SearchResults = 2130903088;
@@ -2304,14 +2794,120 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f030032
 			public const int Splash = 2130903090;
 			
+			// aapt resource value: 0x7f03004c
+			public const int SplashView = 2130903116;
+			
 			// aapt resource value: 0x7f030033
 			public const int Text_Tab = 2130903091;
 			
 			// aapt resource value: 0x7f030034
 			public const int Text_Tab_WithProgress = 2130903092;
 			
+			// aapt resource value: 0x7f03004d
+			public const int TextTab = 2130903117;
+			
 			// aapt resource value: 0x7f030035
 			public const int UploadControl = 2130903093;
+		}
+		
+		public class Menu {
+			
+			static Menu()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Menu()
+			{
+			}
+			
+			readonly static global::System.Lazy<global::System.Collections.Generic.Dictionary<string, int>> _lookup = new global::System.Lazy<global::System.Collections.Generic.Dictionary<string, int>> (CreateLookup);
+			
+			/// <summary>
+			/// Return all available menu resources
+			/// </summary>
+			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
+			{
+				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["Base"] = Base;
+				resources ["Main"] = Main;
+				resources ["base_menu"] = base_menu;
+				return resources;
+			}
+			
+			/// <summary>
+			///  Gets the named menu resource
+			/// </summary>
+			public static int? GetResourceID(string resourceName)
+			{
+				if (string.IsNullOrWhiteSpace (resourceName))
+				{
+					return null;
+				}
+				int resourceId;
+				if (!_lookup.Value.TryGetValue (resourceName, out resourceId))
+				{
+					return null;
+				}
+				return resourceId;
+			}
+			
+			// aapt resource value: 0x7f0c0000
+			public const int Base = 2131492864;
+			
+			// aapt resource value: 0x7f0c0001
+			public const int Main = 2131492865;
+			
+			// aapt resource value: 0x7f0c0002
+			public const int base_menu = 2131492866;
+		}
+		
+		public class Plurals {
+			
+			static Plurals()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Plurals()
+			{
+			}
+			
+			readonly static global::System.Lazy<global::System.Collections.Generic.Dictionary<string, int>> _lookup = new global::System.Lazy<global::System.Collections.Generic.Dictionary<string, int>> (CreateLookup);
+			
+			/// <summary>
+			/// Return all available plurals resources
+			/// </summary>
+			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
+			{
+				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["candidatemessages_messages"] = candidatemessages_messages;
+				resources ["savedsearches_searches"] = savedsearches_searches;
+				return resources;
+			}
+			
+			/// <summary>
+			///  Gets the named plurals resource
+			/// </summary>
+			public static int? GetResourceID(string resourceName)
+			{
+				if (string.IsNullOrWhiteSpace (resourceName))
+				{
+					return null;
+				}
+				int resourceId;
+				if (!_lookup.Value.TryGetValue (resourceName, out resourceId))
+				{
+					return null;
+				}
+				return resourceId;
+			}
+			
+			// aapt resource value: 0x7f0d0000
+			public const int candidatemessages_messages = 2131558400;
+			
+			// aapt resource value: 0x7f0d0001
+			public const int savedsearches_searches = 2131558401;
 		}
 		
 		public class String {
@@ -2339,6 +2935,7 @@ namespace com.lanvoto.app {
 				resources ["ActivityLabel_JobDetail"] = ActivityLabel_JobDetail;
 				resources ["ActivityLabel_Preferences"] = ActivityLabel_Preferences;
 				resources ["ActivityLabel_Search"] = ActivityLabel_Search;
+				resources ["ApiBaseUrl"] = ApiBaseUrl;
 				resources ["AppName"] = AppName;
 				resources ["ApplicationDescription"] = ApplicationDescription;
 				resources ["ApplicationName"] = ApplicationName;
@@ -2360,12 +2957,21 @@ namespace com.lanvoto.app {
 				resources ["Apply_SendingForms"] = Apply_SendingForms;
 				resources ["CVPlural"] = CVPlural;
 				resources ["CVSingular"] = CVSingular;
+				resources ["Candidate"] = Candidate;
 				resources ["CandidateAction_EnableNotifications"] = CandidateAction_EnableNotifications;
 				resources ["CandidateAction_NotLoggedIn"] = CandidateAction_NotLoggedIn;
 				resources ["CandidateAction_RunASearch"] = CandidateAction_RunASearch;
 				resources ["CandidateAction_UnreadNotifications_Format1"] = CandidateAction_UnreadNotifications_Format1;
 				resources ["CandidateAction_UnreadNotifications_FormatMulti"] = CandidateAction_UnreadNotifications_FormatMulti;
 				resources ["CandidateAction_ViewApps"] = CandidateAction_ViewApps;
+				resources ["CandidateMain"] = CandidateMain;
+				resources ["CandidateMessages"] = CandidateMessages;
+				resources ["CandidateMessages_NoUnread"] = CandidateMessages_NoUnread;
+				resources ["CandidateMessages_Unread"] = CandidateMessages_Unread;
+				resources ["ChangeLogText"] = ChangeLogText;
+				resources ["ChangeLogTitle"] = ChangeLogTitle;
+				resources ["CouldNotLoadMessages"] = CouldNotLoadMessages;
+				resources ["CouldNotLoadSearches"] = CouldNotLoadSearches;
 				resources ["DefaultTabTitle"] = DefaultTabTitle;
 				resources ["Delete"] = Delete;
 				resources ["Dialog_Apply_CVRegistered_DontTellMeAgain"] = Dialog_Apply_CVRegistered_DontTellMeAgain;
@@ -2389,11 +2995,13 @@ namespace com.lanvoto.app {
 				resources ["Dialog_EmailAlerts_FrequencyLabel"] = Dialog_EmailAlerts_FrequencyLabel;
 				resources ["Dialog_EmailAlerts_MaxJobsLabel"] = Dialog_EmailAlerts_MaxJobsLabel;
 				resources ["Dialog_EmailAlerts_PlainText"] = Dialog_EmailAlerts_PlainText;
+				resources ["Dialog_LeaveReview"] = Dialog_LeaveReview;
 				resources ["Dialog_OpenSourceLicenses_Title"] = Dialog_OpenSourceLicenses_Title;
 				resources ["Dialog_PushNotify_FrequencyLabel"] = Dialog_PushNotify_FrequencyLabel;
 				resources ["Dialog_PushNotify_FrequencyNote"] = Dialog_PushNotify_FrequencyNote;
 				resources ["Dialog_ReloadAppForm_Message"] = Dialog_ReloadAppForm_Message;
 				resources ["Dialog_ReloadAppForm_Title"] = Dialog_ReloadAppForm_Title;
+				resources ["Dialog_ReviewThanks"] = Dialog_ReviewThanks;
 				resources ["Dialog_SaveSearch_EmptySelection"] = Dialog_SaveSearch_EmptySelection;
 				resources ["Dialog_SaveSearch_InProgress"] = Dialog_SaveSearch_InProgress;
 				resources ["Dialog_SaveSearch_MakeASelection"] = Dialog_SaveSearch_MakeASelection;
@@ -2404,18 +3012,31 @@ namespace com.lanvoto.app {
 				resources ["Dialog_SaveSearch_Overwrite"] = Dialog_SaveSearch_Overwrite;
 				resources ["Dialog_SaveSearch_Title"] = Dialog_SaveSearch_Title;
 				resources ["Dialog_SaveSearch_TypeANewName"] = Dialog_SaveSearch_TypeANewName;
+				resources ["Dialog_Save_Search_Title"] = Dialog_Save_Search_Title;
 				resources ["Dialog_SignInNow_Message_ForApply"] = Dialog_SignInNow_Message_ForApply;
 				resources ["Dialog_SignInNow_Title"] = Dialog_SignInNow_Title;
 				resources ["Dialog_Startup_ShowChangeLog_Message"] = Dialog_Startup_ShowChangeLog_Message;
 				resources ["Dialog_Startup_ShowChangeLog_Title"] = Dialog_Startup_ShowChangeLog_Title;
+				resources ["Dialog_Title_LeaveReview"] = Dialog_Title_LeaveReview;
+				resources ["Dialog_Title_ReviewThanks"] = Dialog_Title_ReviewThanks;
 				resources ["Disconnected"] = Disconnected;
 				resources ["Disconnected_Retrying"] = Disconnected_Retrying;
+				resources ["DontAskMeAgain"] = DontAskMeAgain;
+				resources ["Empty_JobBasket_Message"] = Empty_JobBasket_Message;
 				resources ["FilePicker_FolderBrowsingFailed"] = FilePicker_FolderBrowsingFailed;
 				resources ["FilePicker_FolderPermissionDenied"] = FilePicker_FolderPermissionDenied;
 				resources ["FilePicker_IncorrectType"] = FilePicker_IncorrectType;
 				resources ["FilePicker_Select"] = FilePicker_Select;
 				resources ["FilePicker_TooLarge"] = FilePicker_TooLarge;
 				resources ["FilePicker_TooSmall"] = FilePicker_TooSmall;
+				resources ["FileTooLargePickerText"] = FileTooLargePickerText;
+				resources ["FileTooSmallPickerText"] = FileTooSmallPickerText;
+				resources ["FileTypeUnacceptablePickerText"] = FileTypeUnacceptablePickerText;
+				resources ["Fragment_SaveSearchDialog_Error"] = Fragment_SaveSearchDialog_Error;
+				resources ["Fragment_SaveSearchDialog_Error2"] = Fragment_SaveSearchDialog_Error2;
+				resources ["Fragment_SaveSearchDialog_Error3"] = Fragment_SaveSearchDialog_Error3;
+				resources ["Fragment_SaveSearchDialog_NewSearch"] = Fragment_SaveSearchDialog_NewSearch;
+				resources ["Fragment_SaveSearchDialog_SaveNew"] = Fragment_SaveSearchDialog_SaveNew;
 				resources ["Hello"] = Hello;
 				resources ["Help_JobDetail_ToApplyForThisJob"] = Help_JobDetail_ToApplyForThisJob;
 				resources ["Intent_Filter_ApplyJob_Label"] = Intent_Filter_ApplyJob_Label;
@@ -2455,6 +3076,10 @@ namespace com.lanvoto.app {
 				resources ["JobDetail_ShortDesc_Applied"] = JobDetail_ShortDesc_Applied;
 				resources ["JobLastViewedTextPrefix"] = JobLastViewedTextPrefix;
 				resources ["JobPostedTextPrefix"] = JobPostedTextPrefix;
+				resources ["JobsHubPreferencePrefKey_ChangeLog"] = JobsHubPreferencePrefKey_ChangeLog;
+				resources ["JobsHubPreferencePrefKey_ConfigureNotifications"] = JobsHubPreferencePrefKey_ConfigureNotifications;
+				resources ["JobsHubPreferencePrefKey_OpenSourceLicenses"] = JobsHubPreferencePrefKey_OpenSourceLicenses;
+				resources ["LoadingProfile"] = LoadingProfile;
 				resources ["LoggedIn"] = LoggedIn;
 				resources ["Login_Button"] = Login_Button;
 				resources ["Login_Email_Hint"] = Login_Email_Hint;
@@ -2466,11 +3091,15 @@ namespace com.lanvoto.app {
 				resources ["MessageReadTimeFormat"] = MessageReadTimeFormat;
 				resources ["MessageSentTimeFormat"] = MessageSentTimeFormat;
 				resources ["MessageUnread"] = MessageUnread;
+				resources ["Message_ItemAppliedTo"] = Message_ItemAppliedTo;
+				resources ["Message_ItemsAppliedTo"] = Message_ItemsAppliedTo;
 				resources ["Message_OpenSavedSearch"] = Message_OpenSavedSearch;
 				resources ["MessagesTab"] = MessagesTab;
 				resources ["MessagesTabError"] = MessagesTabError;
 				resources ["MessagesWithCount"] = MessagesWithCount;
 				resources ["MessagesWithUnread"] = MessagesWithUnread;
+				resources ["MsgResetSearchPromptText"] = MsgResetSearchPromptText;
+				resources ["MsgResetSearchPromptTitle"] = MsgResetSearchPromptTitle;
 				resources ["No"] = No;
 				resources ["NoMessages"] = NoMessages;
 				resources ["NoMessages_Exception"] = NoMessages_Exception;
@@ -2489,6 +3118,7 @@ namespace com.lanvoto.app {
 				resources ["Notification_Action_Single_MarkRead"] = Notification_Action_Single_MarkRead;
 				resources ["Notification_SavedSearch_Multi_Content"] = Notification_SavedSearch_Multi_Content;
 				resources ["Notification_SavedSearch_Multi_Title"] = Notification_SavedSearch_Multi_Title;
+				resources ["Ok"] = Ok;
 				resources ["Preference_Key_Alert_DefaultEmailAlternate"] = Preference_Key_Alert_DefaultEmailAlternate;
 				resources ["Preference_Key_Alert_DefaultEmailInteval"] = Preference_Key_Alert_DefaultEmailInteval;
 				resources ["Preference_Key_Alert_DefaultEmailMaxJobs"] = Preference_Key_Alert_DefaultEmailMaxJobs;
@@ -2506,7 +3136,11 @@ namespace com.lanvoto.app {
 				resources ["Preference_Key_Push_EnableQuietHours"] = Preference_Key_Push_EnableQuietHours;
 				resources ["Preference_Key_Push_NotificationSound"] = Preference_Key_Push_NotificationSound;
 				resources ["Preference_Key_RateUs"] = Preference_Key_RateUs;
+				resources ["Preferences"] = Preferences;
 				resources ["Preferences_About"] = Preferences_About;
+				resources ["Preferences_AlertEmailAlternate_Summary"] = Preferences_AlertEmailAlternate_Summary;
+				resources ["Preferences_AlertEmailAlternate_Title"] = Preferences_AlertEmailAlternate_Title;
+				resources ["Preferences_AlertEmailPlainText_Title"] = Preferences_AlertEmailPlainText_Title;
 				resources ["Preferences_Auto_Exclude_Unknown_Salary_Summary"] = Preferences_Auto_Exclude_Unknown_Salary_Summary;
 				resources ["Preferences_Auto_Exclude_Unknown_Salary_Title"] = Preferences_Auto_Exclude_Unknown_Salary_Title;
 				resources ["Preferences_Category_Developer"] = Preferences_Category_Developer;
@@ -2515,6 +3149,8 @@ namespace com.lanvoto.app {
 				resources ["Preferences_ChangeLog_Summary"] = Preferences_ChangeLog_Summary;
 				resources ["Preferences_ChangeLog_Title"] = Preferences_ChangeLog_Title;
 				resources ["Preferences_CommentsSuggestions"] = Preferences_CommentsSuggestions;
+				resources ["Preferences_ConfigureNotifications_Summary"] = Preferences_ConfigureNotifications_Summary;
+				resources ["Preferences_ConfigureNotifications_Title"] = Preferences_ConfigureNotifications_Title;
 				resources ["Preferences_EmailText"] = Preferences_EmailText;
 				resources ["Preferences_EnableDisconnectedOverride_Summary"] = Preferences_EnableDisconnectedOverride_Summary;
 				resources ["Preferences_EnableDisconnectedOverride_Title"] = Preferences_EnableDisconnectedOverride_Title;
@@ -2540,6 +3176,7 @@ namespace com.lanvoto.app {
 				resources ["Preferences_RateUs_Title"] = Preferences_RateUs_Title;
 				resources ["Preferences_Release_Name"] = Preferences_Release_Name;
 				resources ["Preferences_Release_Version"] = Preferences_Release_Version;
+				resources ["ProfileFull"] = ProfileFull;
 				resources ["ProfileTab"] = ProfileTab;
 				resources ["ProfileTabGettingDetails"] = ProfileTabGettingDetails;
 				resources ["ProfileTabLoggingIn"] = ProfileTabLoggingIn;
@@ -2569,9 +3206,14 @@ namespace com.lanvoto.app {
 				resources ["SavedSearchAlert_Push_Configure"] = SavedSearchAlert_Push_Configure;
 				resources ["SavedSearchAlert_Push_Disable"] = SavedSearchAlert_Push_Disable;
 				resources ["SavedSearchAlert_Push_Enable"] = SavedSearchAlert_Push_Enable;
+				resources ["SavedSearches"] = SavedSearches;
 				resources ["SavedSearchesTab"] = SavedSearchesTab;
 				resources ["SavedSearchesTabError"] = SavedSearchesTabError;
 				resources ["SavedSearchesTabLoading"] = SavedSearchesTabLoading;
+				resources ["SavedSearches_Empty"] = SavedSearches_Empty;
+				resources ["SavedSearches_Error"] = SavedSearches_Error;
+				resources ["SavedSearches_Loading"] = SavedSearches_Loading;
+				resources ["SavedSearches_NotSignedIn"] = SavedSearches_NotSignedIn;
 				resources ["SearchModel_SearchNameFormat"] = SearchModel_SearchNameFormat;
 				resources ["SearchParamsTab"] = SearchParamsTab;
 				resources ["SearchParamsTab_SavedSearch"] = SearchParamsTab_SavedSearch;
@@ -2591,6 +3233,7 @@ namespace com.lanvoto.app {
 				resources ["SearchResults_Running"] = SearchResults_Running;
 				resources ["Search_CopySavedSearch"] = Search_CopySavedSearch;
 				resources ["Search_CountryLocation"] = Search_CountryLocation;
+				resources ["Search_FindMyLocation"] = Search_FindMyLocation;
 				resources ["Search_HowToResetSearch"] = Search_HowToResetSearch;
 				resources ["Search_Industries"] = Search_Industries;
 				resources ["Search_Industries_Hint"] = Search_Industries_Hint;
@@ -2619,16 +3262,35 @@ namespace com.lanvoto.app {
 				resources ["Search_SortOrder"] = Search_SortOrder;
 				resources ["Search_SwitchToAdvanced"] = Search_SwitchToAdvanced;
 				resources ["Search_SwitchToSimple"] = Search_SwitchToSimple;
+				resources ["SelectFile"] = SelectFile;
+				resources ["Settings"] = Settings;
+				resources ["SettingsAllowPushBetweenKey"] = SettingsAllowPushBetweenKey;
+				resources ["SettingsDefaultAlertEmailAlternateKey"] = SettingsDefaultAlertEmailAlternateKey;
+				resources ["SettingsDefaultAlertEmailMaxJobsKey"] = SettingsDefaultAlertEmailMaxJobsKey;
+				resources ["SettingsDefaultAlertEmailPlainTextKey"] = SettingsDefaultAlertEmailPlainTextKey;
+				resources ["SettingsDefaultAlertEmailPushIntervalKey"] = SettingsDefaultAlertEmailPushIntervalKey;
+				resources ["SettingsDefaultAlertPushIntervalKey"] = SettingsDefaultAlertPushIntervalKey;
+				resources ["SettingsDefaultPageSizeMobileKey"] = SettingsDefaultPageSizeMobileKey;
+				resources ["SettingsDefaultPageSizeWifiKey"] = SettingsDefaultPageSizeWifiKey;
+				resources ["SettingsEnablePushNotificationsKey"] = SettingsEnablePushNotificationsKey;
+				resources ["SettingsEnableQuietHoursKey"] = SettingsEnableQuietHoursKey;
+				resources ["SettingsNotificationSoundKey"] = SettingsNotificationSoundKey;
+				resources ["ShowMeChangeLog"] = ShowMeChangeLog;
 				resources ["SignIn_Failed"] = SignIn_Failed;
 				resources ["SignIn_Message"] = SignIn_Message;
 				resources ["SignIn_Title"] = SignIn_Title;
+				resources ["SigningIn"] = SigningIn;
 				resources ["Splash_CheckConnectivity"] = Splash_CheckConnectivity;
 				resources ["Splash_Configuring"] = Splash_Configuring;
 				resources ["Splash_MainMessage"] = Splash_MainMessage;
 				resources ["Splash_Retry"] = Splash_Retry;
+				resources ["Splash_SettingUpFirstLaunch"] = Splash_SettingUpFirstLaunch;
 				resources ["Splash_SigningIn"] = Splash_SigningIn;
 				resources ["StaticDataInitialising_Dialog_Message"] = StaticDataInitialising_Dialog_Message;
 				resources ["StaticDataInitialising_Dialog_Title"] = StaticDataInitialising_Dialog_Title;
+				resources ["TabSearch"] = TabSearch;
+				resources ["TabSearchSaved"] = TabSearchSaved;
+				resources ["TabUnknown"] = TabUnknown;
 				resources ["Tag_Advanced"] = Tag_Advanced;
 				resources ["Tag_None"] = Tag_None;
 				resources ["Tag_Simple"] = Tag_Simple;
@@ -2640,10 +3302,82 @@ namespace com.lanvoto.app {
 				resources ["Upload_UploadFile"] = Upload_UploadFile;
 				resources ["Upload_UploadedFormat"] = Upload_UploadedFormat;
 				resources ["VersionName"] = VersionName;
+				resources ["WebServicesCouldNotConnect"] = WebServicesCouldNotConnect;
+				resources ["WebServicesLoading"] = WebServicesLoading;
 				resources ["WebsiteName"] = WebsiteName;
 				resources ["Yes"] = Yes;
 				resources ["actionbar_activity_not_found"] = actionbar_activity_not_found;
+				resources ["advancedmode_switch_toadvanced"] = advancedmode_switch_toadvanced;
+				resources ["advancedmode_switch_tosimple"] = advancedmode_switch_tosimple;
+				resources ["advancedsearch_tag_advanced"] = advancedsearch_tag_advanced;
+				resources ["advancedsearch_tag_none"] = advancedsearch_tag_none;
+				resources ["advancedsearch_tag_simple"] = advancedsearch_tag_simple;
+				resources ["app__Apply_Complete_MultipleJobs"] = app__Apply_Complete_MultipleJobs;
+				resources ["app__Apply_Complete_SingleJob"] = app__Apply_Complete_SingleJob;
+				resources ["app__Apply_InProgress_Text"] = app__Apply_InProgress_Text;
+				resources ["app__Apply_InProgress_Text_MultipleJobs"] = app__Apply_InProgress_Text_MultipleJobs;
+				resources ["app__Apply_InProgress_Text_SingleJob"] = app__Apply_InProgress_Text_SingleJob;
+				resources ["app_version"] = app_version;
+				resources ["candidatemessages_loading"] = candidatemessages_loading;
+				resources ["cannot_connect_to_jobserve"] = cannot_connect_to_jobserve;
+				resources ["chgLog_title"] = chgLog_title;
+				resources ["cvuploaded_message"] = cvuploaded_message;
+				resources ["cvuploaded_title"] = cvuploaded_title;
+				resources ["cvuploaded_yes"] = cvuploaded_yes;
+				resources ["dg_DeleteAllMessagesConfirmDialog_Message"] = dg_DeleteAllMessagesConfirmDialog_Message;
+				resources ["dg_DeleteAllMessagesConfirmDialog_Title"] = dg_DeleteAllMessagesConfirmDialog_Title;
+				resources ["dg_DeleteMessageConfirmDialog_Message"] = dg_DeleteMessageConfirmDialog_Message;
+				resources ["dg_DeleteMessageConfirmDialog_Title"] = dg_DeleteMessageConfirmDialog_Title;
+				resources ["dialog__confirm_generic_message"] = dialog__confirm_generic_message;
+				resources ["dialog__confirm_generic_no"] = dialog__confirm_generic_no;
+				resources ["dialog__confirm_generic_title"] = dialog__confirm_generic_title;
+				resources ["dialog__confirm_generic_yes"] = dialog__confirm_generic_yes;
+				resources ["dialog__confirm_reload_no"] = dialog__confirm_reload_no;
+				resources ["dialog__confirm_reload_yes"] = dialog__confirm_reload_yes;
+				resources ["directory_unaccessible"] = directory_unaccessible;
+				resources ["dlg_registered_and_fo_notification"] = dlg_registered_and_fo_notification;
+				resources ["dlg_registered_for_lanvoto"] = dlg_registered_for_lanvoto;
+				resources ["dontRemind"] = dontRemind;
+				resources ["general_prompt_deletesearch_delete"] = general_prompt_deletesearch_delete;
+				resources ["general_prompt_deletesearch_description"] = general_prompt_deletesearch_description;
+				resources ["general_prompt_deletesearch_keep"] = general_prompt_deletesearch_keep;
+				resources ["general_prompt_deletesearch_title"] = general_prompt_deletesearch_title;
+				resources ["general_prompt_dontremind"] = general_prompt_dontremind;
 				resources ["library_name"] = library_name;
+				resources ["list_empty_candidateMessages_busy"] = list_empty_candidateMessages_busy;
+				resources ["list_empty_candidateMessages_error"] = list_empty_candidateMessages_error;
+				resources ["list_empty_candidateMessages_loaded"] = list_empty_candidateMessages_loaded;
+				resources ["list_empty_candidateMessages_notSignedIn"] = list_empty_candidateMessages_notSignedIn;
+				resources ["menu_configureemailalerts"] = menu_configureemailalerts;
+				resources ["menu_configurepushalerts"] = menu_configurepushalerts;
+				resources ["menu_disableemailalerts"] = menu_disableemailalerts;
+				resources ["menu_disablepushalerts"] = menu_disablepushalerts;
+				resources ["menu_enableemailalerts"] = menu_enableemailalerts;
+				resources ["menu_enablepushalerts"] = menu_enablepushalerts;
+				resources ["my_profile_title"] = my_profile_title;
+				resources ["no"] = no;
+				resources ["pref_open_source_titles"] = pref_open_source_titles;
+				resources ["preferences_autoCheckSalaries"] = preferences_autoCheckSalaries;
+				resources ["preferences_title"] = preferences_title;
+				resources ["prompt__dont_show_again"] = prompt__dont_show_again;
+				resources ["prompt_disablepush_cancel"] = prompt_disablepush_cancel;
+				resources ["prompt_disablepush_description"] = prompt_disablepush_description;
+				resources ["prompt_disablepush_ok"] = prompt_disablepush_ok;
+				resources ["prompt_disablepush_title"] = prompt_disablepush_title;
+				resources ["push_dialog_configure_description"] = push_dialog_configure_description;
+				resources ["review_prompt_text"] = review_prompt_text;
+				resources ["review_prompt_title"] = review_prompt_title;
+				resources ["savedsearches_loading"] = savedsearches_loading;
+				resources ["search_parameters_error_gettinglocation"] = search_parameters_error_gettinglocation;
+				resources ["toast_applying_for_job"] = toast_applying_for_job;
+				resources ["toast_basket_limit"] = toast_basket_limit;
+				resources ["txtEmptySearch"] = txtEmptySearch;
+				resources ["txtFetchComplete"] = txtFetchComplete;
+				resources ["txtLoadMoreFailed"] = txtLoadMoreFailed;
+				resources ["txtLoadMoreResults"] = txtLoadMoreResults;
+				resources ["txtNoResults"] = txtNoResults;
+				resources ["txtSearchFailed"] = txtSearchFailed;
+				resources ["yes"] = yes;
 				return resources;
 			}
 			
@@ -2681,6 +3415,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f0500f7
 			public const int ActivityLabel_Search = 2131034359;
+			
+			// aapt resource value: 0x7f050137
+			public const int ApiBaseUrl = 2131034423;
 			
 			// aapt resource value: 0x7f050013
 			public const int AppName = 2131034131;
@@ -2745,6 +3482,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050134
 			public const int CVSingular = 2131034420;
 			
+			// aapt resource value: 0x7f050138
+			public const int Candidate = 2131034424;
+			
 			// aapt resource value: 0x7f05002b
 			public const int CandidateAction_EnableNotifications = 2131034155;
 			
@@ -2762,6 +3502,30 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f050028
 			public const int CandidateAction_ViewApps = 2131034152;
+			
+			// aapt resource value: 0x7f050139
+			public const int CandidateMain = 2131034425;
+			
+			// aapt resource value: 0x7f05013a
+			public const int CandidateMessages = 2131034426;
+			
+			// aapt resource value: 0x7f05013b
+			public const int CandidateMessages_NoUnread = 2131034427;
+			
+			// aapt resource value: 0x7f05013c
+			public const int CandidateMessages_Unread = 2131034428;
+			
+			// aapt resource value: 0x7f05013d
+			public const int ChangeLogText = 2131034429;
+			
+			// aapt resource value: 0x7f05013e
+			public const int ChangeLogTitle = 2131034430;
+			
+			// aapt resource value: 0x7f05013f
+			public const int CouldNotLoadMessages = 2131034431;
+			
+			// aapt resource value: 0x7f050140
+			public const int CouldNotLoadSearches = 2131034432;
 			
 			// aapt resource value: 0x7f050136
 			public const int DefaultTabTitle = 2131034422;
@@ -2832,6 +3596,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050122
 			public const int Dialog_EmailAlerts_PlainText = 2131034402;
 			
+			// aapt resource value: 0x7f050141
+			public const int Dialog_LeaveReview = 2131034433;
+			
 			// aapt resource value: 0x7f050108
 			public const int Dialog_OpenSourceLicenses_Title = 2131034376;
 			
@@ -2846,6 +3613,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f050113
 			public const int Dialog_ReloadAppForm_Title = 2131034387;
+			
+			// aapt resource value: 0x7f050142
+			public const int Dialog_ReviewThanks = 2131034434;
 			
 			// aapt resource value: 0x7f050109
 			public const int Dialog_SaveSearch_EmptySelection = 2131034377;
@@ -2877,6 +3647,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050112
 			public const int Dialog_SaveSearch_TypeANewName = 2131034386;
 			
+			// aapt resource value: 0x7f050143
+			public const int Dialog_Save_Search_Title = 2131034435;
+			
 			// aapt resource value: 0x7f050116
 			public const int Dialog_SignInNow_Message_ForApply = 2131034390;
 			
@@ -2889,11 +3662,23 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f05011a
 			public const int Dialog_Startup_ShowChangeLog_Title = 2131034394;
 			
+			// aapt resource value: 0x7f050144
+			public const int Dialog_Title_LeaveReview = 2131034436;
+			
+			// aapt resource value: 0x7f050145
+			public const int Dialog_Title_ReviewThanks = 2131034437;
+			
 			// aapt resource value: 0x7f050021
 			public const int Disconnected = 2131034145;
 			
 			// aapt resource value: 0x7f050022
 			public const int Disconnected_Retrying = 2131034146;
+			
+			// aapt resource value: 0x7f050146
+			public const int DontAskMeAgain = 2131034438;
+			
+			// aapt resource value: 0x7f050147
+			public const int Empty_JobBasket_Message = 2131034439;
 			
 			// aapt resource value: 0x7f0500ba
 			public const int FilePicker_FolderBrowsingFailed = 2131034298;
@@ -2912,6 +3697,30 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f0500bc
 			public const int FilePicker_TooSmall = 2131034300;
+			
+			// aapt resource value: 0x7f050148
+			public const int FileTooLargePickerText = 2131034440;
+			
+			// aapt resource value: 0x7f050149
+			public const int FileTooSmallPickerText = 2131034441;
+			
+			// aapt resource value: 0x7f05014a
+			public const int FileTypeUnacceptablePickerText = 2131034442;
+			
+			// aapt resource value: 0x7f05014b
+			public const int Fragment_SaveSearchDialog_Error = 2131034443;
+			
+			// aapt resource value: 0x7f05014c
+			public const int Fragment_SaveSearchDialog_Error2 = 2131034444;
+			
+			// aapt resource value: 0x7f05014d
+			public const int Fragment_SaveSearchDialog_Error3 = 2131034445;
+			
+			// aapt resource value: 0x7f05014e
+			public const int Fragment_SaveSearchDialog_NewSearch = 2131034446;
+			
+			// aapt resource value: 0x7f05014f
+			public const int Fragment_SaveSearchDialog_SaveNew = 2131034447;
 			
 			// aapt resource value: 0x7f050000
 			public const int Hello = 2131034112;
@@ -3030,6 +3839,18 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050082
 			public const int JobPostedTextPrefix = 2131034242;
 			
+			// aapt resource value: 0x7f050150
+			public const int JobsHubPreferencePrefKey_ChangeLog = 2131034448;
+			
+			// aapt resource value: 0x7f050151
+			public const int JobsHubPreferencePrefKey_ConfigureNotifications = 2131034449;
+			
+			// aapt resource value: 0x7f050152
+			public const int JobsHubPreferencePrefKey_OpenSourceLicenses = 2131034450;
+			
+			// aapt resource value: 0x7f050153
+			public const int LoadingProfile = 2131034451;
+			
 			// aapt resource value: 0x7f050027
 			public const int LoggedIn = 2131034151;
 			
@@ -3063,6 +3884,12 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050040
 			public const int MessageUnread = 2131034176;
 			
+			// aapt resource value: 0x7f050154
+			public const int Message_ItemAppliedTo = 2131034452;
+			
+			// aapt resource value: 0x7f050155
+			public const int Message_ItemsAppliedTo = 2131034453;
+			
 			// aapt resource value: 0x7f0500a1
 			public const int Message_OpenSavedSearch = 2131034273;
 			
@@ -3077,6 +3904,12 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f05003d
 			public const int MessagesWithUnread = 2131034173;
+			
+			// aapt resource value: 0x7f050156
+			public const int MsgResetSearchPromptText = 2131034454;
+			
+			// aapt resource value: 0x7f050157
+			public const int MsgResetSearchPromptTitle = 2131034455;
 			
 			// aapt resource value: 0x7f050124
 			public const int No = 2131034404;
@@ -3132,6 +3965,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f05012c
 			public const int Notification_SavedSearch_Multi_Title = 2131034412;
 			
+			// aapt resource value: 0x7f050158
+			public const int Ok = 2131034456;
+			
 			// aapt resource value: 0x7f0500d0
 			public const int Preference_Key_Alert_DefaultEmailAlternate = 2131034320;
 			
@@ -3183,8 +4019,20 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f0500c5
 			public const int Preference_Key_RateUs = 2131034309;
 			
+			// aapt resource value: 0x7f050159
+			public const int Preferences = 2131034457;
+			
 			// aapt resource value: 0x7f0500e0
 			public const int Preferences_About = 2131034336;
+			
+			// aapt resource value: 0x7f05015a
+			public const int Preferences_AlertEmailAlternate_Summary = 2131034458;
+			
+			// aapt resource value: 0x7f05015b
+			public const int Preferences_AlertEmailAlternate_Title = 2131034459;
+			
+			// aapt resource value: 0x7f05015c
+			public const int Preferences_AlertEmailPlainText_Title = 2131034460;
 			
 			// aapt resource value: 0x7f0500d2
 			public const int Preferences_Auto_Exclude_Unknown_Salary_Summary = 2131034322;
@@ -3209,6 +4057,12 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f0500e9
 			public const int Preferences_CommentsSuggestions = 2131034345;
+			
+			// aapt resource value: 0x7f05015d
+			public const int Preferences_ConfigureNotifications_Summary = 2131034461;
+			
+			// aapt resource value: 0x7f05015e
+			public const int Preferences_ConfigureNotifications_Title = 2131034462;
 			
 			// aapt resource value: 0x7f0500eb
 			public const int Preferences_EmailText = 2131034347;
@@ -3284,6 +4138,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f0500e2
 			public const int Preferences_Release_Version = 2131034338;
+			
+			// aapt resource value: 0x7f05015f
+			public const int ProfileFull = 2131034463;
 			
 			// aapt resource value: 0x7f05002d
 			public const int ProfileTab = 2131034157;
@@ -3372,6 +4229,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050034
 			public const int SavedSearchAlert_Push_Enable = 2131034164;
 			
+			// aapt resource value: 0x7f050160
+			public const int SavedSearches = 2131034464;
+			
 			// aapt resource value: 0x7f050030
 			public const int SavedSearchesTab = 2131034160;
 			
@@ -3380,6 +4240,18 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f050031
 			public const int SavedSearchesTabLoading = 2131034161;
+			
+			// aapt resource value: 0x7f050161
+			public const int SavedSearches_Empty = 2131034465;
+			
+			// aapt resource value: 0x7f050162
+			public const int SavedSearches_Error = 2131034466;
+			
+			// aapt resource value: 0x7f050163
+			public const int SavedSearches_Loading = 2131034467;
+			
+			// aapt resource value: 0x7f050164
+			public const int SavedSearches_NotSignedIn = 2131034468;
 			
 			// aapt resource value: 0x7f050004
 			public const int SearchModel_SearchNameFormat = 2131034116;
@@ -3437,6 +4309,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f050061
 			public const int Search_CountryLocation = 2131034209;
+			
+			// aapt resource value: 0x7f050165
+			public const int Search_FindMyLocation = 2131034469;
 			
 			// aapt resource value: 0x7f05005b
 			public const int Search_HowToResetSearch = 2131034203;
@@ -3522,6 +4397,48 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050057
 			public const int Search_SwitchToSimple = 2131034199;
 			
+			// aapt resource value: 0x7f050166
+			public const int SelectFile = 2131034470;
+			
+			// aapt resource value: 0x7f050167
+			public const int Settings = 2131034471;
+			
+			// aapt resource value: 0x7f050168
+			public const int SettingsAllowPushBetweenKey = 2131034472;
+			
+			// aapt resource value: 0x7f050169
+			public const int SettingsDefaultAlertEmailAlternateKey = 2131034473;
+			
+			// aapt resource value: 0x7f05016a
+			public const int SettingsDefaultAlertEmailMaxJobsKey = 2131034474;
+			
+			// aapt resource value: 0x7f05016b
+			public const int SettingsDefaultAlertEmailPlainTextKey = 2131034475;
+			
+			// aapt resource value: 0x7f05016c
+			public const int SettingsDefaultAlertEmailPushIntervalKey = 2131034476;
+			
+			// aapt resource value: 0x7f05016d
+			public const int SettingsDefaultAlertPushIntervalKey = 2131034477;
+			
+			// aapt resource value: 0x7f05016e
+			public const int SettingsDefaultPageSizeMobileKey = 2131034478;
+			
+			// aapt resource value: 0x7f05016f
+			public const int SettingsDefaultPageSizeWifiKey = 2131034479;
+			
+			// aapt resource value: 0x7f050170
+			public const int SettingsEnablePushNotificationsKey = 2131034480;
+			
+			// aapt resource value: 0x7f050171
+			public const int SettingsEnableQuietHoursKey = 2131034481;
+			
+			// aapt resource value: 0x7f050172
+			public const int SettingsNotificationSoundKey = 2131034482;
+			
+			// aapt resource value: 0x7f050173
+			public const int ShowMeChangeLog = 2131034483;
+			
 			// aapt resource value: 0x7f050050
 			public const int SignIn_Failed = 2131034192;
 			
@@ -3530,6 +4447,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f05004e
 			public const int SignIn_Title = 2131034190;
+			
+			// aapt resource value: 0x7f050174
+			public const int SigningIn = 2131034484;
 			
 			// aapt resource value: 0x7f05001e
 			public const int Splash_CheckConnectivity = 2131034142;
@@ -3543,6 +4463,9 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050020
 			public const int Splash_Retry = 2131034144;
 			
+			// aapt resource value: 0x7f050175
+			public const int Splash_SettingUpFirstLaunch = 2131034485;
+			
 			// aapt resource value: 0x7f05001f
 			public const int Splash_SigningIn = 2131034143;
 			
@@ -3551,6 +4474,15 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f050023
 			public const int StaticDataInitialising_Dialog_Title = 2131034147;
+			
+			// aapt resource value: 0x7f050176
+			public const int TabSearch = 2131034486;
+			
+			// aapt resource value: 0x7f050177
+			public const int TabSearchSaved = 2131034487;
+			
+			// aapt resource value: 0x7f050178
+			public const int TabUnknown = 2131034488;
 			
 			// aapt resource value: 0x7f050073
 			public const int Tag_Advanced = 2131034227;
@@ -3585,6 +4517,12 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050016
 			public const int VersionName = 2131034134;
 			
+			// aapt resource value: 0x7f050179
+			public const int WebServicesCouldNotConnect = 2131034489;
+			
+			// aapt resource value: 0x7f05017a
+			public const int WebServicesLoading = 2131034490;
+			
 			// aapt resource value: 0x7f050015
 			public const int WebsiteName = 2131034133;
 			
@@ -3594,8 +4532,218 @@ namespace com.lanvoto.app {
 			// aapt resource value: 0x7f050003
 			public const int actionbar_activity_not_found = 2131034115;
 			
+			// aapt resource value: 0x7f05017b
+			public const int advancedmode_switch_toadvanced = 2131034491;
+			
+			// aapt resource value: 0x7f05017c
+			public const int advancedmode_switch_tosimple = 2131034492;
+			
+			// aapt resource value: 0x7f05017d
+			public const int advancedsearch_tag_advanced = 2131034493;
+			
+			// aapt resource value: 0x7f05017e
+			public const int advancedsearch_tag_none = 2131034494;
+			
+			// aapt resource value: 0x7f05017f
+			public const int advancedsearch_tag_simple = 2131034495;
+			
+			// aapt resource value: 0x7f050180
+			public const int app__Apply_Complete_MultipleJobs = 2131034496;
+			
+			// aapt resource value: 0x7f050181
+			public const int app__Apply_Complete_SingleJob = 2131034497;
+			
+			// aapt resource value: 0x7f050182
+			public const int app__Apply_InProgress_Text = 2131034498;
+			
+			// aapt resource value: 0x7f050183
+			public const int app__Apply_InProgress_Text_MultipleJobs = 2131034499;
+			
+			// aapt resource value: 0x7f050184
+			public const int app__Apply_InProgress_Text_SingleJob = 2131034500;
+			
+			// aapt resource value: 0x7f050185
+			public const int app_version = 2131034501;
+			
+			// aapt resource value: 0x7f050186
+			public const int candidatemessages_loading = 2131034502;
+			
+			// aapt resource value: 0x7f050187
+			public const int cannot_connect_to_jobserve = 2131034503;
+			
+			// aapt resource value: 0x7f050188
+			public const int chgLog_title = 2131034504;
+			
+			// aapt resource value: 0x7f050189
+			public const int cvuploaded_message = 2131034505;
+			
+			// aapt resource value: 0x7f05018a
+			public const int cvuploaded_title = 2131034506;
+			
+			// aapt resource value: 0x7f05018b
+			public const int cvuploaded_yes = 2131034507;
+			
+			// aapt resource value: 0x7f05018c
+			public const int dg_DeleteAllMessagesConfirmDialog_Message = 2131034508;
+			
+			// aapt resource value: 0x7f05018d
+			public const int dg_DeleteAllMessagesConfirmDialog_Title = 2131034509;
+			
+			// aapt resource value: 0x7f05018e
+			public const int dg_DeleteMessageConfirmDialog_Message = 2131034510;
+			
+			// aapt resource value: 0x7f05018f
+			public const int dg_DeleteMessageConfirmDialog_Title = 2131034511;
+			
+			// aapt resource value: 0x7f050190
+			public const int dialog__confirm_generic_message = 2131034512;
+			
+			// aapt resource value: 0x7f050191
+			public const int dialog__confirm_generic_no = 2131034513;
+			
+			// aapt resource value: 0x7f050192
+			public const int dialog__confirm_generic_title = 2131034514;
+			
+			// aapt resource value: 0x7f050193
+			public const int dialog__confirm_generic_yes = 2131034515;
+			
+			// aapt resource value: 0x7f050194
+			public const int dialog__confirm_reload_no = 2131034516;
+			
+			// aapt resource value: 0x7f050195
+			public const int dialog__confirm_reload_yes = 2131034517;
+			
+			// aapt resource value: 0x7f050196
+			public const int directory_unaccessible = 2131034518;
+			
+			// aapt resource value: 0x7f050197
+			public const int dlg_registered_and_fo_notification = 2131034519;
+			
+			// aapt resource value: 0x7f050198
+			public const int dlg_registered_for_lanvoto = 2131034520;
+			
+			// aapt resource value: 0x7f050199
+			public const int dontRemind = 2131034521;
+			
+			// aapt resource value: 0x7f05019a
+			public const int general_prompt_deletesearch_delete = 2131034522;
+			
+			// aapt resource value: 0x7f05019b
+			public const int general_prompt_deletesearch_description = 2131034523;
+			
+			// aapt resource value: 0x7f05019c
+			public const int general_prompt_deletesearch_keep = 2131034524;
+			
+			// aapt resource value: 0x7f05019d
+			public const int general_prompt_deletesearch_title = 2131034525;
+			
+			// aapt resource value: 0x7f05019e
+			public const int general_prompt_dontremind = 2131034526;
+			
 			// aapt resource value: 0x7f050002
 			public const int library_name = 2131034114;
+			
+			// aapt resource value: 0x7f05019f
+			public const int list_empty_candidateMessages_busy = 2131034527;
+			
+			// aapt resource value: 0x7f0501a0
+			public const int list_empty_candidateMessages_error = 2131034528;
+			
+			// aapt resource value: 0x7f0501a1
+			public const int list_empty_candidateMessages_loaded = 2131034529;
+			
+			// aapt resource value: 0x7f0501a2
+			public const int list_empty_candidateMessages_notSignedIn = 2131034530;
+			
+			// aapt resource value: 0x7f0501a3
+			public const int menu_configureemailalerts = 2131034531;
+			
+			// aapt resource value: 0x7f0501a4
+			public const int menu_configurepushalerts = 2131034532;
+			
+			// aapt resource value: 0x7f0501a5
+			public const int menu_disableemailalerts = 2131034533;
+			
+			// aapt resource value: 0x7f0501a6
+			public const int menu_disablepushalerts = 2131034534;
+			
+			// aapt resource value: 0x7f0501a7
+			public const int menu_enableemailalerts = 2131034535;
+			
+			// aapt resource value: 0x7f0501a8
+			public const int menu_enablepushalerts = 2131034536;
+			
+			// aapt resource value: 0x7f0501a9
+			public const int my_profile_title = 2131034537;
+			
+			// aapt resource value: 0x7f0501aa
+			public const int no = 2131034538;
+			
+			// aapt resource value: 0x7f0501ab
+			public const int pref_open_source_titles = 2131034539;
+			
+			// aapt resource value: 0x7f0501ac
+			public const int preferences_autoCheckSalaries = 2131034540;
+			
+			// aapt resource value: 0x7f0501ad
+			public const int preferences_title = 2131034541;
+			
+			// aapt resource value: 0x7f0501ae
+			public const int prompt__dont_show_again = 2131034542;
+			
+			// aapt resource value: 0x7f0501af
+			public const int prompt_disablepush_cancel = 2131034543;
+			
+			// aapt resource value: 0x7f0501b0
+			public const int prompt_disablepush_description = 2131034544;
+			
+			// aapt resource value: 0x7f0501b1
+			public const int prompt_disablepush_ok = 2131034545;
+			
+			// aapt resource value: 0x7f0501b2
+			public const int prompt_disablepush_title = 2131034546;
+			
+			// aapt resource value: 0x7f0501b3
+			public const int push_dialog_configure_description = 2131034547;
+			
+			// aapt resource value: 0x7f0501b4
+			public const int review_prompt_text = 2131034548;
+			
+			// aapt resource value: 0x7f0501b5
+			public const int review_prompt_title = 2131034549;
+			
+			// aapt resource value: 0x7f0501b6
+			public const int savedsearches_loading = 2131034550;
+			
+			// aapt resource value: 0x7f0501b7
+			public const int search_parameters_error_gettinglocation = 2131034551;
+			
+			// aapt resource value: 0x7f0501b8
+			public const int toast_applying_for_job = 2131034552;
+			
+			// aapt resource value: 0x7f0501b9
+			public const int toast_basket_limit = 2131034553;
+			
+			// aapt resource value: 0x7f0501ba
+			public const int txtEmptySearch = 2131034554;
+			
+			// aapt resource value: 0x7f0501bb
+			public const int txtFetchComplete = 2131034555;
+			
+			// aapt resource value: 0x7f0501bc
+			public const int txtLoadMoreFailed = 2131034556;
+			
+			// aapt resource value: 0x7f0501bd
+			public const int txtLoadMoreResults = 2131034557;
+			
+			// aapt resource value: 0x7f0501be
+			public const int txtNoResults = 2131034558;
+			
+			// aapt resource value: 0x7f0501bf
+			public const int txtSearchFailed = 2131034559;
+			
+			// aapt resource value: 0x7f0501c0
+			public const int yes = 2131034560;
 		}
 		
 		public class Style {
@@ -3661,6 +4809,7 @@ namespace com.lanvoto.app {
 				resources ["JobDetailText_StartDate"] = JobDetailText_StartDate;
 				resources ["JobDetailText_Tel"] = JobDetailText_Tel;
 				resources ["JobDetailText_Title"] = JobDetailText_Title;
+				resources ["LanvoTo_Dialog"] = LanvoTo_Dialog;
 				resources ["LinkText"] = LinkText;
 				resources ["MessageItem"] = MessageItem;
 				resources ["MessageItem_Minor"] = MessageItem_Minor;
@@ -3837,6 +4986,9 @@ namespace com.lanvoto.app {
 			
 			// aapt resource value: 0x7f08001c
 			public const int JobDetailText_Title = 2131230748;
+			
+			// aapt resource value: 0x7f080045
+			public const int LanvoTo_Dialog = 2131230789;
 			
 			// aapt resource value: 0x7f08000b
 			public const int LinkText = 2131230731;
@@ -4053,6 +5205,50 @@ namespace com.lanvoto.app {
 					2130771984,
 					2130771985,
 					2130771986};
+		}
+		
+		public class Xml {
+			
+			static Xml()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml()
+			{
+			}
+			
+			readonly static global::System.Lazy<global::System.Collections.Generic.Dictionary<string, int>> _lookup = new global::System.Lazy<global::System.Collections.Generic.Dictionary<string, int>> (CreateLookup);
+			
+			/// <summary>
+			/// Return all available xml resources
+			/// </summary>
+			static global::System.Collections.Generic.Dictionary<string, int> CreateLookup ()
+			{
+				var resources = new global::System.Collections.Generic.Dictionary<string, int>();
+				resources ["Preferences"] = Preferences;
+				return resources;
+			}
+			
+			/// <summary>
+			///  Gets the named xml resource
+			/// </summary>
+			public static int? GetResourceID(string resourceName)
+			{
+				if (string.IsNullOrWhiteSpace (resourceName))
+				{
+					return null;
+				}
+				int resourceId;
+				if (!_lookup.Value.TryGetValue (resourceName, out resourceId))
+				{
+					return null;
+				}
+				return resourceId;
+			}
+			
+			// aapt resource value: 0x7f0e0000
+			public const int Preferences = 2131623936;
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using LanvoTo.API;
 using SQLite;
-using LanvoTo.Android;
 using Android.App;
 using System.Xml;
 using System.Runtime.Serialization;
@@ -90,6 +89,27 @@ namespace com.lanvoto.app
             else if (new DateTime(jobView.LastViewedUTC) < applicationDate.Value)
             {
                 jobView.LastViewedUTC = applicationDate.Value.Ticks;
+                await connection.UpdateAsync(jobView);
+            }
+        }
+
+        public async Task InsertOrUpdateJobView(string permanentID, DateTime? viewedDate = null)
+        {
+            var connection = await this.GetConnection();
+
+            viewedDate = viewedDate ?? DateTime.UtcNow;
+
+            var jobView = await connection.FindAsync<JobView>(jv => jv.PermanentID == permanentID);
+            if (jobView == null)
+            {
+                await connection.InsertAsync(new JobView() {
+                    PermanentID = permanentID,
+                    LastViewedUTC = viewedDate.Value.Ticks
+                });
+            }
+            else
+            {
+                jobView.LastViewedUTC = viewedDate.Value.Ticks;
                 await connection.UpdateAsync(jobView);
             }
         }

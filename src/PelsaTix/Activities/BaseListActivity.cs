@@ -14,20 +14,20 @@ using com.lanvoto.app.Activities;
 using LegacyBar.Library.Bar;
 using LegacyBar.Library.BarActions;
 using Object = Java.Lang.Object;
-using Logger = com.lanvoto.app.Diagnostics.Logger;
+using Logger = com.lanvoto.app.Logger;
 
 namespace com.lanvoto.app.Activities
 {
 	[Android.Runtime.Preserve(AllMembers = true)]
 	public abstract class BaseListActivity : LegacyBar.Library.BarBase.LegacyBarListActivity
 	{
-		private JobServe.API.TrackingInfo _trackingInfoOverride;
+		private LanvoTo.API.TrackingInfo _trackingInfoOverride;
 
-		protected JobServe.API.IClientSettings ClientSettings
+		protected LanvoTo.API.IClientSettings ClientSettings
 		{
 			get { return com.lanvoto.app.APIClient.ClientSettings; }
 		}
-		protected JobServe.API.IClient Client
+		protected LanvoTo.API.IClient Client
 		{
 			get { return com.lanvoto.app.APIClient.Client; }
 		}
@@ -36,7 +36,7 @@ namespace com.lanvoto.app.Activities
 			get { return AppModel.Instance; }
 		}
 		 
-		internal JobServe.API.TrackingInfo TrackingInfoOverride
+		internal LanvoTo.API.TrackingInfo TrackingInfoOverride
 		{
 			get { return _trackingInfoOverride; }
 			set { _trackingInfoOverride = value; }
@@ -169,7 +169,7 @@ namespace com.lanvoto.app.Activities
 			var trackingInfoString = intent.GetStringExtra("trackingInfo");
 			if (trackingInfoString != null)
 			{
-				_trackingInfoOverride = JobServe.API.APITypes.FromString<JobServe.API.TrackingInfo>(trackingInfoString);
+				_trackingInfoOverride = LanvoTo.API.APITypes.FromString<LanvoTo.API.TrackingInfo>(trackingInfoString);
 				LogVerbose("Loaded tracking info {0} from intent", trackingInfoString);
 			}
 			else
@@ -189,7 +189,7 @@ namespace com.lanvoto.app.Activities
 			var trackingInfoString = bundle.GetString("trackingInfo");
 			if (trackingInfoString != null)
 			{
-				_trackingInfoOverride = JobServe.API.APITypes.FromString<JobServe.API.TrackingInfo>(trackingInfoString);
+				_trackingInfoOverride = LanvoTo.API.APITypes.FromString<LanvoTo.API.TrackingInfo>(trackingInfoString);
 				LogVerbose("Loaded tracking info {0} from bundle", trackingInfoString);
 			}
 			else
@@ -199,7 +199,7 @@ namespace com.lanvoto.app.Activities
 			}
 		}
 
-		protected internal void SetTrackingInfoOverrideToIntent(Intent intent, JobServe.API.TrackingInfo adhocTrackingInfo = null)
+		protected internal void SetTrackingInfoOverrideToIntent(Intent intent, LanvoTo.API.TrackingInfo adhocTrackingInfo = null)
 		{
 			if (intent == null)
 				return;
@@ -209,12 +209,12 @@ namespace com.lanvoto.app.Activities
 				RemoveTrackingInfoFromIntentInternal(intent);
 				return;
 			}
-			var trackingInfoString = JobServe.API.APITypes.ToString(info);
+			var trackingInfoString = LanvoTo.API.APITypes.ToString(info);
 			LogVerbose("Setting tracking info {0} into intent", trackingInfoString);
 			intent.PutExtra("trackingInfo", trackingInfoString);
 		}
 
-		protected internal void SetTrackingInfoOverrideToBundle(Bundle bundle, JobServe.API.TrackingInfo adhocTrackingInfo = null)
+		protected internal void SetTrackingInfoOverrideToBundle(Bundle bundle, LanvoTo.API.TrackingInfo adhocTrackingInfo = null)
 		{
 			if (bundle == null)
 				return;
@@ -224,7 +224,7 @@ namespace com.lanvoto.app.Activities
 				RemoveTrackingInfoFromBundleInternal(bundle);
 				return;
 			}
-			var trackingInfoString = JobServe.API.APITypes.ToString(info);
+			var trackingInfoString = LanvoTo.API.APITypes.ToString(info);
 			LogVerbose("Setting tracking info {0} into bundle", trackingInfoString);
 			bundle.PutString("trackingInfo", trackingInfoString);
 		}

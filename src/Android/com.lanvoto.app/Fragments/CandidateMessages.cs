@@ -275,14 +275,14 @@ namespace com.lanvoto.app.Fragments
         {
             var messageModel = _adapter[e.Position];
 
-            var searchMessage = messageModel.TheMessage as JobServe.API.SavedSearchMessage;
+            var searchMessage = messageModel.TheMessage as LanvoTo.API.SavedSearchMessage;
 
             var savedSearchModel = AppModel.SavedJobSearches.SingleOrDefault(
                 s => s.ID == searchMessage.SavedSearchID);
 
             if (savedSearchModel != null)
             {
-                var clonedSearch = JobServe.API.APITypes.CloneAPIObject(savedSearchModel.Search);
+                var clonedSearch = LanvoTo.API.APITypes.CloneAPIObject(savedSearchModel.Search);
                 clonedSearch.SortOrder = AppModel.SearchSortOrder_RecentFirst;
                 var cacheID = AppModel.AddSearchToCache(clonedSearch);
                 var i = new Android.Content.Intent(Activity, typeof(Activities.Search));
@@ -299,7 +299,7 @@ namespace com.lanvoto.app.Fragments
                     }
                     else
                     {
-                        CandidateActivity.SetTrackingInfoOverrideToIntent(i, new JobServe.API.TrackingInfo() { Source = "Notification" });
+                        CandidateActivity.SetTrackingInfoOverrideToIntent(i, new LanvoTo.API.TrackingInfo() { Source = "Notification" });
                     }
                 }
 

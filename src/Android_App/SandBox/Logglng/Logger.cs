@@ -52,6 +52,28 @@ namespace com.lanvoto.app
 			Log(LogPriority.Error, format, formatArgs);
 		}
 
+		public static void Log(LogPriority priority, string format, params object[] formatArgs)
+		{
+			string message = format ?? "";
+			if (formatArgs != null && formatArgs.Length > 0)
+			{
+				try {
+					message = string.Format(format, formatArgs);
+				} catch (FormatException) {
+					message = format + " " + string.Join(", ", formatArgs);
+				}
+			}
+			var elapsed = DateTime.UtcNow - _logStart;
+			Android.Util.Log.WriteLine(priority, LogTag, string.Format("#{0} +{1:0.000}s {2}", NextLogID(), elapsed.TotalSeconds, message));
+		}
+
+		public static void LogException(Exception ex)
+		{
+			if (ex == null)
+				return;
+			Log(LogPriority.Error, ex.ToString());
+		}
+
 		static Regex RXLogStackTrace = new Regex(@"\s*at.*?LogStackTrace\(.*$");
 		static Regex RXGetStackTrace = new Regex(@"\s*at.*?System\.Environment\.get_StackTrace\(.*$");
 

@@ -13,10 +13,9 @@ using Android.Views;
 using Android.Widget;
 
 using com.lanvoto.app.Fragments;
-using com.lanvoto.app.Helpers;
 using com.lanvoto.app.Views;
 
-using JobServe.API;
+using LanvoTo.API;
 
 using LegacyBar.Library;
 using LegacyBar.Library.BarActions;

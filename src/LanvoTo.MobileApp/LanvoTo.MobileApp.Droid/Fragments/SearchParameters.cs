@@ -13,7 +13,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Support.V4.App;
 using Android.Text;
-using Org.Json;
 using Android.Provider;
 using Android.Hardware;
 using Android.Locations;
@@ -570,6 +569,28 @@ namespace com.lanvoto.app.Fragments
 			BindIndustryButtonText();
 		}
 
+		internal void BindIndustryButtonText()
+		{
+			var industries = _model.Industries;
+			if (industries == null || industries.AllSelected)
+			{
+				Layout.btnSelectIndustries.SetText(Resource.String.Search_Industries_Hint);
+			}
+			else if (industries.SelectedCount == 1)
+			{
+				Layout.btnSelectIndustries.Text = industries.SelectedIndustries.First().DisplayName;
+			}
+			else if (industries.SelectedCount == 2)
+			{
+				var names = industries.SelectedIndustries.Select(i => i.DisplayName).ToArray();
+				Layout.btnSelectIndustries.Text = string.Format(Resources.GetString(Resource.String.Search_Industries_Hint_TwoSelected), names[0], names[1]);
+			}
+			else
+			{
+				Layout.btnSelectIndustries.Text = string.Format(Resources.GetString(Resource.String.Search_Industries_Hint_MultipleSelected), industries.SelectedCount);
+			}
+		}
+
 		private void SelectSearchModeForSearch()
 		{
 			var derivedMode = DeriveSearchModeForCurrentSearch();
@@ -582,6 +603,35 @@ namespace com.lanvoto.app.Fragments
 			{
 				CurrentSearchMode = derivedMode;
 			}
+		}
+
+		private SearchMode DeriveSearchModeForCurrentSearch()
+		{
+			var defaultSearch = AppModel.CreateDefaultSearch();
+			if (defaultSearch == null)
+			{
+				return SearchMode.Simple;
+			}
+
+			Func<SearchMode, object, object, bool> isAdvanced = (mode, value, defaultValue) =>
+			{
+				if ("".Equals(value)) value = null;
+				return mode == SearchMode.Advanced && APITypes.ToString(value, false) != APITypes.ToString(defaultValue, false);
+			};
+
+			if (isAdvanced(SearchMode_Age, Search.MaxAge, defaultSearch.MaxAge)
+			 || isAdvanced(SearchMode_Distance, Search.MaxDistance, defaultSearch.MaxDistance)
+			 || isAdvanced(SearchMode_Industries, Search.Industries, defaultSearch.Industries)
+			 || isAdvanced(SearchMode_JobType, Search.JobTypes, defaultSearch.JobTypes)
+			 || isAdvanced(SearchMode_Keywords, Search.Skills, defaultSearch.Skills)
+			 || isAdvanced(SearchMode_Location, Search.Locations, defaultSearch.Locations)
+			 || isAdvanced(SearchMode_Role, Search.Role, defaultSearch.Role)
+			 || isAdvanced(SearchMode_SalaryRate, Search.Salaries, defaultSearch.Salaries)
+			 || isAdvanced(SearchMode_Sort, Search.SortOrder, defaultSearch.SortOrder))
+			{
+				return SearchMode.Advanced;
+			}
+			return SearchMode.Simple;
 		}
 
 		private void ResetAdvancedParameters()
@@ -657,6 +707,49 @@ namespace com.lanvoto.app.Fragments
 			_bindingUnknownSalaries = false;
 		}
 
+		private void BindUIToSearch(bool selectSearchMode)
+		{
+			if (_model == null || Layout == null)
+			{
+				return;
+			}
+			if (_model.IsLoadingSearch)
+			{
+				_searchIsDelayLoaded = true;
+				return;
+			}
+
+			if (selectSearchMode)
+			{
+				SelectSearchModeForSearch();
+			}
+
+			var initialBind = _initialBind;
+			_initialBind = true;
+
+			Layout.txtRole.Text = Search.Role ?? "";
+			Layout.txtSkills.Text = Search.Skills ?? "";
+			BindSelectedJobType();
+			BindLocation();
+			BindMaxDistance();
+			BindIndustryButtonText();
+			ConfigureSalary();
+			BindSalary();
+			BindUnknownSalaries();
+			BindJobAge();
+			BindSortOrder();
+
+			var savedSearch = Search as SavedJobSearch;
+			if (savedSearch != null)
+			{
+				Layout.txtIsSavedSearchNotice.Text = string.Format(Resources.GetString(Resource.String.Search_IsSavedSearch), savedSearch.Name);
+			}
+			Layout.txtIsSavedSearchNotice.Visibility = savedSearch != null ? ViewStates.Visible : ViewStates.Gone;
+			Layout.btnNewSearchFromSaved.Visibility = savedSearch != null ? ViewStates.Visible : ViewStates.Gone;
+
+			_initialBind = initialBind;
+		}
+
 		bool _bindingJobType = false;
 		internal void BindSelectedJobType()
 		{
@@ -691,6 +784,23 @@ namespace com.lanvoto.app.Fragments
 				Layout.spnCountry.SetSelection(AppModel.Countries.FindIndex(ct => ct.ID.Equals(loc.Country)));
 			}
 			_bindingLocation = false;
+		}
+
+		private void EnsureLocationAddedToSearch(bool replaceFoundLocation)
+		{
+			if (Search.Locations == null)
+			{
+				Search.Locations = new LocationCollection();
+			}
+			if (Search.Locations.Count == 0)
+			{
+				Search.Locations.Add(null);
+			}
+			if (Search.Locations[0] == null || (replaceFoundLocation && _apiLocation != null && Search.Locations[0] == _apiLocation))
+			{
+				var text = Layout.txtLocationText.Text.Trim();
+				Search.Locations[0] = new APILocation() { Text = (text.Length == 0 ? null : text) };
+			}
 		}
 
 		bool _bindingJobAge = false;
@@ -911,6 +1021,25 @@ namespace com.lanvoto.app.Fragments
 
 			BindSalaryText();
 			_bindingSalary = false;
+		}
+
+		private void BindSalaryText()
+		{
+			var left = (int)Layout.rngSalary.LeftValue;
+			var right = (int)Layout.rngSalary.RightValue;
+
+			if (left <= Layout.rngSalary.MinValue && right >= Layout.rngSalary.MaxValue)
+			{
+				Layout.txtSalary.SetText(Resource.String.Search_Salary_Rate_Any);
+			}
+			else if (right >= Layout.rngSalary.MaxValue)
+			{
+				Layout.txtSalary.Text = string.Format(_numberFormat, "{0:C0}+", left);
+			}
+			else
+			{
+				Layout.txtSalary.Text = string.Format(_numberFormat, "{0:C0} - {1:C0}", left, right);
+			}
 		}
 
 		void _spnSortOrder_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)

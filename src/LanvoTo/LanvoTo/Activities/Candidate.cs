@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.ComponentModel;
 using System.Collections.Generic;
-using AMG.Core;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -25,6 +24,7 @@ namespace com.lanvoto.app.Activities
     public class Candidate : BaseFragmentActivity
     {
         public const string IntentDataHost = "Candidate";
+        public const int CandActivityRequestCode = 20;
 
         internal static readonly ActivityTracker Tracker = new ActivityTracker();
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using AMG.Core;
 using Android.App;
 using Android.Content;
 using Android.OS;

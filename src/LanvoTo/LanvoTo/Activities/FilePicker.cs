@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.IO;
-using AMG.Core;
 using Android.App;
 using Android.Content;
 using Android.OS;

@@ -12,7 +12,6 @@ using Android.Runtime;
 using Java.Lang;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using AMG.Core;
 using System.Net.Http.Handlers;
 
 

@@ -44,6 +44,15 @@ Label = "@string/ActivityLabel_Preferences",
       pref.PreferenceClick += pref3_PreferenceClick;
     }
 
+    private void pref_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
+    {
+      var intent = new Intent(this, typeof(Candidate));
+
+      intent.AddFlags(ActivityFlags.ReorderToFront);
+
+      this.StartActivity(intent);
+    }
+
     private void pref3_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
     {
       var dialog = OpenSourceDialogFragment.CreateDialog(this, Resources, Assets);

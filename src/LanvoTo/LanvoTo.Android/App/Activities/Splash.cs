@@ -112,6 +112,33 @@ namespace com.lanvoto.app.Activities
       });
     }
 
+    protected void OnStaticDataTaskComplete()
+    {
+      this.LogEventVerbose("OnStaticDataTaskComplete");
+
+      if (AppModel.CoreDataFailedToInitialise != false)
+      {
+        SetStatusText(Resource.String.Splash_CheckConnectivity);
+        _prgSplash.Visibility = ViewStates.Gone;
+        _btnRetry.Visibility = ViewStates.Visible;
+        return;
+      }
+
+      if (this.ClientSettings.UserPassword == null)
+      {
+        this.OnSignedInCandidateTaskComplete(false);
+        return;
+      }
+
+      SetStatusText(Resource.String.Splash_SigningIn);
+      AppModel.SignedInCandidateTask
+        .Then(() => WaitForSavedSearchesAndAlerts())
+        .ContinueWith((t) =>
+        {
+          RunOnUiThreadIfRequired(() => this.OnSignedInCandidateTaskComplete(true));
+        });
+    }
+
     async private Task WaitForSavedSearchesAndAlerts()
     {
       await AppModel.SavedJobSearchesTask;

@@ -1,5 +1,4 @@
 using LanvoTo.API;
-using SQLiteData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,7 +20,7 @@ namespace com.lanvoto.app
 			{
 				MessageCollection msgs = await APIClient.Client.GetMessages(true);
 				IEnumerable<Message> theMsgs = msgs.EmptyIfNull();
-				IEnumerable<MessageLog> logs = (await SQLiteData.SQLiteData.Instance.GetMessageLogs(theMsgs)).EmptyIfNull();
+				IEnumerable<MessageLog> logs = (await SQLiteData.Instance.GetMessageLogs(theMsgs)).EmptyIfNull();
 				return new MessageCollectionModel(theMsgs.Zip(logs, (m, l) => new MessageModel(m, l)));
 			}
 			catch (APIRequestFailedException)
@@ -167,8 +166,8 @@ namespace com.lanvoto.app
 		{
 			MessageModel msg = GetMessage(index);
 
-			await SQLiteData.SQLiteData.Instance.SetMessageLogsSeen(new string[] { msg.TheMessage.ID });
-			MessageLog log = await SQLiteData.SQLiteData.Instance.GetMessageLog(msg.TheMessage);
+			await SQLiteData.Instance.SetMessageLogsSeen(new string[] { msg.TheMessage.ID });
+			MessageLog log = await SQLiteData.Instance.GetMessageLog(msg.TheMessage);
 			msg.SetLog(log);
 			OnPropertyChanged("");
 		}
@@ -188,7 +187,7 @@ namespace com.lanvoto.app
 		{
 			IEnumerable<string> ids = notSeen.Select(m => m.TheMessage.ID);
 			DateTime? readUTC = markRead ? DateTime.UtcNow : default(DateTime?);
-			await SQLiteData.SQLiteData.Instance.SetMessageLogsSeen(ids);
+			await SQLiteData.Instance.SetMessageLogsSeen(ids);
 			if (markRead)
 			{
 				try
@@ -198,7 +197,7 @@ namespace com.lanvoto.app
 				catch (Exception) { }
 			}
 			// this might set a num of logs < number of messages
-			List<MessageLog> logs = await SQLiteData.SQLiteData.Instance.GetMessageLogs(notSeen.Select(m => m.TheMessage));
+			List<MessageLog> logs = await SQLiteData.Instance.GetMessageLogs(notSeen.Select(m => m.TheMessage));
 			var e = logs.GetEnumerator();
 			foreach (MessageModel m in notSeen)
 			{

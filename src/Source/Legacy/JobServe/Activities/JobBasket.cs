@@ -8,15 +8,11 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics.Drawables;
 using Android.Runtime;
-using AMG.Core.Infrastructure;
-using AMG.Core.Entities;
-using AMG.Core.Services;
-using JobServe.API;
+using LanvoTo.API;
 using LegacyBar.Library.BarActions;
 using Android.OS;
 using Android.Views;
 using com.lanvoto.app.Services;
-using com.lanvoto.app.Listeners;
 using Android.Widget;
 
 namespace com.lanvoto.app.Activities
@@ -190,6 +186,12 @@ namespace com.lanvoto.app.Activities
 						});
 				}
 			}
+		}
+
+		void ki(object sender, DialogClickEventArgs e)
+		{
+			var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + this.PackageName));
+			this.StartActivity(intent);
 		}
 
 		void SelectAll()

@@ -9,13 +9,9 @@ using Android.Support.V4.App;
 using Android.Support.V4.View;
 using Android.Views;
 using Android.Widget;
-using AMG.Core.Infrastructure;
-using AMG.Core.Entities;
-using AMG.Core.Services;
 using com.lanvoto.app.Fragments;
-using com.lanvoto.app.Listeners;
 using com.lanvoto.app.Services;
-using JobServe.API;
+using LanvoTo.API;
 using LegacyBar.Library.BarActions;
 using Android.Util;
 
@@ -73,9 +69,9 @@ namespace com.lanvoto.app.Activities
 
 		private class singleJobAdapter : FragmentStatePagerAdapter
 		{
-			private readonly JobServe.API.Job Job;
+			private readonly LanvoTo.API.Job Job;
 
-			public singleJobAdapter(FragmentManager p0, JobServe.API.Job job) : base(p0)
+			public singleJobAdapter(FragmentManager p0, LanvoTo.API.Job job) : base(p0)
 			{
 				Job = job;
 			}
@@ -132,6 +128,34 @@ namespace com.lanvoto.app.Activities
 			return Resource.Layout.JobDetail;
 		}
 
+		protected override void OnCreated(Bundle bundle)
+		{
+			FetchView(ref _viewPager, Resource.Id.pager);
+
+			var searchID = Intent.GetStringExtra("searchid");
+			var job = Intent.GetStringExtra("job");
+			if (searchID != null)
+			{
+				_search = AppModel.GetSearchFromCache(searchID);
+				if (_search == null)
+				{
+					Finish();
+					return;
+				}
+				_viewPager.Adapter = new resultAdapter(SupportFragmentManager, _search);
+			}
+			else if (job != null)
+				_viewPager.Adapter = new singleJobAdapter(SupportFragmentManager, APITypes.FromString<LanvoTo.API.Job>(job));
+			else
+				_viewPager.Adapter = new basketAdapter(SupportFragmentManager);
+
+			_viewPager.CurrentItem = Intent.GetIntExtra("position", 0);
+
+			BottomActionBar.AddAction(_applyAction = new ActionLegacyBarAction(this, OnApplyClicked, Resource.Drawable.ic_action_apply));
+			if (GetIsShareAvailable())
+				BottomActionBar.AddAction(new ActionLegacyBarAction(this, OnShareClicked, Resource.Drawable.ic_action_share));
+		}
+
 		private void ApplyForCurrentJob()
 		{
 			var jobDetailItem = _currentDetailItem;
@@ -166,6 +190,20 @@ namespace com.lanvoto.app.Activities
 			}
 			else
 				return true;
+		}
+
+		private Intent GetShareIntentForCurrentJob()
+		{
+			var jobDetailItem = _currentDetailItem;
+			if (jobDetailItem == null || jobDetailItem.Job == null)
+				return null;
+
+			var job = jobDetailItem.Job;
+			var intent = new Intent(Intent.ActionSend);
+			intent.PutExtra(Intent.ExtraSubject, job.Position);
+			intent.PutExtra(Intent.ExtraText, string.Format("Job on {0}: {1}, {2}", GetString(Resource.String.WebsiteName), job.Position, job.Permalink));
+			intent.SetType("text/plain");
+			return intent;
 		}
 
 		private void OnApplyClicked()

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Android.Support.V4.Content;
 using Android.Graphics;
 using System.Net.Http;
-using ModernHttpClient;
 using Android.Preferences;
 
 namespace com.lanvoto.app.Services
@@ -59,6 +58,78 @@ namespace com.lanvoto.app.Services
 						_currentTask = null;
 					break;
 				}
+			}
+		}
+
+		private async Task GetNewMessagesAndNotifyIfNeeded()
+		{
+			try {
+				await AppModel.Instance.CoreDataTask;
+				await AppModel.Instance.SignedInCandidateTask;
+				if (AppModel.Instance.SignedInCandidate == null) {
+					Logger.LogVerbose("(GcmService) No candidate signed in, ignoring.");
+					return;
+				}
+				await AppModel.Instance.SavedJobSearchesTask;
+
+				var messages = await MessageCollectionModel.Load();
+				AppModel.Instance.RefreshCandidateMessages();
+				var newMessages = messages.Where(m => m.IsNew && m.TheMessage is SavedSearchMessage).Select(m => (SavedSearchMessage)m.TheMessage).ToArray();
+				if (newMessages.Length == 0) {
+					Logger.LogVerbose("(GcmService) No new messages.");
+					return;
+				}
+
+				var allowBetween = AppModel.AllowPushBetween;
+				if (allowBetween != null) {
+					var now = System.DateTime.Now.TimeOfDay;
+					var allowed = allowBetween[0] <= allowBetween[1]
+						? now >= allowBetween[0] && now < allowBetween[1]
+						: now >= allowBetween[0] || now < allowBetween[1];
+					if (!allowed) {
+						Logger.LogVerbose("(GcmService) Within quiet hours, not notifying.");
+						return;
+					}
+				}
+
+				var single = newMessages.Length == 1;
+				var savedSearch = single && AppModel.Instance.SavedJobSearches != null
+					? AppModel.Instance.SavedJobSearches.FirstOrDefault(s => s.ID == newMessages[0].SavedSearchID)
+					: null;
+
+				var intent = new Intent(this, typeof(com.lanvoto.app.Activities.Splash));
+				intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
+				intent.PutExtra("trackingInfo", APITypes.ToString(new TrackingInfo { Source = "PushNotification" }));
+
+				var builder = new NotificationCompat.Builder(this);
+				if (savedSearch != null) {
+					intent.PutExtra("SavedSearch", APITypes.ToString(savedSearch.Search));
+					intent.PutExtra("formessage", true);
+					builder.SetContentTitle(savedSearch.Name);
+					builder.SetContentText(newMessages[0].Text);
+				} else {
+					intent.PutExtra("Action", "Messages");
+					builder.SetContentTitle(GetString(Resource.String.Notification_SavedSearch_Multi_Title));
+					builder.SetContentText(string.Format(GetString(Resource.String.Notification_SavedSearch_Multi_Content), newMessages.Length));
+				}
+
+				builder.SetSmallIcon(Resource.Drawable.ic_action_candidate_notify);
+				builder.SetAutoCancel(true);
+				builder.SetContentIntent(PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.UpdateCurrent));
+				if (!string.IsNullOrEmpty(AppModel.NotificationSound))
+					builder.SetSound(Android.Net.Uri.Parse(AppModel.NotificationSound));
+
+				builder.AddAction(Resource.Drawable.ic_action_check_all, GetString(single ? Resource.String.Notification_Action_Single_MarkRead : Resource.String.Notification_Action_Multi_MarkRead), GetMarkReadPendingIntent(newMessages));
+				builder.AddAction(Resource.Drawable.ic_action_clear, GetString(single ? Resource.String.Notification_Action_Single_Disable : Resource.String.Notification_Action_Multi_Disable), GetDisablePendingIntent(newMessages));
+				builder.AddAction(Resource.Drawable.ic_action_delete, GetString(single ? Resource.String.Notification_Action_Single_Delete : Resource.String.Notification_Action_Multi_Delete), GetDeletePendingIntent(newMessages));
+
+				var manager = (NotificationManager)GetSystemService(Context.NotificationService);
+				manager.Notify(1, builder.Build());
+			} catch (System.Exception ex) {
+				Logger.LogError("(GcmService) Failed to get new messages, exception follows");
+				Logger.LogException(ex);
+			} finally {
+				_currentTask = null;
 			}
 		}
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JobServe.API;
+using LanvoTo.API;
 using Android.App;
 using Android.Widget;
 using Android.Views;

@@ -285,6 +285,23 @@ namespace com.lanvoto.app
 			return position;
 		}
 
+		public override View GetView(int position, View convertView, ViewGroup parent)
+		{
+			var message = this[position];
+			var view = convertView ?? Context.LayoutInflater.Inflate(Resource.Layout.item_Message, parent, false);
+			using (var helper = new Resources.item_MessageLayout(view))
+			{
+				if (convertView == null)
+					helper.btnDelete.Click += btnDelete_Click;
+				helper.btnDelete.Tag = new Java.Lang.Integer(position);
+				helper.android_text1.Text = message.TheMessage.Text;
+				helper.textView2.Text = string.Format(Context.GetString(Resource.String.MessageSentTimeFormat), message.TheMessage.CreatedUTC.ToLocalTime());
+				helper.textView3.Text = message.IsRead ? string.Format(Context.GetString(Resource.String.MessageReadTimeFormat), message.TheMessage.ReadUTC.Value.ToLocalTime()) : Context.GetString(Resource.String.MessageUnread);
+				helper.textView4.Text = message.TheMessage is LanvoTo.API.SavedSearchMessage ? Context.GetString(Resource.String.Message_OpenSavedSearch) : "";
+			}
+			return view;
+		}
+
 		#endregion
 
 		public override int Count

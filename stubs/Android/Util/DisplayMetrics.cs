@@ -1,0 +1,8 @@
+// Stand-in for Android.Util.DisplayMetrics: the screen's density (a plain mdpi screen here).
+namespace Android.Util {
+	public partial class DisplayMetrics : Java.Lang.Object {
+		public float Density { get; set; } = 1f;
+		public int WidthPixels { get; set; } = 480;
+		public int HeightPixels { get; set; } = 800;
+	}
+}

@@ -1,0 +1,5 @@
+// Stand-in for Android's android.os.IBinder: an opaque token (here a window's token).
+namespace Android.OS {
+	public partial interface IBinder {
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Gcm.Client component's Constants: the GCM permission, intent actions and extras.
+namespace Gcm.Client {
+	public static class Constants {
+		public const string PERMISSION_GCM_INTENTS = "com.google.android.c2dm.permission.SEND";
+		public const string INTENT_FROM_GCM_REGISTRATION_CALLBACK = "com.google.android.c2dm.intent.REGISTRATION";
+		public const string INTENT_FROM_GCM_MESSAGE = "com.google.android.c2dm.intent.RECEIVE";
+		public const string EXTRA_REGISTRATION_ID = "registration_id";
+		public const string EXTRA_UNREGISTERED = "unregistered";
+		public const string EXTRA_ERROR = "error";
+		public const string ERROR_SERVICE_NOT_AVAILABLE = "SERVICE_NOT_AVAILABLE";
+	}
+}
