@@ -67,6 +67,18 @@ namespace com.lanvoto.app.Fragments
             set;
         }
 
+        static string DefaultInitialDirectory
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(_defaultInitialDirectory))
+                    _defaultInitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+                if (string.IsNullOrEmpty(_defaultInitialDirectory))
+                    _defaultInitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
+                return _defaultInitialDirectory;
+            }
+        }
+
         DirectoryInfo Directory
         {
             get

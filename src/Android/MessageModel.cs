@@ -1,4 +1,5 @@
 using LanvoTo.API;
+using static com.lanvoto.app.SQLiteData;
 
 namespace com.lanvoto.app
 {

@@ -10,11 +10,16 @@ namespace com.lanvoto.app
 		readonly Func<Task> _taskFactory;
 		Task _currentTask;
 
-		public ReusableLazyTask(Func<Task> taskFactory, bool runImmediately = false, string debugName = null, bool enableLogging = false) {
+		/// <param name="init">Whether to create and run the task now</param>
+		/// <param name="name">The task's name in the log</param>
+		/// <param name="forceAsync">Must be true: the task factory always runs on the thread pool</param>
+		public ReusableLazyTask(Func<Task> taskFactory, bool init = false, string name = null, bool enableLogging = false, bool forceAsync = true) {
+			if(!forceAsync)
+				throw new ArgumentException("ReusableLazyTask always runs its task factory on the thread pool", "forceAsync");
 			_enableLogging = enableLogging;
-			DebugName = debugName ?? typeof(ReusableLazyTask).Name;
+			DebugName = name ?? typeof(ReusableLazyTask).Name;
 			_taskFactory = taskFactory;
-			if(runImmediately) {
+			if(init) {
 				if(_enableLogging)
 					Logger.LogVerbose("{0} is creating and running task on construction", DebugName);
 				_currentTask = TaskHelpers.Run(() => { _taskFactory().Wait(); });

@@ -159,6 +159,14 @@ namespace com.lanvoto.app
 				});
 			}
 
+			public void Update(Resources.item_SavedJobSearchLayout layout) {
+				var saving = Search.SavingAlerts;
+				layout.prgSaving.Visibility = saving ? ViewStates.Visible : ViewStates.Gone;
+				layout.btnAlerts.Visibility = saving ? ViewStates.Gone : ViewStates.Visible;
+				layout.btnAlerts.Enabled = !saving;
+				layout.lblAlertCount.Text = Search.AlertCount.ToString();
+			}
+
 			protected override void Dispose(bool disposing) {
 				base.Dispose(disposing);
 

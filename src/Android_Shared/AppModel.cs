@@ -641,6 +641,9 @@ namespace com.lanvoto.app {
 					basket = new IDCollection (_jobBasket);
 				}
 				OnJobBasketChanged ();
+				if (!Client.CandidateIsSignedIn) {
+					return TaskHelpers.CompletedTask;
+				}
 				return APIClient.Client.SetJobBasket (basket);
 			}).Unwrap ();
 		}
@@ -992,7 +995,11 @@ namespace com.lanvoto.app {
 			}
 			_signedInCandidateDetailsTask.Reset (true);
 			if (SyncJobBasketOnSignInOrOut) {
-				_jobBasketTask.Reset (true);
+				if (Client.CandidateIsSignedIn) {
+					_jobBasketTask.Reset (true);
+				} else {
+					JobBasket = null;
+				}
 			}
 		}
 

@@ -60,6 +60,81 @@ namespace com.lanvoto.app
 				return Job.Position;
 			}
 		}
+		public string JobType
+		{
+			get
+			{
+				if (_jobType == null)
+					_jobType = Job.JobType ?? String.Empty;
+				return _jobType;
+			}
+		}
+		public string LocationText
+		{
+			get
+			{
+				if (_locationText == null)
+				{
+					var location = Job.AdvertisedLocation;
+					_locationText = (location != null && location.Entity != null ? location.Entity.Name : null) ?? String.Empty;
+				}
+				return _locationText;
+			}
+		}
+		public string SalaryText
+		{
+			get
+			{
+				if (_salaryText == null)
+					_salaryText = Job.Salary ?? String.Empty;
+				return _salaryText;
+			}
+		}
+		public string LocationAndSalary
+		{
+			get
+			{
+				if (_locationAndSalary == null)
+					_locationAndSalary = String.Join(" - ", new[] { LocationText, SalaryText }.Where(s => s.Length > 0));
+				return _locationAndSalary;
+			}
+		}
+		/// <summary>
+		/// The job type, location and salary on one line
+		/// </summary>
+		public string DetailsLine
+		{
+			get
+			{
+				if (_detailsLine == null)
+					_detailsLine = String.Join(" - ", new[] { JobType, LocationAndSalary }.Where(s => s.Length > 0));
+				return _detailsLine;
+			}
+		}
+		public string HtmlDescription
+		{
+			get
+			{
+				if (_htmlDescription == null)
+					_htmlDescription = Job.Description ?? String.Empty;
+				return _htmlDescription;
+			}
+		}
+		/// <summary>
+		/// The description as plain text, cut to about two lines
+		/// </summary>
+		public string ShortDescriptionTruncated
+		{
+			get
+			{
+				if (_shortDescriptionTruncated == null)
+				{
+					var text = Android.Text.Html.FromHtml(HtmlDescription).ToString().Trim();
+					_shortDescriptionTruncated = text.Length > 140 ? text.Substring(0, 140).TrimEnd() + "..." : text;
+				}
+				return _shortDescriptionTruncated;
+			}
+		}
 		public bool InBasket
 		{
 			get

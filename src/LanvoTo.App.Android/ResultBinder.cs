@@ -32,5 +32,54 @@ namespace com.lanvoto.app
 			defaultMinorTextColor = new Color(txtPosted.CurrentTextColor);
 			fadedTextColor = new Color((int)defaultTextColor.R, (int)defaultTextColor.G, (int)defaultTextColor.B, defaultTextColor.A / 2);
 		}
+
+		/// <summary>
+		/// Shows the job; a job already viewed or applied for is faded and says so. Call on the UI thread.
+		/// </summary>
+		public void Bind(JobModel job)
+		{
+			if (binding)
+				return;
+			binding = true;
+			try
+			{
+				if (!object.ReferenceEquals(lastJob, job))
+				{
+					if (lastJob != null)
+						lastJob.JobAdditional.PropertyChanged -= JobAdditional_PropertyChanged;
+					lastJob = job;
+					if (job != null)
+						job.JobAdditional.PropertyChanged += JobAdditional_PropertyChanged;
+				}
+				if (job == null)
+					return;
+
+				txtPosition.Text = job.Position;
+				txtTypeLocationSalary.Text = job.DetailsLine;
+				txtSummary.Text = job.ShortDescriptionTruncated;
+
+				var posted = job.PostedDateString;
+				if (job.AppliedString.Length > 0)
+					posted += " - Applied " + job.AppliedString;
+				else if (job.LastViewedString.Length > 0)
+					posted += " - Viewed " + job.LastViewedString;
+				txtPosted.Text = posted;
+
+				var seen = job.AppliedString.Length > 0 || job.LastViewedString.Length > 0;
+				txtPosition.SetTextColor(seen ? fadedTextColor : defaultTextColor);
+				txtTypeLocationSalary.SetTextColor(seen ? fadedTextColor : defaultMinorTextColor);
+			}
+			finally
+			{
+				binding = false;
+			}
+		}
+
+		void JobAdditional_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+		{
+			var job = lastJob;
+			if (job != null && object.ReferenceEquals(sender, job.JobAdditional))
+				txtPosition.Post(() => Bind(job));
+		}
 	}
 }

@@ -202,7 +202,7 @@ namespace JobServer {
 				return;
 			candidate.Messages.Add(new SavedSearchMessage {
 				ID = NewID("M"),
-				Subject = string.Format(count == 1 ? "1 job matches your saved search \"{1}\"" : "{0} jobs match your saved search \"{1}\"", count, search.Name),
+				Text = string.Format(count == 1 ? "1 job matches your saved search \"{1}\"" : "{0} jobs match your saved search \"{1}\"", count, search.Name),
 				CreatedUTC = DateTime.UtcNow,
 				SavedSearchID = search.ID,
 				JobCount = count

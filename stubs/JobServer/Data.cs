@@ -225,7 +225,7 @@ namespace JobServer {
 				var savedSearch = (string)m.Attribute("savedSearch");
 				var message = savedSearch != null ? new SavedSearchMessage { SavedSearchID = savedSearch } : new Message();
 				message.ID = (string)m.Attribute("id");
-				message.Subject = (string)m.Attribute("subject");
+				message.Text = (string)m.Attribute("subject");
 				message.CreatedUTC = created;
 				message.ReadUTC = (bool?)m.Attribute("read") == true ? created.AddHours(1) : (DateTime?)null;
 				candidate.Messages.Add(message);

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
-using Android.Content.Res;
 using Android.Views;
 
 namespace com.lanvoto.app
@@ -17,6 +16,11 @@ namespace com.lanvoto.app
 		{
 			result = view.FindViewById<TView>(id);
 			return result != null;
+		}
+
+		public static bool FindViewById<TView>(this View view, int id, out TView result) where TView : View
+		{
+			return view.FindViewById(out result, id);
 		}
 
 		public static LayoutInflater GetLayoutInflater(this Context context)
@@ -41,7 +45,7 @@ namespace com.lanvoto.app
 		/// <summary>
 		/// Replaces each {@string/name} in text with that string resource
 		/// </summary>
-		public static string ExpandResourceLookups(this string text, Resources resources)
+		public static string ExpandResourceLookups(this string text, Android.Content.Res.Resources resources)
 		{
 			if (string.IsNullOrEmpty(text))
 				return text;
@@ -54,7 +58,7 @@ namespace com.lanvoto.app
 				});
 		}
 
-		public static string GetStringAndExpandResourceLookups(this Resources resources, int id)
+		public static string GetStringAndExpandResourceLookups(this Android.Content.Res.Resources resources, int id)
 		{
 			return resources.GetString(id).ExpandResourceLookups(resources);
 		}

@@ -60,6 +60,7 @@ namespace Android.Host {
 				if (uiThread != null)
 					return;
 				syncContext = new UiSynchronizationContext();
+				NetworkActivity.Observe();
 				uiThread = new Thread(Loop) { IsBackground = true, Name = "main" };
 				uiThread.Start();
 			}

@@ -19,9 +19,9 @@ namespace Gcm.Client {
 		public static void CheckManifest (Context context) {
 			if (context == null)
 				throw new ArgumentNullException ("context");
-			var receivers = AppDomain.CurrentDomain.GetAssemblies ()
-				.Where (a => !a.IsDynamic)
-				.SelectMany (a => LoadableTypes (a))
+			// The app's package as installed: the receivers that the app assembly declares.
+			var app = Android.Runtime.ResourceTable.AppAssembly;
+			var receivers = (app == null ? new Type [0] : LoadableTypes (app))
 				.Where (t => !t.IsAbstract && IsGcmReceiver (t))
 				.ToList ();
 			if (receivers.Count == 0)

@@ -20,7 +20,7 @@ namespace PagerSlidingTabStrip {
 			TextSize = 12 * context.Resources.DisplayMetrics.Density;
 			Typeface = Typeface.Default;
 			TypefaceStyle = TypefaceStyle.Bold;
-			TextColor = new Color (0xFF, 0x66, 0x66, 0x66);
+			TextColor = new Color (0x66, 0x66, 0x66, 0xFF);
 		}
 
 		public event EventHandler<ViewPager.PageSelectedEventArgs> PageSelected;
@@ -55,16 +55,16 @@ namespace PagerSlidingTabStrip {
 			tabsContainer.RemoveAllViews ();
 			int count = pager.Adapter.Count;
 			for (int i = 0; i < count; i++) {
+				// A tab that the provider does not make is a text tab.
 				View tab = provider != null ? provider.GetTab (this, tabsContainer, i) : null;
+				var tabProvider = tab != null ? provider : textTabs;
 				if (tab == null)
 					tab = textTabs.GetTab (this, tabsContainer, i);
 				int position = i;
 				tab.Clickable = true;
 				tab.Click += (sender, e) => pager.SetCurrentItem (position, true);
-				if (provider == null || !provider.UpdateTab (tab, this, i))
-					textTabs.UpdateTab (tab, this, i);
-				if (provider == null || !provider.UpdateTabStyle (tab, this, i))
-					textTabs.UpdateTabStyle (tab, this, i);
+				tabProvider.UpdateTab (tab, this, i);
+				tabProvider.UpdateTabStyle (tab, this, i);
 				tabsContainer.AddView (tab);
 			}
 			UpdateSelection ();

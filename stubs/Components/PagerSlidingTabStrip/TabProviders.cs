@@ -6,7 +6,7 @@ using Android.Views;
 using Android.Widget;
 
 namespace PagerSlidingTabStrip {
-	// Implemented by a pager adapter that makes its own tab views; GetTab returns null and UpdateTab/UpdateTabStyle false to leave a tab to the text tabs.
+	// Implemented by a pager adapter that makes its own tab views; a tab for which GetTab returns null is a text tab showing the page title.
 	public interface ITabProvider {
 		View GetTab (PagerSlidingTabStrip owner, ViewGroup root, int position, View recycled = null);
 		bool UpdateTab (View view, PagerSlidingTabStrip owner, int position, string hint = null);

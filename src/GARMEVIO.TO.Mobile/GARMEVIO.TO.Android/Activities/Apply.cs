@@ -9,6 +9,7 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;
+using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 
@@ -627,6 +628,81 @@ namespace com.lanvoto.app.Activities
 			}
 		}
 
+		/// <summary>
+		/// Creates a label, the validation failures and an input for each field of the form, in order, into targetViews;
+		/// inputs get view IDs from nextID on. Returns the next free view ID.
+		/// </summary>
+		int CreateControls(List<CreatedView> targetViews, int nextID)
+		{
+			return CreateControls(targetViews, nextID, _form.Fields, null);
+		}
+
+		int CreateControls(List<CreatedView> targetViews, int nextID, IEnumerable<FormField> fields, bool? inMandatoryPanel)
+		{
+			if (fields == null)
+				return nextID;
+			foreach (var field in fields.Where(f => f != null))
+			{
+				bool mandatory = inMandatoryPanel ?? field.Mandatory;
+				if (!string.IsNullOrEmpty(field.Text))
+				{
+					var label = new TextView(this);
+					label.Text = field.Text;
+					targetViews.Add(new CreatedView { InMandatoryPanel = mandatory, View = label });
+				}
+				AddValidationFailures(targetViews, mandatory, field);
+
+				var multiField = field as FormMultiField;
+				if (multiField != null)
+				{
+					nextID = CreateControls(targetViews, nextID, multiField.Fields, mandatory);
+					continue;
+				}
+
+				var created = new CreatedView { InMandatoryPanel = mandatory, BoundField = field };
+				var textField = field as FormTextField;
+				var selectionField = field as FormSelectionField;
+				var fileField = field as FormFileField;
+				if (textField != null)
+				{
+					var input = new EditText(this);
+					var textValue = textField.Value as FormFieldTextValue;
+					input.Text = textValue != null ? textValue.Text ?? "" : "";
+					var handler = Create_input_AfterTextChanged(textField);
+					input.AfterTextChanged += handler;
+					created.View = input;
+					created.ChangedHandler = handler;
+				}
+				else if (selectionField != null)
+				{
+					var spinner = new Spinner(this);
+					var items = new List<string> { "" };
+					if (selectionField.AvailableValues != null)
+						items.AddRange(selectionField.AvailableValues.Select(v => v.Text));
+					else
+						selectionField.AvailableValues = new FormFieldSelectionValueCollection();
+					spinner.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem, Android.Resource.Id.Text1, items);
+					var handler = Create_spinner_ItemSelected(selectionField);
+					spinner.ItemSelected += handler;
+					created.View = spinner;
+					created.ChangedHandler = handler;
+				}
+				else if (fileField != null)
+				{
+					var upload = (UploadControl)LayoutInflater.Inflate(Resource.Layout.UploadControl, _pnlQuestions, false);
+					upload.AttachToField(fileField);
+					created.View = upload;
+				}
+				else
+				{
+					continue;
+				}
+				created.View.Id = nextID++;
+				targetViews.Add(created);
+			}
+			return nextID;
+		}
+
 		void AddValidationFailures(List<CreatedView> targetViews, bool? inMandatoryPanel, FormField field)
 		{
 			var errorText = default(TextView);
@@ -655,6 +731,7 @@ namespace com.lanvoto.app.Activities
 				// update
 				var pos = e.Position;
 				selValue.ID = pos == 0 ? null : selectionField.AvailableValues[pos - 1].ID;
+				selValue.Text = pos == 0 ? null : selectionField.AvailableValues[pos - 1].Text;
 			};
 		}
 
@@ -690,7 +767,7 @@ namespace com.lanvoto.app.Activities
 					if (matched != null)
 					{
 						var index = field.AvailableValues.IndexOf(matched);
-						spinner.SetSelection(index);// ensure correct visual representation
+						spinner.SetSelection(index + 1);// ensure correct visual representation (the first item is "none")
 						return;
 					}
 				}

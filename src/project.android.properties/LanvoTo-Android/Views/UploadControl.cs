@@ -167,6 +167,72 @@ namespace com.lanvoto.app.Views
             } 
         }
 
+        bool _uploading;
+
+        /// <summary>
+        /// Shows the field's file, the upload in progress or its failure
+        /// </summary>
+        void Bind()
+        {
+            if (txtStatus == null)
+                return;
+
+            var fileValue = FileValue;
+            prgUpload.Visibility = _uploading ? ViewStates.Visible : ViewStates.Gone;
+            btnAddRemove.Enabled = !_uploading;
+            btnAddRemove.SetText(fileValue != null ? Resource.String.Upload_Remove : Resource.String.Upload_UploadFile);
+
+            if (_uploading)
+                txtStatus.SetText(Resource.String.Upload_InProgress);
+            else if (fileValue != null)
+                txtStatus.Text = string.Format(Context.GetString(Resource.String.Upload_UploadedFormat), fileValue.FileName);
+            else if (_uploadFailed)
+                txtStatus.SetText(Resource.String.Upload_FileUploadedError);
+            else
+                txtStatus.SetText(Resource.String.Upload_NoFileUploaded);
+        }
+
+        /// <summary>
+        /// Uploads the file for the attached field; the field's value becomes the uploaded file
+        /// </summary>
+        public async void PerformUpload(string filename)
+        {
+            if (FileField == null || _uploading)
+                return;
+
+            _uploading = true;
+            _uploadFailed = false;
+            Bind();
+
+            FormFieldFileValue uploaded = null;
+            try
+            {
+                var content = await System.Threading.Tasks.Task.Run(() => System.IO.File.ReadAllBytes(filename));
+                var factory = new ProgressClientFactory();
+                factory.HandlerCreated += (o, handler) => handler.HttpSendProgress += (s, e) => Logger.LogVerbose("Uploading {0}: {1}%", filename, e.ProgressPercentage);
+                uploaded = await APIClient.Client.UploadFile(FileField, System.IO.Path.GetFileName(filename), content, factory);
+            }
+            catch (System.Exception ex)
+            {
+                Logger.LogError("Upload of {0} failed, exception follows", filename);
+                Logger.LogException(ex);
+            }
+
+            Post(() =>
+                {
+                    _uploading = false;
+                    _uploadFailed = uploaded == null;
+                    if (uploaded != null)
+                        FileValue = uploaded;
+                    else
+                        Bind();
+
+                    var handler = FileValueChanged;
+                    if (handler != null)
+                        handler(this, EventArgs.Empty);
+                });
+        }
+
         void btnAddRemove_Click (object sender, EventArgs e)
         {
 

@@ -1,4 +1,5 @@
 using LanvoTo.API;
+using static com.lanvoto.app.SQLiteData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

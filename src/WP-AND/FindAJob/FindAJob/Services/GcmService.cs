@@ -110,7 +110,7 @@ namespace com.lanvoto.app.Services
 				} else {
 					intent.PutExtra("Action", "Messages");
 					builder.SetContentTitle(GetString(Resource.String.Notification_SavedSearch_Multi_Title));
-					builder.SetContentText(string.Format(GetString(Resource.String.Notification_SavedSearch_Multi_Content), newMessages.Length));
+					builder.SetContentText(string.Format(GetString(Resource.String.Notification_SavedSearch_Multi_Content), newMessages.Select(m => m.SavedSearchID).Distinct().Count()));
 				}
 
 				builder.SetSmallIcon(Resource.Drawable.ic_action_candidate_notify);

@@ -641,6 +641,170 @@ namespace com.lanvoto.app.Fragments
 		}
 
 		// -----------------------------------
+		/// <summary>
+		/// Opens the application form for this job, unless the job is still loading or has gone.
+		/// </summary>
+		internal void ApplyIfCan()
+		{
+			if (_job == null || _job.Job.IsDeleted() || Activity == null)
+			{
+				return;
+			}
+
+			Toast.MakeText(Activity, Resource.String.toast_applying_for_job, ToastLength.Short).Show();
+
+			var intent = new Intent(Activity, typeof(Apply));
+			intent.PutExtra(Apply.BundleArg_JobIDs, new string[] { _job.PermanentID });
+
+			JobDetail a = JobDetailActivity;
+			if (a != null)
+			{
+				a.SetTrackingInfoOverrideToIntent(intent);
+			}
+
+			StartActivityForResult(intent, 32001);
+		}
+
+		// -----------------------------------
+		private void OpenMarket()
+		{
+			var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + Activity.PackageName));
+			StartActivity(intent);
+		}
+
+		// -----------------------------------
+		/// <summary>
+		/// Shows the job (or that it is loading, or gone) once the view exists and the job has loaded.
+		/// </summary>
+		private void Bind()
+		{
+			if (!CanBind)
+			{
+				return;
+			}
+
+			RunOnUiThread(() =>
+			{
+				lock (_locker)
+				{
+					if (!_canBind)
+					{
+						return;
+					}
+				}
+
+				_binding = true;
+				try
+				{
+					if (_job == null)
+					{
+						_layout.job_lytLoading.Visibility = ViewStates.Visible;
+						_layout.job_fullDetail.Visibility = ViewStates.Gone;
+						_layout.job_txtExpiredJob.Visibility = ViewStates.Gone;
+						return;
+					}
+
+					_layout.job_lytLoading.Visibility = ViewStates.Gone;
+					if (_job.Job.IsDeleted())
+					{
+						_layout.job_txtExpiredJob.Visibility = ViewStates.Visible;
+						_layout.job_fullDetail.Visibility = ViewStates.Gone;
+					}
+					else
+					{
+						_layout.job_txtExpiredJob.Visibility = ViewStates.Gone;
+						_layout.job_fullDetail.Visibility = ViewStates.Visible;
+
+						_layout.job_txtPosition.Text = _job.Position;
+						_layout.job_txtPostedDate.Text = _job.PostedDateString;
+						_layout.job_txtJobType.Text = _job.JobType;
+						_layout.job_txtLocation.Text = _job.LocationText;
+						_layout.job_txtSalary.Text = _job.SalaryText;
+						_layout.job_htmlDescription.LoadDataWithBaseURL(null, _job.HtmlDescription, "text/html", "utf-8", null);
+
+						BindLabelledText(_layout.job_label_industries, _layout.job_industries, _industriesVisible ? _job.IndustryText : null);
+						BindLabelledText(_layout.job_label_startdate, _layout.job_startdate, _job.StartDate);
+						BindLabelledText(_layout.job_label_duration, _layout.job_duration, _job.Duration);
+						BindLabelledText(_layout.job_label_advertisedby, _layout.job_advertisedby, _job.AdvertisedBy);
+						BindLabelledText(_layout.job_label_advertisedfor, _layout.job_advertisedfor, _job.AdvertisedFor);
+						BindLabelledText(_layout.job_label_reference, _layout.job_reference, _job.AdvertiserReference);
+						BindLabelledText(_layout.job_label_contact, _layout.job_contact, _job.Contact);
+						BindLabelledText(_layout.job_label_tel, _layout.job_tel, _job.Telephone);
+						BindLabelledText(_layout.job_label_email, _layout.job_email, GetIsEmailAvailable() ? _job.Email : null);
+					}
+
+					if (!Bound)
+					{
+						_layout.job_btnApply.Click += btnApply_Click;
+						_layout.job_chkInBasket.CheckedChange += chkInBasket_CheckedChange;
+						lock (_locker) { _bound = true; }
+					}
+				}
+				finally
+				{
+					_binding = false;
+				}
+
+				BindApplyStatusAndBasket();
+				if (!_job.Job.IsDeleted())
+				{
+					StartJobViewTaskIfRequired();
+				}
+			});
+		}
+
+		// -----------------------------------
+		private static void BindLabelledText(TextView label, TextView text, string value)
+		{
+			var visibility = string.IsNullOrWhiteSpace(value) ? ViewStates.Gone : ViewStates.Visible;
+			label.Visibility = visibility;
+			text.Visibility = visibility;
+			text.Text = value ?? "";
+		}
+
+		// -----------------------------------
+		/// <summary>
+		/// Shows whether the job is in the basket, when it was last viewed and applied for, and whether it can be applied for.
+		/// </summary>
+		private void BindApplyStatusAndBasket()
+		{
+			RunOnUiThread(() =>
+			{
+				lock (_locker)
+				{
+					if (!_canBind || _job == null)
+					{
+						return;
+					}
+				}
+
+				bool canApply = !_job.Job.IsDeleted();
+
+				_bindingInBasket = true;
+				_layout.job_chkInBasket.Checked = _job.InBasket;
+				_layout.job_chkInBasket.Enabled = canApply;
+				_bindingInBasket = false;
+
+				var lastViewed = _job.LastViewedString;
+				_layout.job_txtLastViewed.Text = lastViewed.Length > 0 ? "Viewed " + lastViewed : "";
+				_layout.job_txtLastViewed.Visibility = lastViewed.Length > 0 ? ViewStates.Visible : ViewStates.Gone;
+
+				var applied = _job.AppliedString;
+				_layout.job_txtApplied.Text = applied.Length > 0 ? "Applied " + applied : "";
+				_layout.job_txtApplied.Visibility = applied.Length > 0 ? ViewStates.Visible : ViewStates.Gone;
+
+				if (UserVisibleHint)
+				{
+					EnableDisableApplyButton(canApply);
+				}
+				else
+				{
+					_layout.job_btnApply.Enabled = canApply;
+				}
+			});
+		}
+
+		// -----------------------------------
 		private void EnableDisableApplyButton(bool enabled)
 		{
       JobDetail a = JobDetailActivity;

@@ -135,6 +135,11 @@ namespace com.lanvoto.app
 		private readonly Activity Context;
 		private Java.Lang.ICharSequence[] _actions;
 
+		private AppModel AppModel
+		{
+			get { return AppModel.Instance; }
+		}
+
 		#region Actions
 
 		private Java.Lang.ICharSequence[] Actions

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace LanvoTo.Tests.Harness {
+	// Runs the app in the phone console as a program and types commands into it, one at a time.
+	public class Phone : IDisposable {
+		readonly Process _console;
+		readonly bool _ownsDataDir;
+
+		public Phone(string serverUrl, params string[] args) : this(serverUrl, NewDataDir(), args) {
+			_ownsDataDir = true;
+		}
+
+		public Phone(string serverUrl, string dataDir, params string[] args) {
+			DataDir = dataDir;
+			var psi = new ProcessStartInfo("dotnet") {
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "PhoneConsole.dll"));
+			foreach (var a in args)
+				psi.ArgumentList.Add(a);
+			psi.Environment["LANVOTO_API_URL"] = serverUrl;
+			psi.Environment["LANVOTO_DATA_DIR"] = dataDir;
+			_console = Process.Start(psi);
+			_console.ErrorDataReceived += (s, e) => { };
+			_console.BeginErrorReadLine();
+			Screen = ReadResult();
+		}
+
+		public string DataDir { get; private set; }
+
+		/// <summary>What the console printed for the last command (the start-up for the first).</summary>
+		public string Screen { get; private set; }
+
+		public static string NewDataDir() {
+			var dir = Path.Combine(Path.GetTempPath(), "lanvoto-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+
+		public string Do(string command) {
+			_console.StandardInput.WriteLine(command);
+			_console.StandardInput.Flush();
+			return Screen = ReadResult();
+		}
+
+		public string Show() {
+			return Do("show");
+		}
+
+		string ReadResult() {
+			var sb = new StringBuilder();
+			var read = Task.Run(() => {
+				string line;
+				while ((line = _console.StandardOutput.ReadLine()) != null) {
+					if (line.TrimEnd() == ">")
+						break;
+					sb.AppendLine(line);
+				}
+			});
+			if (!read.Wait(TimeSpan.FromSeconds(60)))
+				throw new TimeoutException("the console did not answer; so far:\n" + sb);
+			return sb.ToString();
+		}
+
+		public void Dispose() {
+			try {
+				_console.StandardInput.WriteLine("quit");
+				_console.StandardInput.Close();
+				if (!_console.WaitForExit(5000))
+					_console.Kill(true);
+			} catch (Exception) {
+			}
+			_console.Dispose();
+			if (_ownsDataDir) {
+				try {
+					Directory.Delete(DataDir, true);
+				} catch (IOException) {
+				}
+			}
+		}
+	}
+}
