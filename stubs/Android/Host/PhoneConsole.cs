@@ -25,6 +25,10 @@ namespace Android.Host {
 		public static int Run(string[] args, TextReader input, TextWriter output) {
 			if (AssemblyLoadContext.GetLoadContext(typeof(PhoneConsole).Assembly) is ProcessContext)
 				return RunProcess(args, input, output) is int c ? c : 0;
+			// the app's own folders (Personal, MyDocuments) are under its data folder, as an Android app's are under its data directory
+			var dataDir = Android.Preferences.SharedPreferencesFile.DataDirectory;
+			Directory.CreateDirectory(dataDir);
+			Environment.SetEnvironmentVariable("HOME", dataDir);
 			while (true) {
 				var context = new ProcessContext(Path.GetDirectoryName(typeof(PhoneConsole).Assembly.Location));
 				var host = context.LoadFromAssemblyName(typeof(PhoneConsole).Assembly.GetName());

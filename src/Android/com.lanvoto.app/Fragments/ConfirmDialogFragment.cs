@@ -41,10 +41,10 @@ namespace com.lanvoto.app.Fragments
         }
 
         public ConfirmDialogFragment(
-            int okResource,
-            int cancelResource,
             int titleResource,
             int messageResource,
+            int okResource,
+            int cancelResource,
             int dontRemindResource = 0,
             bool? initialDontRemindChecked = null,
             bool isHtmlMessage = false,

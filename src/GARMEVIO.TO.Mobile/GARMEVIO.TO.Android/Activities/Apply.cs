@@ -298,7 +298,7 @@ namespace com.lanvoto.app.Activities
 				if (signedIn && allowCVUpload && !ClientSettings.GetLocal("cvuploadnotified", false))
 				{
 					// add invite to upload cv
-					var d = new ConfirmDialogFragment(Android.Resource.String.Ok, 0, Resource.String.cvuploaded_title, Resource.String.cvuploaded_message, Resource.String.cvuploaded_yes, true);
+					var d = new ConfirmDialogFragment(Resource.String.cvuploaded_title, Resource.String.cvuploaded_message, Android.Resource.String.Ok, 0, Resource.String.cvuploaded_yes, true);
 
 					EventHandler<DialogClickEventArgs> dlgClick = (o, e) =>
 					{
