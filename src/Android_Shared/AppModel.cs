@@ -1042,6 +1042,16 @@ namespace com.lanvoto.app {
 			}
 		}
 
+		// Before the setting is kept: the session to delete is known only while push is on.
+		public void SetPushNotificationsEnabled (bool enabled) {
+			if (enabled) {
+				RunOnMainThread (GcmSetup);
+			} else {
+				_gcmRegistrationID = null;
+				DeleteNotifySessionFromServer ();
+			}
+		}
+
 		private string _gcmRegistrationID = null;
 		private ReusableLazyTask _gcmSessionSyncTask;
 		async Task SyncNotifySessionWithServer () {

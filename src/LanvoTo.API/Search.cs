@@ -33,23 +33,24 @@ namespace LanvoTo.API {
 		[DataMember]
 		public bool JobIDsOnly { get; set; }
 
-		/// <summary>A plain JobSearch copy of the search's own fields (a SavedJobSearch's ID and Name are not copied).</summary>
+		/// <summary>A copy of the search, of its own kind: a SavedJobSearch stays one, with its ID and Name.</summary>
 		public JobSearch Clone() {
-			return new JobSearch {
-				Role = Role,
-				Skills = Skills,
-				JobTypes = APITypes.CloneAPIObject(JobTypes),
-				Industries = APITypes.CloneAPIObject(Industries),
-				Locations = APITypes.CloneAPIObject(Locations),
-				Salaries = APITypes.CloneAPIObject(Salaries),
-				ExcludeUnknownSalaries = ExcludeUnknownSalaries,
-				MaxAge = MaxAge,
-				MaxDistance = MaxDistance,
-				SortOrder = SortOrder,
-				Page = Page,
-				PageSize = PageSize,
-				JobIDsOnly = JobIDsOnly
-			};
+			var saved = this as SavedJobSearch;
+			var copy = saved != null ? new SavedJobSearch { ID = saved.ID, Name = saved.Name } : new JobSearch();
+			copy.Role = Role;
+			copy.Skills = Skills;
+			copy.JobTypes = APITypes.CloneAPIObject(JobTypes);
+			copy.Industries = APITypes.CloneAPIObject(Industries);
+			copy.Locations = APITypes.CloneAPIObject(Locations);
+			copy.Salaries = APITypes.CloneAPIObject(Salaries);
+			copy.ExcludeUnknownSalaries = ExcludeUnknownSalaries;
+			copy.MaxAge = MaxAge;
+			copy.MaxDistance = MaxDistance;
+			copy.SortOrder = SortOrder;
+			copy.Page = Page;
+			copy.PageSize = PageSize;
+			copy.JobIDsOnly = JobIDsOnly;
+			return copy;
 		}
 	}
 

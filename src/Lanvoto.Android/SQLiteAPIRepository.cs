@@ -53,7 +53,7 @@ namespace com.lanvoto.app
 		public virtual string DBPath {
 			get {
 
-				var docPath = System.Environment.GetFolderPath (System.Environment.SpecialFolder.MyDocuments, System.Environment.SpecialFolderOption.Create);
+				var docPath = System.Environment.GetFolderPath (System.Environment.SpecialFolder.MyDocuments);
 				var dbPath = Path.Combine (docPath, DBName);
 				return dbPath;
 			}

@@ -87,7 +87,8 @@ namespace JobServer {
 			};
 			routes[Wire.Path("Client", "SetPushNotifyRegistration")] = c => SetPushRegistration(JobBoard.Required(c.Arg<AndroidGCMRegistration>("registration"), "registration"));
 			routes[Wire.Path("Client", "DeletePushNotifyRegistration")] = c => {
-				_pushRegistrations.Remove(c.Arg<string>("id") ?? "");
+				if (_pushRegistrations.Remove(c.Arg<string>("id") ?? ""))
+					Console.WriteLine("Push registration {0} removed", c.Arg<string>("id"));
 				return null;
 			};
 			routes[Wire.Path("Client", "GetApplicationFormFromUrl")] = c => {
@@ -145,6 +146,7 @@ namespace JobServer {
 				return existing.Key;
 			var id = NewID("P");
 			_pushRegistrations[id] = registration;
+			Console.WriteLine("Push registration {0} for {1}", id, registration.ApplicationName);
 			return id;
 		}
 		#endregion

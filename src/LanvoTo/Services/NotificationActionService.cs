@@ -71,6 +71,7 @@ namespace com.lanvoto.app.Services
 					case ACTION_MARKREAD:
 						Logger.LogVerbose("Marking notifications read...");
 						await AppModel.Instance.CandidateMessages.MarkRead(messageIDs);
+						await AppModel.Instance.RefreshCandidateMessages();
 						break;
 					case ACTION_DISABLE:
 						Logger.LogVerbose("Disabling notifications for saved searches...");
@@ -96,6 +97,7 @@ namespace com.lanvoto.app.Services
 					case ACTION_DELETE:
 						Logger.LogVerbose("Deleting notifications...");
 						await AppModel.Instance.CandidateMessages.Delete(messageIDs);
+						await AppModel.Instance.RefreshCandidateMessages();
 						break;
 				}
 			}

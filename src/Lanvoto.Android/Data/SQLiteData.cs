@@ -204,7 +204,7 @@ namespace com.lanvoto.app
                                                  IEnumerable<string> idPrefixes = null)
         {
             // for each question that has an answer, check for an answer in the DB
-            foreach (var field in fields.Where(f => f != null && f.Value != null))
+            foreach (var field in fields.Where(f => f != null))
             {
                 await AssignQuestionAnswer(field, connection, idPrefixes);
             }

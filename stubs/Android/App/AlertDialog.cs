@@ -46,12 +46,25 @@ namespace Android.App {
 					continue;
 				var button = new Button(Context) { Text = buttonTexts[i], Id = buttonIds[i] };
 				int which = i;
-				button.Click += (sender, e) => {
+				// the button's own listener, which the app may replace (SetOnClickListener) to keep the dialog open
+				button.SetOnClickListener(new ButtonHandler(() => {
 					handlers[which]?.Invoke(this, new DialogClickEventArgs((int)whiches[which]));
 					Dismiss();
-				};
+				}));
 				buttons[i] = button;
 				window.AddView(button);
+			}
+		}
+
+		sealed class ButtonHandler : Java.Lang.Object, View.IOnClickListener {
+			readonly Action click;
+
+			public ButtonHandler(Action click) {
+				this.click = click;
+			}
+
+			public void OnClick(View v) {
+				click();
 			}
 		}
 

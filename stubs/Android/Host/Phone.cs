@@ -134,6 +134,8 @@ namespace Android.Host {
 			long end = clock.ElapsedMilliseconds + (long)timeout.TotalMilliseconds;
 			while (true) {
 				lock (gate) {
+					if (ThreadPoolBusy())
+						lastBusy = clock.ElapsedMilliseconds;
 					if (exited || (queue.Count == 0 && !busy && backgroundWork == 0 && clock.ElapsedMilliseconds - lastBusy >= 300))
 						return true;
 				}
@@ -141,6 +143,14 @@ namespace Android.Host {
 					return false;
 				Thread.Sleep(20);
 			}
+		}
+
+		// Work the app runs on the thread pool (database calls, continuations) keeps the phone busy too.
+		static bool ThreadPoolBusy() {
+			int max, available, io;
+			ThreadPool.GetMaxThreads(out max, out io);
+			ThreadPool.GetAvailableThreads(out available, out io);
+			return max != available || ThreadPool.PendingWorkItemCount > 0;
 		}
 
 		static void Loop() {

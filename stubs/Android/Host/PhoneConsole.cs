@@ -18,7 +18,7 @@ using Android.Widget;
 
 namespace Android.Host {
 	public static class PhoneConsole {
-		const string Help = "commands: show, tap <target>, longtap <target>, type <target> <text>, check <target> [on|off], pick <target> <index|text>, longpick <target> <index>, back, menu [<title>], notifications, notification <n> [<action>], push key=value..., network on|off, location <lat> <lon>, wait, prefs, quit";
+		const string Help = "commands: show, tap <target>, longtap <target>, type <target> <text>, check <target> [on|off], pick <target> <index|text>, longpick <target> <index>, slide <target> <low> <high>, scroll <list> <position>, swipe <pager> left|right, back, menu [<title>], notifications, notification <n> [<action>], push key=value..., network on|off, location <lat> <lon>, wait, prefs, quit";
 		static readonly TimeSpan IdleTimeout = TimeSpan.FromSeconds(30);
 
 		// Each run of the app is a process of its own: a fresh load of the stand-in and the app, so that an exit (Java.Lang.JavaSystem.Exit) really restarts it.
@@ -29,6 +29,7 @@ namespace Android.Host {
 			var dataDir = Android.Preferences.SharedPreferencesFile.DataDirectory;
 			Directory.CreateDirectory(dataDir);
 			Environment.SetEnvironmentVariable("HOME", dataDir);
+			Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
 			while (true) {
 				var context = new ProcessContext(Path.GetDirectoryName(typeof(PhoneConsole).Assembly.Location));
 				var host = context.LoadFromAssemblyName(typeof(PhoneConsole).Assembly.GetName());
@@ -245,7 +246,7 @@ namespace Android.Host {
 				return;
 			case "notifications":
 				foreach (var kv in SystemServices.Notifications.Active)
-					output.WriteLine("notification: " + kv.Key + " " + kv.Value.Title + " " + kv.Value.Text + (kv.Value.Actions.Count > 0 ? " [" + string.Join(", ", kv.Value.Actions.Select(x => x.Title)) + "]" : ""));
+					output.WriteLine("notification: " + kv.Key + " " + kv.Value.Title + " " + kv.Value.Text + (kv.Value.Actions.Count > 0 ? " [" + string.Join(", ", kv.Value.Actions.Select(x => x.Title)) + "]" : "") + (kv.Value.Sound != null ? " sound: " + kv.Value.Sound : ""));
 				return;
 			case "notification":
 				FireNotification(rest, ref exited);
@@ -267,7 +268,7 @@ namespace Android.Host {
 				throw new ArgumentException("no visible view " + target);
 			switch (cmd) {
 			case "tap":
-				Run(() => view.PerformClick(), ref exited);
+				Run(() => TapTarget(view).PerformClick(), ref exited);
 				break;
 			case "longtap":
 				Run(() => view.PerformLongClick(), ref exited);
@@ -292,6 +293,30 @@ namespace Android.Host {
 			case "longpick":
 				Pick(view, arg, cmd == "longpick", ref exited);
 				break;
+			case "slide": {
+				var drag = view.GetType().GetMethod("Drag", new[] { typeof(float), typeof(float) });
+				var values = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (drag == null || values.Length != 2)
+					throw new ArgumentException("slide <range slider> <low> <high>");
+				float low = float.Parse(values[0], CultureInfo.InvariantCulture), high = float.Parse(values[1], CultureInfo.InvariantCulture);
+				Run(() => drag.Invoke(view, new object[] { low, high }), ref exited);
+				break;
+			}
+			case "scroll": {
+				var list = view as ListView;
+				int position;
+				if (list == null || !int.TryParse(arg, out position))
+					throw new ArgumentException("scroll <list> <position>");
+				Run(() => list.SetSelection(position), ref exited);
+				break;
+			}
+			case "swipe": {
+				var pager = view as Android.Support.V4.View.ViewPager;
+				if (pager == null || (arg != "left" && arg != "right"))
+					throw new ArgumentException("swipe <pager> left|right (left shows the next page)");
+				Run(() => pager.SetCurrentItem(pager.CurrentItem + (arg == "left" ? 1 : -1), true), ref exited);
+				break;
+			}
 			default:
 				throw new ArgumentException("unknown command " + cmd + " (" + Help + ")");
 			}
@@ -321,23 +346,40 @@ namespace Android.Host {
 			}
 		}
 
+		// The views on the screen: a pager's current page only, a list's rows on the screen only, nothing in a hidden subtree.
 		static IEnumerable<View> Visible(View v) {
 			if (v == null || v.Visibility != ViewStates.Visible)
 				yield break;
 			yield return v;
 			var group = v as ViewGroup;
-			if (group == null || group is AdapterView)
+			if (group == null || (group is AdapterView && !(group is AbsListView)))
 				yield break;
+			if (group is AbsListView)
+				((AbsListView)group).LayoutIfNeeded();
+			if (group is Android.Support.V4.View.ViewPager) {
+				foreach (var c in Visible(((Android.Support.V4.View.ViewPager)group).CurrentPageView))
+					yield return c;
+				yield break;
+			}
 			for (int i = 0; i < group.ChildCount; i++)
 				foreach (var c in Visible(group.GetChildAt(i)))
 					yield return c;
 		}
 
-		// A view id name in the topmost window, else the first visible view whose text is the target.
+		// A view id name (or the number of an id without one) in the topmost window, else the first visible view whose text (or an image's description) is the target.
 		static View Find(string target) {
 			var views = Visible(TopWindow).ToList();
-			return views.FirstOrDefault(v => v.Id > 0 && ResourceTable.GetEntryName(v.Id) == target)
-				?? views.FirstOrDefault(v => v is TextView && string.Equals(((TextView)v).Text, target, StringComparison.OrdinalIgnoreCase));
+			return views.FirstOrDefault(v => v.Id > 0 && (ResourceTable.GetEntryName(v.Id) ?? v.Id.ToString(CultureInfo.InvariantCulture)) == target)
+				?? views.FirstOrDefault(v => string.Equals(v is TextView ? ((TextView)v).Text : v is ImageView ? ((ImageView)v).ContentDescription : null, target, StringComparison.OrdinalIgnoreCase));
+		}
+
+		// A touch goes to the view itself or its nearest ancestor that takes clicks.
+		static View TapTarget(View view) {
+			for (View v = view; v != null && !(v is AdapterView); v = v.Parent as View) {
+				if (v.HasClickHandler || v.Clickable || v is Button)
+					return v;
+			}
+			return view;
 		}
 
 		static void Pick(View view, string arg, bool longPick, ref bool exited) {
@@ -346,6 +388,8 @@ namespace Android.Host {
 				throw new ArgumentException("not a list or spinner");
 			int count = list.RawAdapter == null ? 0 : list.RawAdapter.Count;
 			int position;
+			if (arg.Length > 1 && arg.StartsWith("\"") && arg.EndsWith("\""))
+				arg = arg.Substring(1, arg.Length - 2);
 			if (!int.TryParse(arg, out position)) {
 				position = -1;
 				for (int i = 0; i < count && position < 0; i++) {

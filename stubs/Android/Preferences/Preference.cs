@@ -25,6 +25,7 @@ namespace Android.Preferences {
 		internal string DefaultValue { get; set; }
 
 		public event EventHandler<PreferenceClickEventArgs> PreferenceClick;
+		public event EventHandler<PreferenceChangeEventArgs> PreferenceChange;
 
 		protected ISharedPreferences SharedPreferences {
 			get { return PreferenceManager.GetDefaultSharedPreferences(Context); }
@@ -52,6 +53,25 @@ namespace Android.Preferences {
 		}
 
 		protected virtual void OnClick() {
+		}
+
+		// Before a new value is kept: the listener may refuse it.
+		internal bool CallChangeListener(Java.Lang.Object newValue) {
+			var args = new PreferenceChangeEventArgs(true, this, newValue);
+			PreferenceChange?.Invoke(this, args);
+			return args.Handled;
+		}
+
+		public partial class PreferenceChangeEventArgs : EventArgs {
+			public PreferenceChangeEventArgs(bool handled, Preference preference, Java.Lang.Object newValue) {
+				Handled = handled;
+				Preference = preference;
+				NewValue = newValue;
+			}
+
+			public bool Handled { get; set; }
+			public Preference Preference { get; private set; }
+			public Java.Lang.Object NewValue { get; private set; }
 		}
 
 		public partial class PreferenceClickEventArgs : EventArgs {
@@ -85,7 +105,10 @@ namespace Android.Preferences {
 
 		internal override View CreateView() {
 			var box = new CheckBox(Context) { Text = Title, Checked = Checked };
-			box.CheckedChange += (sender, e) => Checked = e.IsChecked;
+			box.CheckedChange += (sender, e) => {
+				if (CallChangeListener(new Java.Lang.Boolean(e.IsChecked)))
+					Checked = e.IsChecked;
+			};
 			return box;
 		}
 	}
@@ -128,7 +151,8 @@ namespace Android.Preferences {
 				var value = EntryValues[i];
 				var choice = new Button(Context) { Text = Entries[i] };
 				choice.Click += (s, e) => {
-					Value = value;
+					if (CallChangeListener(new Java.Lang.String(value)))
+						Value = value;
 					dialog.Dismiss();
 					(Context as PreferenceActivity)?.Rebuild();
 				};
@@ -148,10 +172,36 @@ namespace Android.Preferences {
 		}
 
 		protected override void OnClick() {
-			var edit = new EditText(Context) { Text = Text ?? "" };
+			var edit = new EditText(Context) { Id = Android.Resource.Id.Edit, Text = Text ?? "" };
 			new AlertDialog.Builder(Context).SetTitle(Title).SetView(edit)
-				.SetPositiveButton(Android.Resource.String.Ok, (s, e) => Text = edit.Text)
+				.SetPositiveButton(Android.Resource.String.Ok, (s, e) => {
+					if (CallChangeListener(new Java.Lang.String(edit.Text)))
+						Text = edit.Text;
+				})
 				.SetNegativeButton(Android.Resource.String.Cancel, (s, e) => { }).Show();
+		}
+	}
+
+	// The sound picker: the default notification sound, or silence (an empty value).
+	public partial class RingtonePreference : Preference {
+		public RingtonePreference(Context context) : base(context) {
+		}
+
+		protected override void OnClick() {
+			var choices = new LinearLayout(Context);
+			var dialog = new AlertDialog.Builder(Context).SetTitle(Title).SetView(choices).SetNegativeButton(Android.Resource.String.Cancel, (s, e) => { }).Create();
+			var sounds = new[] { "Default notification sound", Android.Provider.Settings.System.DefaultNotificationUri.ToString(), "Silent", "" };
+			for (int i = 0; i < sounds.Length; i += 2) {
+				var value = sounds[i + 1];
+				var choice = new Button(Context) { Text = sounds[i] };
+				choice.Click += (s, e) => {
+					if (CallChangeListener(new Java.Lang.String(value)))
+						SharedPreferences.Edit().PutString(Key, value).Commit();
+					dialog.Dismiss();
+				};
+				choices.AddView(choice);
+			}
+			dialog.Show();
 		}
 	}
 
@@ -182,6 +232,7 @@ namespace Android.Preferences {
 				case "SwitchPreference": p = new CheckBoxPreference(this); break;
 				case "ListPreference": p = new ListPreference(this); break;
 				case "EditTextPreference": p = new EditTextPreference(this); break;
+				case "RingtonePreference": p = new RingtonePreference(this); break;
 				default: p = new Preference(this); break;
 				}
 				p.Load(e);

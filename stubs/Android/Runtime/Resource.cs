@@ -5,6 +5,7 @@ namespace Android {
 			public const int Button1 = 0x01020019;
 			public const int Button2 = 0x0102001a;
 			public const int Button3 = 0x0102001b;
+			public const int Edit = 0x01020003;
 			public const int Empty = 0x01020004;
 			public const int Home = 0x0102002c;
 			public const int List = 0x0102000a;

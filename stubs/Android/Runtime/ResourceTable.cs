@@ -73,7 +73,8 @@ namespace Android.Runtime {
 				} catch (ReflectionTypeLoadException e) {
 					types = e.Types.Where(t => t != null).ToArray();
 				}
-				if (types.Any(t => t.Name == "Resource" && !t.IsNested && t.GetNestedType("Layout") != null && t.GetNestedType("Id") != null))
+				if (types.Any(t => t.Name == "Resource" && !t.IsNested && t.GetNestedType("Layout") != null && t.GetNestedType("Id") != null
+					&& (t.GetField("PackageName") != null || t.GetMethod("UpdateIdValues", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null) != null)))
 					return asm;
 			}
 			return null;

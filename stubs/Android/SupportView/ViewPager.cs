@@ -253,7 +253,7 @@ namespace Android.Support.V4.View {
 			Populate ();
 		}
 
-		Android.Views.View CurrentPageView {
+		internal Android.Views.View CurrentPageView {
 			get {
 				Java.Lang.Object current;
 				if (adapter == null || !items.TryGetValue (currentItem, out current))

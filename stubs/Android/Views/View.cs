@@ -307,7 +307,7 @@ namespace Android.Views {
 		internal string DumpLine () {
 			var line = new StringBuilder ();
 			string name = Id > 0 ? ResourceTable.GetEntryName (Id) : null;
-			line.Append (name ?? "-").Append (' ').Append (GetType ().Name);
+			line.Append (name ?? (Id > 0 ? Id.ToString (System.Globalization.CultureInfo.InvariantCulture) : "-")).Append (' ').Append (GetType ().Name);
 			string text = DumpText ();
 			if (text != null)
 				line.Append (' ').Append (text);

@@ -304,6 +304,9 @@ namespace Android.Widget {
 		}
 
 		public AbsListView (Context context, IAttributeSet attrs) : base (context, attrs) {
+			string mode = attrs == null ? null : attrs.GetAttributeValue (XmlAttributeSet.AndroidNamespace, "choiceMode");
+			if (mode == "singleChoice" || mode == "multipleChoice")
+				ChoiceMode = mode == "singleChoice" ? ChoiceMode.Single : ChoiceMode.Multiple;
 		}
 
 		public AbsListView (Context context, IAttributeSet attrs, int defStyle) : base (context, attrs, defStyle) {
@@ -419,7 +422,10 @@ namespace Android.Widget {
 				string label = "#" + position;
 				if (checkedStates != null && IsItemChecked (position))
 					label += " [checked]";
-				DumpRow (sb, indent, label, GetPositionView (position));
+				var row = GetPositionView (position);
+				if (row is ICheckable && checkedStates != null)
+					((ICheckable)row).Checked = IsItemChecked (position);
+				DumpRow (sb, indent, label, row);
 			}
 			int below = total - firstPosition - shown;
 			if (below > 0)

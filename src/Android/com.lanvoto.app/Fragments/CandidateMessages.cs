@@ -278,7 +278,7 @@ namespace com.lanvoto.app.Fragments
             var searchMessage = messageModel.TheMessage as LanvoTo.API.SavedSearchMessage;
 
             var savedSearchModel = AppModel.SavedJobSearches.SingleOrDefault(
-                s => s.ID == searchMessage.SavedSearchID);
+                s => s.ID == searchMessage?.SavedSearchID);
 
             if (savedSearchModel != null)
             {

@@ -629,11 +629,13 @@ namespace com.lanvoto.app.Activities
 		}
 
 		/// <summary>
-		/// Creates a label, the validation failures and an input for each field of the form, in order, into targetViews;
+		/// Clears the panels, then creates a label, the validation failures and an input for each field of the form, in order, into targetViews;
 		/// inputs get view IDs from nextID on. Returns the next free view ID.
 		/// </summary>
 		int CreateControls(List<CreatedView> targetViews, int nextID)
 		{
+			_pnlMandatoryQuestions.RemoveAllViews();
+			_pnlOptionalQuestions.RemoveAllViews();
 			return CreateControls(targetViews, nextID, _form.Fields, null);
 		}
 

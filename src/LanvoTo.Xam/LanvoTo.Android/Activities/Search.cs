@@ -407,7 +407,7 @@ namespace com.lanvoto.app.Activities
                 if (AppModel.ShouldShowChangeLog && !AppModel.HideNewVersionChangeLogPrompt)
                 {
                     AppModel.ShouldShowChangeLog = false;
-                    var frag = new ConfirmDialogFragment(Resource.String.ChangeLogTitle, Resource.String.ChangeLogText, Resource.String.DontAskMeAgain, Resource.String.ShowMeChangeLog, Resource.String.Ok, null, false, false);
+                    var frag = new ConfirmDialogFragment(Resource.String.ChangeLogTitle, Resource.String.ChangeLogText, Resource.String.ShowMeChangeLog, Resource.String.Ok, Resource.String.DontAskMeAgain, null, false, false);
                     frag.RetainInstance = true;
                     frag.Ok += (o, e) =>
                     {

@@ -53,7 +53,7 @@ namespace com.lanvoto.app.Activities
             if (Intent != null)
             {
                 InitialDirectory = Intent.GetStringExtra("initialdirectory");
-                MinFileSize = Intent.GetIntExtra("minFileSize", -1);
+                MinFileSize = Intent.GetIntExtra("minfilesize", -1);
                 MaxFileSize = Intent.GetIntExtra("maxfilesize", -1);
                 AllowedExtensions = Intent.GetStringArrayExtra("allowedextensions");
                 _controlID = Intent.GetIntExtra("controlID", -1);

@@ -1,35 +1,13 @@
 using Android.Content;
 using Android.Util;
-using Android.Widget;
 
 namespace com.lanvoto.app.Views
 {
-    public class JobBasketItemLayout : LinearLayout, ICheckable
+    // a basket row checks like a file picker row
+    public class JobBasketItemLayout : FilePickerItemLayout
     {
-        private bool _checked;
-
         public JobBasketItemLayout(Context p0, IAttributeSet p1) : base(p0, p1)
         {
-        }
-
-        public bool Checked
-        {
-            get { return _checked; }
-            set
-            {
-                _checked = value;
-                for (var i = 0; i < ChildCount; i++)
-                {
-                    var child = GetChildAt(i) as ICheckable;
-                    if (child != null)
-                        child.Checked = value;
-                }
-            }
-        }
-
-        public void Toggle()
-        {
-            Checked = !_checked;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Android.Content.PM {
 		internal Type ActivityType { get; private set; }
 
 		public override string ToString() {
-			return "ResolveInfo{" + ActivityType.FullName + "}";
+			return "ResolveInfo{" + (ActivityType != null ? ActivityType.FullName : "outside app") + "}";
 		}
 	}
 
@@ -57,8 +57,14 @@ namespace Android.Content.PM {
 			return intent;
 		}
 
+		// The app's own activities, and the phone's other apps: one that shares text, a mail app and a browser.
 		public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) {
-			return ActivityManager.Resolve(intent).Select(t => new ResolveInfo(t)).ToList();
+			var found = ActivityManager.Resolve(intent).Select(t => new ResolveInfo(t)).ToList();
+			string scheme = intent.Data != null ? intent.Data.Scheme : null;
+			if (intent.ComponentType == null && (intent.Action == Intent.ActionSend || (intent.Action == Intent.ActionSendto && scheme == "mailto")
+				|| (intent.Action == Intent.ActionView && (scheme == "http" || scheme == "https"))))
+				found.Add(new ResolveInfo(null));
+			return found;
 		}
 
 		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) {

@@ -42,6 +42,15 @@ Label = "@string/ActivityLabel_Preferences",
       pref = this.FindPreference(this.Resources.GetString(Resource.String.JobsHubPreferencePrefKey_OpenSourceLicenses));
 
       pref.PreferenceClick += pref3_PreferenceClick;
+
+      pref = this.FindPreference(this.Resources.GetString(Resource.String.SettingsEnablePushNotificationsKey));
+
+      pref.PreferenceChange += pref4_PreferenceChange;
+    }
+
+    private void pref4_PreferenceChange(object sender, Preference.PreferenceChangeEventArgs e)
+    {
+      this.AppModel.SetPushNotificationsEnabled((bool)e.NewValue);
     }
 
     private void pref_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)

@@ -508,6 +508,29 @@ namespace com.lanvoto.app.Fragments
 			{
 				return base.UserVisibleHint;
 			}
+			set
+			{
+				base.UserVisibleHint = value;
+
+				// The page on the screen is the one the activity's actions work on
+				if (value)
+				{
+					JobDetail a = JobDetailActivity;
+					if (a != null)
+					{
+						a.CurrentDetailItem = this;
+					}
+
+					if (_job != null)
+					{
+						BindApplyStatusAndBasket();
+						if (!_job.Job.IsDeleted())
+						{
+							StartJobViewTaskIfRequired();
+						}
+					}
+				}
+			}
 		}
 
 		#endregion

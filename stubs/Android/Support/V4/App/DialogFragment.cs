@@ -68,8 +68,9 @@ namespace Android.Support.V4.App {
 			return view;
 		}
 
-		internal override void PerformStart() {
-			base.PerformStart();
+		// as on Android, the dialog shows in the base OnStart, so that an override finds its buttons after calling it
+		public override void OnStart() {
+			base.OnStart();
 			if (Dialog != null && !Dialog.IsShowing)
 				Dialog.Show();
 		}
