@@ -73,8 +73,6 @@ namespace com.lanvoto.app.Fragments
             {
                 if (string.IsNullOrEmpty(_defaultInitialDirectory))
                     _defaultInitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-                if (string.IsNullOrEmpty(_defaultInitialDirectory))
-                    _defaultInitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
                 return _defaultInitialDirectory;
             }
         }

@@ -3,25 +3,22 @@ using LanvoTo.Tests.Harness;
 using Xunit;
 
 namespace LanvoTo.Tests {
-	// Jobs 6 to 8: the job basket, applying with the server's form, the file picker; each test on a job server of its own, as they change the account and the basket.
-	public class BasketTests {
+	// Jobs 6 to 8: the job basket, applying with the server's form, the file picker; a test that signs in has a job server of its own, as it changes the account.
+	public class BasketTests : IClassFixture<JobServerFixture> {
 		const string Send = "tap location_actions_apply_active";
+		readonly JobServerFixture _server;
 
-		// Search with the default criteria, then add the result rows to the basket from their details.
+		public BasketTests(JobServerFixture server) {
+			_server = server;
+		}
+
+		// Adds the rows of the results list to the basket from their details.
 		static void AddFromResults(Phone phone, params int[] rows) {
 			foreach (var row in rows) {
 				phone.Do("pick list " + row);
 				phone.Do("check job_chkInBasket on");
 				phone.Do("back");
 			}
-		}
-
-		static void SignIn(Phone phone) {
-			phone.Do("tap \"My profile\"");
-			phone.Do("type txtEmail jane.doe@example.com");
-			phone.Do("type txtPassword Passw0rd!");
-			phone.Do("tap btnLogin");
-			phone.Do("back");
 		}
 
 		// Files for the picker in the app's documents folder, where it opens first.
@@ -56,12 +53,11 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void Basket_lists_jobs_added_from_detail_selects_removes_and_opens_them() {
-			using (var server = new JobServerFixture())
-			using (var phone = new Phone(server.BaseUrl)) {
+			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0, 1, 2);
-				var basket = phone.Do("tap ic_action_basket");
-				basket = phone.Show();
+				phone.Do("tap ic_action_basket");
+				var basket = phone.Show();
 				Assert.Contains("text1 CheckedTextView \"Front-end Developer (React)\"", basket);
 				Assert.Contains("\"navigation_cancel\" [disabled]", basket);
 				phone.Do("tap toggle_check_box");
@@ -83,7 +79,8 @@ namespace LanvoTo.Tests {
 		public void Signed_in_basket_is_kept_on_the_server() {
 			using (var server = new JobServerFixture()) {
 				using (var phone = new Phone(server.BaseUrl)) {
-					SignIn(phone);
+					phone.SignIn();
+				phone.Do("back");
 					phone.Do("tap ic_action_basket");
 					var basket = phone.Show();
 					Assert.Contains("\"QA Engineer\"", basket);
@@ -92,7 +89,8 @@ namespace LanvoTo.Tests {
 					phone.Do("tap navigation_cancel");
 				}
 				using (var phone = new Phone(server.BaseUrl)) {
-					SignIn(phone);
+					phone.SignIn();
+				phone.Do("back");
 					phone.Do("tap ic_action_basket");
 					phone.Do("tap navigation_refresh");
 					var basket = phone.Show();
@@ -107,7 +105,8 @@ namespace LanvoTo.Tests {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
 				Documents(phone);
-				SignIn(phone);
+				phone.SignIn();
+				phone.Do("back");
 				phone.Do("tap ic_action_basket");
 				phone.Do("pick list 0");
 				phone.Do("tap collections_add_to_photos");
@@ -130,8 +129,7 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void Failed_validation_shows_each_fields_failures() {
-			using (var server = new JobServerFixture())
-			using (var phone = new Phone(server.BaseUrl)) {
+			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);
 				phone.Do("tap ic_action_basket");
@@ -154,8 +152,7 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void Sign_in_prompt_shows_until_turned_off() {
-			using (var server = new JobServerFixture())
-			using (var phone = new Phone(server.BaseUrl)) {
+			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);
 				phone.Do("tap ic_action_basket");
@@ -172,8 +169,7 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void Stored_answers_refill_the_next_form_by_question_path_and_the_review_prompt_shows_once_past_five_applications() {
-			using (var server = new JobServerFixture())
-			using (var phone = new Phone(server.BaseUrl)) {
+			using (var phone = new Phone(_server.BaseUrl)) {
 				Documents(phone);
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0, 1, 2, 3, 4);
@@ -211,8 +207,7 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void File_picker_moves_through_folders_and_returns_the_file_and_its_folder() {
-			using (var server = new JobServerFixture())
-			using (var phone = new Phone(server.BaseUrl)) {
+			using (var phone = new Phone(_server.BaseUrl)) {
 				var docs = Documents(phone);
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);
@@ -243,8 +238,7 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void File_picker_refuses_files_too_large_too_small_or_of_another_type() {
-			using (var server = new JobServerFixture())
-			using (var phone = new Phone(server.BaseUrl)) {
+			using (var phone = new Phone(_server.BaseUrl)) {
 				Documents(phone);
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);

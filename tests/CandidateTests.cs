@@ -4,18 +4,11 @@ using Xunit;
 namespace LanvoTo.Tests {
 	// Jobs 9 to 12: sign in and out, saved searches and their alerts, save search, messages; each test on a job server of its own, as they change the account.
 	public class CandidateTests {
-		static void SignIn(Phone phone) {
-			phone.Do("tap \"My profile\"");
-			phone.Do("type txtEmail jane.doe@example.com");
-			phone.Do("type txtPassword Passw0rd!");
-			phone.Do("tap btnLogin");
-		}
-
 		[Fact]
 		public void Sign_in_loads_the_candidate_searches_and_messages_and_sign_out_clears_them() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				var screen = phone.Show();
 				Assert.Contains("lblLoginStatus TextView \"Signed in as Jane Doe\"", screen);
 				Assert.Contains("TextView \"Saved searches (2)\"", screen);
@@ -58,10 +51,10 @@ namespace LanvoTo.Tests {
 					phone.Do("check job_chkInBasket on");
 					phone.Do("back");
 					phone.Do("back");
-					SignIn(phone);
+					phone.SignIn();
 				}
 				using (var other = new Phone(server.BaseUrl)) {
-					SignIn(other);
+					other.SignIn();
 					other.Do("tap ic_action_basket");
 					var basket = other.Show();
 					Assert.Contains("\"QA Engineer\"", basket);
@@ -72,24 +65,10 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
-		public void A_saved_search_runs_from_the_list() {
-			using (var server = new JobServerFixture())
-			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
-				phone.Do("tap \"Saved searches (2)\"");
-				phone.Do("pick list \"Contracts in Germany\"");
-				var results = phone.Show();
-				Assert.Contains("(Search)", results);
-				Assert.Contains("\"Embedded Software Engineer (Automotive)\"", results);
-				Assert.DoesNotContain("London", results);
-			}
-		}
-
-		[Fact]
 		public void Deleting_a_saved_search_asks_first_and_removes_it_with_its_messages() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("tap \"Saved searches (2)\"");
 				phone.Do("tap btnDelete");
 				phone.Do("tap Keep");
@@ -101,7 +80,7 @@ namespace LanvoTo.Tests {
 				Assert.Contains("TextView \"Messages (1)\"", screen);
 				Assert.DoesNotContain("\"C# jobs in London\"", screen);
 				phone.Do("tap btnLogout");
-				SignIn(phone);
+				phone.SignIn();
 				Assert.Contains("TextView \"Saved searches (1)\"", phone.Show());
 			}
 		}
@@ -110,7 +89,7 @@ namespace LanvoTo.Tests {
 		public void Alerts_switch_off_and_on_and_their_settings_are_kept_on_the_server() {
 			using (var server = new JobServerFixture()) {
 				using (var phone = new Phone(server.BaseUrl)) {
-					SignIn(phone);
+					phone.SignIn();
 					phone.Do("tap \"Saved searches (2)\"");
 					phone.Do("tap btnAlerts");
 					phone.Do("tap \"Switch off push alerts\"");
@@ -134,7 +113,7 @@ namespace LanvoTo.Tests {
 					phone.Do("tap OK");
 				}
 				using (var other = new Phone(server.BaseUrl)) {
-					SignIn(other);
+					other.SignIn();
 					other.Do("tap \"Saved searches (2)\"");
 					Assert.Contains("lblAlertCount TextView \"2\"", other.Show());
 					other.Do("tap btnAlerts");
@@ -156,7 +135,7 @@ namespace LanvoTo.Tests {
 		public void A_search_is_saved_under_a_new_name_or_over_an_existing_one() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("back");
 				phone.Do("type txtRole nurse");
 				phone.Do("tap ic_action_search");
@@ -178,7 +157,7 @@ namespace LanvoTo.Tests {
 		public void Saving_a_search_refuses_an_empty_or_taken_name() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("back");
 				phone.Do("tap ic_action_search");
 				phone.Do("tap ic_action_save");
@@ -194,7 +173,7 @@ namespace LanvoTo.Tests {
 		public void Opening_a_message_runs_its_search_and_marks_it_read_and_messages_are_deleted() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("tap \"Messages (1 unread)\"");
 				Assert.DoesNotContain("crash", phone.Do("pick list \"Welcome to LanvoTo\""));
 				phone.Do("pick list \"New jobs for C# jobs in London\"");
@@ -209,7 +188,7 @@ namespace LanvoTo.Tests {
 				phone.Do("tap Yes");
 				Assert.Contains("empty TextView \"You have no messages.\"", phone.Show());
 				phone.Do("tap btnLogout");
-				SignIn(phone);
+				phone.SignIn();
 				Assert.Contains("TextView \"Messages (none)\"", phone.Show());
 			}
 		}

@@ -14,13 +14,6 @@ namespace LanvoTo.Tests {
 			_server = server;
 		}
 
-		static void SignIn(Phone phone) {
-			phone.Do("tap \"My profile\"");
-			phone.Do("type txtEmail jane.doe@example.com");
-			phone.Do("type txtPassword Passw0rd!");
-			phone.Do("tap btnLogin");
-		}
-
 		// Job 2: links and launcher intents
 
 		[Fact]
@@ -94,7 +87,7 @@ namespace LanvoTo.Tests {
 				phone.Do("type edit alt@example.com");
 				phone.Do("tap OK");
 				phone.Do("back");
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("tap \"Saved searches (2)\"");
 				phone.Do("tap btnAlerts");
 				phone.Do("tap \"Switch off e-mail alerts\"");
@@ -105,7 +98,6 @@ namespace LanvoTo.Tests {
 				var dialog = phone.Show();
 				Assert.Contains("txtEmail EditText \"alt@example.com\"", dialog);
 				Assert.Contains("chkPlainText CheckedTextView \"Plain text e-mail\" [checked]", dialog);
-				phone.Do("tap Cancel");
 			}
 		}
 
@@ -183,7 +175,7 @@ namespace LanvoTo.Tests {
 		[Fact]
 		public void New_messages_push_posts_a_notification_that_opens_the_search() {
 			using (var phone = new Phone(_server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				Assert.Contains("notification: 1 C# jobs in London New jobs for C# jobs in London", phone.Do("push JSNotification=NewMessages"));
 				Assert.Contains("[Mark read, Stop alerts, Delete] sound: content://settings/system/notification_sound", phone.Do("notifications"));
 				phone.Do("notification 1");
@@ -198,7 +190,7 @@ namespace LanvoTo.Tests {
 		public void Mark_read_leaves_nothing_new_to_notify_and_a_silent_sound_is_kept() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("tap Settings");
 				phone.Do("tap \"Notification sound (The sound played when new jobs arrive)\"");
 				phone.Do("tap Silent");
@@ -215,7 +207,7 @@ namespace LanvoTo.Tests {
 		public void Stop_alerts_switches_the_searchs_push_alert_off_and_deletes_its_message() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("push JSNotification=NewMessages");
 				phone.Do("notification 1 \"Stop alerts\"");
 				phone.Do("tap \"Saved searches (2)\"");
@@ -229,7 +221,7 @@ namespace LanvoTo.Tests {
 		public void Delete_removes_the_new_message() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("push JSNotification=NewMessages");
 				phone.Do("notification 1 Delete");
 				phone.Do("tap \"Saved searches (2)\"");
@@ -248,7 +240,7 @@ namespace LanvoTo.Tests {
 				return t.Hours + ":" + t.Minutes.ToString("00");
 			};
 			using (var phone = new Phone(_server.BaseUrl)) {
-				SignIn(phone);
+				phone.SignIn();
 				phone.Do("tap Settings");
 				phone.Do("check \"Quiet hours\" on");
 				var times = "7:30-20:30";

@@ -28,8 +28,8 @@ namespace LanvoTo.Tests {
 				phone.Do("check \"Banking & Finance\" on");
 				phone.Do("tap OK");
 				Assert.Contains("btnSelectIndustries Button \"Banking & Finance\"", phone.Show());
-				var results = phone.Do("tap ic_action_search");
-				results = phone.Show();
+				phone.Do("tap ic_action_search");
+				var results = phone.Show();
 				Assert.Contains("\"Java Developer\"", results);
 				Assert.DoesNotContain("Senior C# Developer", results);
 				Assert.DoesNotContain("Xamarin Mobile Developer", results);
@@ -116,10 +116,7 @@ namespace LanvoTo.Tests {
 		[Fact]
 		public void New_search_from_a_saved_one_keeps_its_criteria_but_not_its_name() {
 			using (var phone = new Phone(_server.BaseUrl)) {
-				phone.Do("tap \"My profile\"");
-				phone.Do("type txtEmail jane.doe@example.com");
-				phone.Do("type txtPassword Passw0rd!");
-				phone.Do("tap btnLogin");
+				phone.SignIn();
 				phone.Do("tap \"Saved searches (2)\"");
 				phone.Do("pick list \"C# jobs in London\"");
 				phone.Do("tap \"Saved search\"");

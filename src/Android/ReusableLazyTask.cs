@@ -12,10 +12,8 @@ namespace com.lanvoto.app
 
 		/// <param name="init">Whether to create and run the task now</param>
 		/// <param name="name">The task's name in the log</param>
-		/// <param name="forceAsync">Must be true: the task factory always runs on the thread pool</param>
+		/// <param name="forceAsync">Has no effect: the task factory always runs on the thread pool</param>
 		public ReusableLazyTask(Func<Task> taskFactory, bool init = false, string name = null, bool enableLogging = false, bool forceAsync = true) {
-			if(!forceAsync)
-				throw new ArgumentException("ReusableLazyTask always runs its task factory on the thread pool", "forceAsync");
 			_enableLogging = enableLogging;
 			DebugName = name ?? typeof(ReusableLazyTask).Name;
 			_taskFactory = taskFactory;

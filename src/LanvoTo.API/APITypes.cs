@@ -9,7 +9,7 @@ namespace LanvoTo.API {
 		public const string Namespace = "http://schemas.lanvoto.com/api/2014";
 
 		public static string ToString(object obj, bool xmlDeclaration = true) {
-			return ToString(obj, new XmlWriterSettings(), xmlDeclaration);
+			return ToString(obj, null, xmlDeclaration);
 		}
 
 		public static string ToString(object obj, XmlWriterSettings settings, bool xmlDeclaration = true) {

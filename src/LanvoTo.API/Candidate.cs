@@ -6,8 +6,6 @@ namespace LanvoTo.API {
 	[DataContract(Namespace = APITypes.Namespace)]
 	public class Candidate {
 		[DataMember]
-		public string ID { get; set; }
-		[DataMember]
 		public string DisplayName { get; set; }
 		[DataMember]
 		public string EmailAddress { get; set; }
@@ -31,8 +29,6 @@ namespace LanvoTo.API {
 	public class SavedSearchMessage : Message {
 		[DataMember]
 		public string SavedSearchID { get; set; }
-		[DataMember]
-		public int JobCount { get; set; }
 	}
 
 	[CollectionDataContract(Namespace = APITypes.Namespace)]

@@ -57,16 +57,14 @@ namespace LanvoTo.API {
 		Task<WebInteropJob> GetJob(Uri url);
 		Task<WebInteropJobApplicationForm> GetApplicationForm(Uri url);
 		Task<JobApplicationForm> GetApplicationForm(IEnumerable<string> jobIDs);
-		/// <summary>Uploads a file for a form's file field; factory (if given) makes the HttpClient for this upload, e.g. with a progress handler.</summary>
-		Task<FormFieldFileValue> UploadFile(FormFileField field, string fileName, byte[] content, DefaultHttpClientFactory factory = null);
+		/// <summary>Uploads a file for a form's file field; factory makes the HttpClient for this upload, e.g. with a progress handler.</summary>
+		Task<FormFieldFileValue> UploadFile(FormFileField field, string fileName, byte[] content, DefaultHttpClientFactory factory);
 		Task<JobApplicationResult> Apply(JobApplicationForm form);
 	}
 
 	public class Client : IClient {
 		readonly Uri _baseAddress;
-		readonly DefaultHttpClientFactory _factory;
 		readonly Lazy<HttpClient> _http;
-		string _sessionID;
 		bool _candidateIsSigningIn;
 
 		/// <summary>
@@ -74,14 +72,9 @@ namespace LanvoTo.API {
 		/// one HttpClient that factory creates; the candidate's token is kept in settings.
 		/// </summary>
 		public Client(IClientSettings settings, DefaultHttpClientFactory factory, Uri baseAddress) {
-			if (settings == null)
-				throw new ArgumentNullException("settings");
-			if (baseAddress == null)
-				throw new ArgumentNullException("baseAddress");
 			Settings = settings;
-			_factory = factory ?? new DefaultHttpClientFactory();
 			_baseAddress = baseAddress.AbsoluteUri.EndsWith("/") ? baseAddress : new Uri(baseAddress.AbsoluteUri + "/");
-			_http = new Lazy<HttpClient>(() => _factory.CreateClient(new WebRequestParameters()));
+			_http = new Lazy<HttpClient>(() => factory.CreateClient(new WebRequestParameters()));
 			JobSearchService = new JobSearchService(this);
 			JobService = new JobService(this);
 			CountryService = new CountryService(this);
@@ -127,10 +120,8 @@ namespace LanvoTo.API {
 				handler(this, new PropertyChangedEventArgs(propertyName));
 		}
 
-		public async Task<string> GetSessionID() {
-			var id = await Call<string>("Client", "GetSessionID").ConfigureAwait(false);
-			_sessionID = id;
-			return id;
+		public Task<string> GetSessionID() {
+			return Call<string>("Client", "GetSessionID");
 		}
 
 		public Task<WebServiceVersion> GetCurrentVersion() {
@@ -241,12 +232,10 @@ namespace LanvoTo.API {
 			return Call<JobApplicationForm>("Client", "GetApplicationForm", ("jobIDs", new IDCollection(jobIDs)));
 		}
 
-		public async Task<FormFieldFileValue> UploadFile(FormFileField field, string fileName, byte[] content, DefaultHttpClientFactory factory = null) {
-			var args = new[] { ("fieldID", (object)field.ID), ("fileName", fileName), ("content", Convert.ToBase64String(content)) };
-			if (factory == null)
-				return await Call<FormFieldFileValue>("Client", "UploadFile", args).ConfigureAwait(false);
+		public async Task<FormFieldFileValue> UploadFile(FormFileField field, string fileName, byte[] content, DefaultHttpClientFactory factory) {
 			using (var http = factory.CreateClient(new WebRequestParameters { Timeout = TimeSpan.FromMinutes(5) })) {
-				return await Send<FormFieldFileValue>(http, CreateRequest("Client", "UploadFile", args)).ConfigureAwait(false);
+				var request = CreateRequest("Client", "UploadFile", new[] { ("fieldID", (object)field.ID), ("fileName", fileName), ("content", Convert.ToBase64String(content)) });
+				return await Send<FormFieldFileValue>(http, request).ConfigureAwait(false);
 			}
 		}
 
@@ -261,8 +250,6 @@ namespace LanvoTo.API {
 		HttpRequestMessage CreateRequest(string service, string method, (string Name, object Value)[] args) {
 			var request = new HttpRequestMessage(HttpMethod.Post, new Uri(_baseAddress, Wire.Path(service, method)));
 			request.Content = new StringContent(Wire.BuildCall(args), Encoding.UTF8, Wire.ContentType);
-			if (_sessionID != null)
-				request.Headers.Add(Wire.SessionHeader, _sessionID);
 			var token = Settings.UserToken;
 			if (token != null)
 				request.Headers.Add(Wire.TokenHeader, token);
@@ -311,18 +298,11 @@ namespace LanvoTo.API {
 			string message;
 			if (!Wire.TryReadError(body, out kind, out message)) {
 				message = "HTTP " + (int)response.StatusCode + " " + response.ReasonPhrase + " from " + request.RequestUri;
-				if (response.StatusCode == HttpStatusCode.Unauthorized)
-					kind = Wire.ErrorKind.SignInRequired;
-				else if (response.StatusCode == HttpStatusCode.NotFound)
-					kind = Wire.ErrorKind.NotFound;
-				else if (response.StatusCode == HttpStatusCode.BadRequest)
-					kind = Wire.ErrorKind.Invalid;
-				else
-					kind = Wire.ErrorKind.Failed;
+				kind = response.StatusCode == HttpStatusCode.Unauthorized ? Wire.ErrorKind.SignInRequired : Wire.ErrorKind.Failed;
 			}
 			if (kind == Wire.ErrorKind.SignInRequired)
 				return new CandidateSignInRequiredException(request, message);
-			return new APIRequestFailedException(request, response.StatusCode, kind, message);
+			return new APIRequestFailedException(request, message);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Net.Http;
 
 namespace LanvoTo.API {
@@ -18,20 +17,14 @@ namespace LanvoTo.API {
 
 	/// <summary>The server answered a call with an error.</summary>
 	public class APIRequestFailedException : APIRequestException {
-		public HttpStatusCode StatusCode { get; private set; }
-		public Wire.ErrorKind Kind { get; private set; }
-
-		public APIRequestFailedException(HttpRequestMessage request, HttpStatusCode statusCode, Wire.ErrorKind kind, string message)
-			: base(request, message) {
-			StatusCode = statusCode;
-			Kind = kind;
+		public APIRequestFailedException(HttpRequestMessage request, string message) : base(request, message) {
 		}
 	}
 
 	/// <summary>The call needs a signed-in candidate, and the server has none for this client.</summary>
 	public class CandidateSignInRequiredException : APIRequestFailedException {
 		public CandidateSignInRequiredException(HttpRequestMessage request, string message)
-			: base(request, HttpStatusCode.Unauthorized, Wire.ErrorKind.SignInRequired, message) {
+			: base(request, message) {
 		}
 	}
 }

@@ -68,10 +68,6 @@ namespace LanvoTo.API {
 
 	[DataContract(Namespace = APITypes.Namespace)]
 	public class FormTextField : FormField {
-		[DataMember]
-		public bool MultiLine { get; set; }
-		[DataMember]
-		public int? MaxLength { get; set; }
 	}
 
 	[DataContract(Namespace = APITypes.Namespace)]

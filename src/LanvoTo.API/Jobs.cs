@@ -64,8 +64,6 @@ namespace LanvoTo.API {
 	[DataContract(Namespace = APITypes.Namespace)]
 	public class Agency {
 		[DataMember]
-		public string ID { get; set; }
-		[DataMember]
 		public string Name { get; set; }
 	}
 
@@ -73,14 +71,10 @@ namespace LanvoTo.API {
 	public class AdvertisedLocation {
 		[DataMember]
 		public GeoEntity Entity { get; set; }
-		[DataMember]
-		public string Country { get; set; }
 	}
 
 	[DataContract(Namespace = APITypes.Namespace)]
 	public class GeoEntity {
-		[DataMember]
-		public string ID { get; set; }
 		[DataMember]
 		public string Name { get; set; }
 	}

@@ -13,7 +13,7 @@ namespace LanvoTo.API {
 	/// The wire format between LanvoTo.API's client and the job server.
 	/// A call is POST {base}/{Service}/{Method} with a body &lt;Call&gt;&lt;Arg name="..."&gt;...&lt;/Arg&gt;&lt;/Call&gt;:
 	/// an API object as its DataContract XML (APITypes), a scalar as text (XmlConvert), null as &lt;Arg name=".." null="true"/&gt;.
-	/// Headers: SessionHeader (from Client/GetSessionID, once the client has one), TokenHeader (the signed-in candidate's token).
+	/// Header: TokenHeader (the signed-in candidate's token).
 	/// Reply: 200 with WriteResult(result) (DataContract XML, scalars too; empty body for void),
 	/// or StatusCode(kind) with WriteError(kind, message). The server may set RequestIDHeader.
 	/// [C] = needs TokenHeader of a signed-in candidate, else SignInRequired.
@@ -58,7 +58,6 @@ namespace LanvoTo.API {
 	/// JobSearchValueLists/GetIndex() -> ValueListsIndex
 	/// </summary>
 	public static class Wire {
-		public const string SessionHeader = "X-LanvoTo-Session";
 		public const string TokenHeader = "X-LanvoTo-Token";
 		public const string RequestIDHeader = "X-LanvoTo-RequestID";
 		public const string ContentType = "application/xml";

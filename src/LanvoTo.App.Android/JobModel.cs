@@ -245,7 +245,7 @@ namespace com.lanvoto.app
                 return TaskHelpers.CompletedTask;
             newValue = DateTime.UtcNow;
             DateTime newValueLocal = newValue.Value;
-            return SQLiteData.Instance.InsertOrUpdateJobView(Job.PermanentID, newValueLocal).ContinueWith(t => {
+            return SQLiteData.Instance.SetJobViewedNow(Job.PermanentID, newValueLocal).ContinueWith(t => {
                 _lastViewedString = null;
                 JobAdditional.LastViewedUTC = newValueLocal;
             });

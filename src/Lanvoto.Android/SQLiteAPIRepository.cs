@@ -46,7 +46,7 @@ namespace com.lanvoto.app
 
 		public SQLiteAPIRepository (string dbName = DEFAULT_DBNAME)
 		{
-			DBName = dbName ?? DEFAULT_DBNAME;
+			DBName = dbName;
 			InitialiseDBTask = new Lazy<Task> (() => InitialiseDB ());
 		}
 		

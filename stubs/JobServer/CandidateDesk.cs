@@ -21,13 +21,6 @@ namespace JobServer {
 		class Upload {
 			public string FieldID;
 			public string FileName;
-			public byte[] Content;
-		}
-
-		class Application {
-			public string CandidateID;
-			public JobApplicationForm Form;
-			public DateTime AppliedUTC;
 		}
 
 		readonly Data _data;
@@ -35,18 +28,11 @@ namespace JobServer {
 		readonly Dictionary<string, CandidateRecord> _tokens = new Dictionary<string, CandidateRecord>();
 		readonly Dictionary<string, AndroidGCMRegistration> _pushRegistrations = new Dictionary<string, AndroidGCMRegistration>();
 		readonly Dictionary<string, Upload> _uploads = new Dictionary<string, Upload>();
-		readonly List<Application> _applications = new List<Application>();
 		int _nextID = 100;
 
 		public CandidateDesk(Data data, JobBoard board) {
 			_data = data;
 			_board = board;
-			foreach (var candidate in _data.Candidates) {
-				foreach (var message in candidate.Messages.OfType<SavedSearchMessage>()) {
-					var search = candidate.Searches.FirstOrDefault(s => s.ID == message.SavedSearchID);
-					message.JobCount = search != null ? _board.Matches(search).Count : 0;
-				}
-			}
 		}
 
 		public void AddRoutes(IDictionary<string, Func<Call, object>> routes) {
@@ -132,7 +118,6 @@ namespace JobServer {
 
 		static Candidate Details(CandidateRecord candidate) {
 			return new Candidate {
-				ID = candidate.ID,
 				DisplayName = candidate.Details["firstName"] + " " + candidate.Details["lastName"],
 				EmailAddress = candidate.Email
 			};
@@ -206,8 +191,7 @@ namespace JobServer {
 				ID = NewID("M"),
 				Text = string.Format(count == 1 ? "1 job matches your saved search \"{1}\"" : "{0} jobs match your saved search \"{1}\"", count, search.Name),
 				CreatedUTC = DateTime.UtcNow,
-				SavedSearchID = search.ID,
-				JobCount = count
+				SavedSearchID = search.ID
 			});
 		}
 		#endregion
@@ -229,8 +213,6 @@ namespace JobServer {
 				if (candidate != null && Attr(def, "candidate") != null)
 					candidate.Details.TryGetValue(Attr(def, "candidate"), out text);
 				field = new FormTextField {
-					MultiLine = (bool?)def.Attribute("multiLine") ?? false,
-					MaxLength = (int?)def.Attribute("maxLength"),
 					Value = text != null ? new FormFieldTextValue { Text = text } : null
 				};
 				break;
@@ -294,7 +276,7 @@ namespace JobServer {
 			if (bytes.Length > MaxUploadBytes)
 				throw new ApiException(Wire.ErrorKind.Invalid, "The file is larger than 2 MB.");
 			var id = NewID("U");
-			_uploads[id] = new Upload { FieldID = fieldID, FileName = fileName, Content = bytes };
+			_uploads[id] = new Upload { FieldID = fieldID, FileName = fileName };
 			return new FormFieldFileValue { ID = id, FileName = fileName };
 		}
 
@@ -392,7 +374,6 @@ namespace JobServer {
 			if (!ok || errors.Count > 0)
 				return new JobApplicationResult { Success = false, ApplicationForm = form };
 
-			_applications.Add(new Application { CandidateID = candidate != null ? candidate.ID : null, Form = form, AppliedUTC = DateTime.UtcNow });
 			Console.WriteLine("Application received for {0} from {1}", string.Join(", ", form.JobIDs), candidate != null ? candidate.Email : "a guest");
 			if (candidate != null) {
 				candidate.Basket.RemoveAll(id => form.JobIDs.Contains(id, StringComparer.OrdinalIgnoreCase));

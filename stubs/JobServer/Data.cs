@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using LanvoTo.API;
@@ -26,7 +25,6 @@ namespace JobServer {
 	}
 
 	public class CandidateRecord {
-		public string ID;
 		public string Password;
 		public Dictionary<string, string> Details = new Dictionary<string, string>();
 		public IDCollection Basket = new IDCollection();
@@ -39,9 +37,7 @@ namespace JobServer {
 	}
 
 	public class Data {
-		public string Version;
 		public string PermalinkFormat;
-		public string ConfigTimestamp;
 		public CountryCollection Countries = new CountryCollection();
 		public Dictionary<string, string> CountryCodes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		public Dictionary<string, string> CountryCurrencies = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -63,9 +59,7 @@ namespace JobServer {
 			var root = XDocument.Load(path).Root;
 			var now = DateTime.UtcNow;
 			var data = new Data {
-				Version = (string)root.Attribute("version"),
 				PermalinkFormat = (string)root.Attribute("permalink"),
-				ConfigTimestamp = File.GetLastWriteTimeUtc(path).ToString("o", CultureInfo.InvariantCulture),
 				Form = root.Element("Form")
 			};
 			foreach (var e in root.Element("Currencies").Elements()) {
@@ -177,11 +171,11 @@ namespace JobServer {
 				DatePosted = now.AddDays(-(double)e.Attribute("age")).AddMinutes(-Jobs.Count),
 				JobType = (string)e.Attribute("type"),
 				Industries = Ids(e, "industries"),
-				AdvertisedLocation = new AdvertisedLocation { Entity = new GeoEntity { ID = place.Country + "-" + place.Name.Replace(" ", ""), Name = place.Name }, Country = place.Country },
+				AdvertisedLocation = new AdvertisedLocation { Entity = new GeoEntity { Name = place.Name } },
 				Salary = SalaryText(record),
 				Start = (string)e.Attribute("start"),
 				Duration = (string)e.Attribute("duration"),
-				Agency = new Agency { ID = new string(recruiter.Where(char.IsLetterOrDigit).ToArray()), Name = recruiter },
+				Agency = new Agency { Name = recruiter },
 				RecruiterName = recruiter,
 				AdvertiserName = (string)e.Attribute("advertiser"),
 				AdvertiserReference = (string)e.Attribute("ref"),
@@ -206,7 +200,6 @@ namespace JobServer {
 
 		CandidateRecord LoadCandidate(XElement e, DateTime now) {
 			var candidate = new CandidateRecord {
-				ID = "C" + (Candidates.Count + 1),
 				Password = (string)e.Attribute("password"),
 				Basket = Ids(e, "basket") ?? new IDCollection()
 			};

@@ -1,25 +1,21 @@
 // Stand-in for the job board's public services: core data, job search, jobs, geolocation, web links, version.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using LanvoTo.API;
 
 namespace JobServer {
 	public class JobBoard {
 		const double EarthRadiusMiles = 3958.8;
 		readonly Data _data;
-		readonly HashSet<string> _sessions = new HashSet<string>();
 
 		public JobBoard(Data data) {
 			_data = data;
 		}
 
 		public void AddRoutes(IDictionary<string, Func<Call, object>> routes) {
-			routes[Wire.Path("Client", "GetSessionID")] = c => NewSession();
-			routes[Wire.Path("Client", "GetCurrentVersion")] = c => GetVersion();
+			routes[Wire.Path("Client", "GetSessionID")] = c => Guid.NewGuid().ToString("N");
+			routes[Wire.Path("Client", "GetCurrentVersion")] = c => new WebServiceVersion();
 			routes[Wire.Path("Client", "GeoLocate")] = c => GeoLocate(c.Arg<double>("latitude"), c.Arg<double>("longitude"), c.Arg<string>("countryCode"));
 			routes[Wire.Path("Client", "GetJobFromUrl")] = c => {
 				var job = JobFromUrl(c.Arg<string>("url"));
@@ -42,21 +38,6 @@ namespace JobServer {
 			if (value == null)
 				throw new ApiException(Wire.ErrorKind.Invalid, "Missing argument: " + name);
 			return value;
-		}
-
-		string NewSession() {
-			var id = Guid.NewGuid().ToString("N");
-			_sessions.Add(id);
-			return id;
-		}
-
-		WebServiceVersion GetVersion() {
-			var assembly = Assembly.GetExecutingAssembly().Location;
-			return new WebServiceVersion {
-				CodeVersion = _data.Version,
-				CodeTimestamp = File.GetLastWriteTimeUtc(assembly).ToString("o", CultureInfo.InvariantCulture),
-				ConfigTimestamp = _data.ConfigTimestamp
-			};
 		}
 
 		public JobRecord FindJob(string id) {

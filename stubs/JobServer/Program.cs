@@ -21,7 +21,6 @@ namespace JobServer {
 
 	public class Call {
 		public IDictionary<string, XElement> Args;
-		public string Session;
 		public string Token;
 
 		public T Arg<T>(string name) {
@@ -81,7 +80,6 @@ namespace JobServer {
 					text = reader.ReadToEnd();
 				var call = new Call {
 					Args = Wire.ReadArgs(text),
-					Session = context.Request.Headers[Wire.SessionHeader],
 					Token = context.Request.Headers[Wire.TokenHeader]
 				};
 				lock (_lock)

@@ -55,6 +55,14 @@ namespace LanvoTo.Tests.Harness {
 			return Do("show");
 		}
 
+		/// <summary>Signs in the job server's candidate on the Candidate screen.</summary>
+		public void SignIn() {
+			Do("tap \"My profile\"");
+			Do("type txtEmail jane.doe@example.com");
+			Do("type txtPassword Passw0rd!");
+			Do("tap btnLogin");
+		}
+
 		string ReadResult() {
 			var sb = new StringBuilder();
 			var read = Task.Run(() => {

@@ -6,11 +6,6 @@ namespace com.lanvoto.app.Fragments
 {
 	public class BaseDialogFragment : DialogFragment
 	{
-		protected IClientSettings ClientSettings
-		{
-			get { return APIClient.ClientSettings; }
-		}
-
 		protected IClient Client
 		{
 			get { return APIClient.Client; }

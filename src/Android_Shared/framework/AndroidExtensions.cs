@@ -52,9 +52,7 @@ namespace com.lanvoto.app
 			return RXResourceLookup.Replace(text, m =>
 				{
 					var field = typeof(Resource.String).GetField(m.Groups[1].Value, BindingFlags.Public | BindingFlags.Static);
-					if (field == null)
-						return Resource.GetNamedString(m.Groups[1].Value) ?? m.Value;
-					return resources.GetString((int)field.GetValue(null));
+					return field == null ? m.Value : resources.GetString((int)field.GetValue(null));
 				});
 		}
 

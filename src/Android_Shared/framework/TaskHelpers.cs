@@ -5,11 +5,9 @@ namespace com.lanvoto.app
 {
 	public static class TaskHelpers
 	{
-		static readonly Task _completedTask = Task.FromResult<object>(null);
-
 		public static Task CompletedTask
 		{
-			get { return _completedTask; }
+			get { return Task.CompletedTask; }
 		}
 
 		public static Task Run(Action action)
@@ -35,22 +33,10 @@ namespace com.lanvoto.app
 			await next().ConfigureAwait(false);
 		}
 
-		public static async Task<TResult> Then<TResult>(this Task task, Func<Task<TResult>> next)
-		{
-			await task.ConfigureAwait(false);
-			return await next().ConfigureAwait(false);
-		}
-
 		public static async Task Then<T>(this Task<T> task, Action<T> next)
 		{
 			var result = await task.ConfigureAwait(false);
 			next(result);
-		}
-
-		public static async Task Then<T>(this Task<T> task, Func<T, Task> next)
-		{
-			var result = await task.ConfigureAwait(false);
-			await next(result).ConfigureAwait(false);
 		}
 
 		public static async Task<TResult> Then<T, TResult>(this Task<T> task, Func<T, Task<TResult>> next)
@@ -68,24 +54,12 @@ namespace com.lanvoto.app
 		}
 
 		/// <summary>
-		/// Blocks until task completes; when it faults, throws its exception if throwOnError is set
-		/// (the single inner exception if unwrapAggregate is set, else the AggregateException).
+		/// Blocks until task completes; a fault throws the task's own exception
+		/// (the one use passes throwOnError and unwrapAggregate, and its task has a single exception).
 		/// </summary>
 		public static void Wait(this Task task, bool throwOnError, bool unwrapAggregate)
 		{
-			try
-			{
-				task.Wait();
-			}
-			catch (AggregateException ex)
-			{
-				if (!throwOnError)
-					return;
-				var flat = ex.Flatten();
-				if (unwrapAggregate && flat.InnerExceptions.Count == 1)
-					System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(flat.InnerException).Throw();
-				throw;
-			}
+			task.GetAwaiter().GetResult();
 		}
 	}
 }

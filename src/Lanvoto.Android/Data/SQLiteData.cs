@@ -93,27 +93,6 @@ namespace com.lanvoto.app
             }
         }
 
-        public async Task InsertOrUpdateJobView(string permanentID, DateTime? viewedDate = null)
-        {
-            var connection = await this.GetConnection();
-
-            viewedDate = viewedDate ?? DateTime.UtcNow;
-
-            var jobView = await connection.FindAsync<JobView>(jv => jv.PermanentID == permanentID);
-            if (jobView == null)
-            {
-                await connection.InsertAsync(new JobView() {
-                    PermanentID = permanentID,
-                    LastViewedUTC = viewedDate.Value.Ticks
-                });
-            }
-            else
-            {
-                jobView.LastViewedUTC = viewedDate.Value.Ticks;
-                await connection.UpdateAsync(jobView);
-            }
-        }
-
         public Task<JobView> GetJobView(string permanentID)
         {
             return GetConnection().Then(c => c.FindAsync<JobView>(jv => jv.PermanentID == permanentID));

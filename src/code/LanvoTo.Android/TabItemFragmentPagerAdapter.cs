@@ -23,8 +23,6 @@ namespace com.lanvoto.app
         public TabItemFragmentPagerAdapter(Context context, FragmentManager fragmentManager, params TabItem[] tabs)
             : base(fragmentManager)
         {
-            context.ThrowIfNull("context");
-            tabs.ThrowIfNull("tabs");
             _context = context;
             _tabs = tabs;
             UpdateVisibleTabs();

@@ -72,10 +72,6 @@ namespace Android.App {
 			get { return finishing; }
 		}
 
-		public bool IsDestroyed {
-			get { return State == ActivityState.Destroyed; }
-		}
-
 		public Application Application {
 			get { return (Application)Application.Context; }
 		}

@@ -135,14 +135,6 @@ namespace Android.App {
 				return SetButton(1, context.GetString(textId), handler);
 			}
 
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) {
-				return SetButton(2, text, handler);
-			}
-
-			public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) {
-				return SetButton(2, context.GetString(textId), handler);
-			}
-
 			public AlertDialog Create() {
 				var dialog = new AlertDialog(context);
 				dialog.SetTitle(title);

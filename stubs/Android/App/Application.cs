@@ -38,8 +38,5 @@ namespace Android.App {
 
 		public virtual void OnCreate() {
 		}
-
-		public virtual void OnTerminate() {
-		}
 	}
 }

@@ -29,7 +29,6 @@ namespace Android.App {
 		public string DataPath { get; set; }
 		public string DataPathPattern { get; set; }
 		public string DataPathPrefix { get; set; }
-		public string DataMimeType { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
@@ -55,6 +54,5 @@ namespace Android.Runtime {
 	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
 	public sealed partial class PreserveAttribute : Attribute {
 		public bool AllMembers { get; set; }
-		public bool Conditional { get; set; }
 	}
 }

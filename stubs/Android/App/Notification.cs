@@ -12,14 +12,6 @@ namespace Android.App {
 		AutoCancel = 0x10
 	}
 
-	[Flags]
-	public enum NotificationDefaults {
-		Sound = 1,
-		Vibrate = 2,
-		Lights = 4,
-		All = -1
-	}
-
 	public partial class Notification : Java.Lang.Object {
 		public string Title { get; set; }
 		public string Text { get; set; }
@@ -27,7 +19,6 @@ namespace Android.App {
 		public PendingIntent ContentIntent { get; set; }
 		public NotificationFlags Flags { get; set; }
 		public Android.Net.Uri Sound { get; set; }
-		public NotificationDefaults Defaults { get; set; }
 		public IList<Action> Actions { get; } = new List<Action>();
 
 		public partial class Action : Java.Lang.Object {
@@ -85,17 +76,14 @@ namespace Android.App {
 	public sealed partial class PendingIntent : Java.Lang.Object {
 		enum Kind {
 			Activity,
-			Service,
-			Broadcast
+			Service
 		}
 
 		readonly Kind kind;
-		readonly Context context;
 		readonly Intent intent;
 
-		PendingIntent(Kind kind, Context context, Intent intent) {
+		PendingIntent(Kind kind, Intent intent) {
 			this.kind = kind;
-			this.context = context;
 			this.intent = new Intent(intent);
 		}
 
@@ -104,15 +92,11 @@ namespace Android.App {
 		}
 
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) {
-			return new PendingIntent(Kind.Activity, context, intent);
+			return new PendingIntent(Kind.Activity, intent);
 		}
 
 		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) {
-			return new PendingIntent(Kind.Service, context, intent);
-		}
-
-		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) {
-			return new PendingIntent(Kind.Broadcast, context, intent);
+			return new PendingIntent(Kind.Service, intent);
 		}
 
 		public void Send() {
@@ -122,9 +106,6 @@ namespace Android.App {
 				break;
 			case Kind.Service:
 				ServiceManager.StartService(intent);
-				break;
-			case Kind.Broadcast:
-				ServiceManager.SendBroadcast(context, intent);
 				break;
 			}
 		}

@@ -40,12 +40,6 @@ namespace Android.App {
 
 		public virtual void OnDestroy() {
 		}
-
-		public abstract IBinder OnBind(Intent intent);
-
-		public void StopSelf() {
-			ServiceManager.Stop(this);
-		}
 	}
 
 	// Runs each intent's OnHandleIntent, one at a time, on a worker thread of its own.
@@ -60,10 +54,6 @@ namespace Android.App {
 		}
 
 		protected IntentService(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) {
-		}
-
-		public override IBinder OnBind(Intent intent) {
-			return null;
 		}
 
 		public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) {

@@ -9,14 +9,12 @@ using Android.Runtime;
 
 namespace Android.Content {
 	public abstract partial class Context : Java.Lang.Object {
-		public const string ActivityService = "activity";
 		public const string AlarmService = "alarm";
 		public const string ConnectivityService = "connectivity";
 		public const string InputMethodService = "input_method";
 		public const string LayoutInflaterService = "layout_inflater";
 		public const string LocationService = "location";
 		public const string NotificationService = "notification";
-		public const string VibratorService = "vibrator";
 
 		protected Context() {
 		}
@@ -42,10 +40,6 @@ namespace Android.Content {
 
 		public string GetString(int resId, params Java.Lang.Object[] formatArgs) {
 			return Resources.GetString(resId, formatArgs);
-		}
-
-		public string GetText(int resId) {
-			return Resources.GetText(resId);
 		}
 
 		public virtual Java.Lang.Object GetSystemService(string name) {

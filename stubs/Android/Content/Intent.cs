@@ -110,11 +110,6 @@ namespace Android.Content {
 			return this;
 		}
 
-		public Intent SetFlags(ActivityFlags flags) {
-			Flags = flags;
-			return this;
-		}
-
 		public Intent AddCategory(string category) {
 			if (!categories.Contains(category))
 				categories.Add(category);
@@ -156,13 +151,6 @@ namespace Android.Content {
 			return this;
 		}
 
-		public Intent PutExtras(Bundle src) {
-			if (src != null)
-				foreach (var kv in src.Map)
-					Put(kv.Key, kv.Value);
-			return this;
-		}
-
 		internal Intent PutParcelable(string name, Java.Lang.Object value) {
 			Put(name, value);
 			return this;
@@ -185,20 +173,12 @@ namespace Android.Content {
 			return extras == null ? defaultValue : extras.GetInt(name, defaultValue);
 		}
 
-		public long GetLongExtra(string name, long defaultValue) {
-			return extras == null ? defaultValue : extras.GetLong(name, defaultValue);
-		}
-
 		public bool GetBooleanExtra(string name, bool defaultValue) {
 			return extras == null ? defaultValue : extras.GetBoolean(name, defaultValue);
 		}
 
 		public string[] GetStringArrayExtra(string name) {
 			return extras == null ? null : extras.GetStringArray(name);
-		}
-
-		public Bundle GetBundleExtra(string name) {
-			return extras == null ? null : extras.GetValue(name) as Bundle;
 		}
 
 		internal Intent GetIntentExtra(string name) {

@@ -21,10 +21,6 @@ namespace Android.Host {
 			get { return stack.Count == 0 ? null : stack[stack.Count - 1]; }
 		}
 
-		public static IList<Activity> Stack {
-			get { return stack.AsReadOnly(); }
-		}
-
 		internal static PackageManager PackageManager {
 			get {
 				if (packageManager == null)

@@ -1,11 +1,11 @@
-// Host side of the Android stand-in: the options menu an activity fills in OnCreateOptionsMenu, listed and chosen from the console.
+// Host side of the Android stand-in: the options menu an activity fills in OnCreateOptionsMenu, listed and chosen from the console (and the items of a context menu).
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Views;
 
 namespace Android.Host {
-	sealed class OptionsMenu : Java.Lang.Object, IMenu {
+	class OptionsMenu : Java.Lang.Object, IMenu {
 		readonly Context context;
 
 		public OptionsMenu(Context context) {

@@ -183,11 +183,6 @@ namespace Android.Host {
 
 		static bool exited;
 
-		// The app's process ended (Java.Lang.JavaSystem.Exit): nothing more runs on its UI thread.
-		public static bool HasExited {
-			get { return exited; }
-		}
-
 		public static void Exit(int status) {
 			lock (gate) {
 				exited = true;

@@ -88,7 +88,7 @@ namespace Android.Host {
 				Android.App.Application.Current = new Android.App.Application();
 				Android.App.Application.Current.OnCreate();
 				ActivityManager.StartActivity(Android.App.Application.Context, start, -1);
-			}, ref exited);
+			});
 			Phone.WaitForIdle(IdleTimeout);
 			if (exited)
 				return Restart(args);
@@ -106,7 +106,7 @@ namespace Android.Host {
 				if (line == "quit")
 					return 0;
 				try {
-					Execute(line, output, ref exited);
+					Execute(line, output);
 				} catch (Exception e) {
 					output.WriteLine("error: " + e.Message);
 				}
@@ -138,13 +138,12 @@ namespace Android.Host {
 			return next.ToArray();
 		}
 
-		static void Run(Action a, ref bool exited) {
+		static void Run(Action a) {
 			try {
 				Phone.Invoke(a);
 			} catch (ProcessExit) {
 			} catch (Exception e) {
-				if (!(e is ProcessExit))
-					Phone.ReportCrash(e);
+				Phone.ReportCrash(e);
 			}
 		}
 
@@ -197,7 +196,7 @@ namespace Android.Host {
 			return intent;
 		}
 
-		// Extras from text: true/false become booleans, whole numbers ints, a,b,c (with commas) string arrays, anything else strings.
+		// Extras from text: true/false become booleans, whole numbers ints, anything else strings.
 		static void PutExtra(Intent intent, string key, string value) {
 			int n;
 			if (value == "true" || value == "false")
@@ -208,7 +207,7 @@ namespace Android.Host {
 				intent.PutExtra(key, value);
 		}
 
-		static void Execute(string line, TextWriter output, ref bool exited) {
+		static void Execute(string line, TextWriter output) {
 			string[] words = line.Split(new[] { ' ' }, 2);
 			string cmd = words[0];
 			string rest = words.Length > 1 ? words[1].Trim() : "";
@@ -222,7 +221,7 @@ namespace Android.Host {
 			case "wait":
 				return;
 			case "back":
-				Run(ActivityManager.Back, ref exited);
+				Run(ActivityManager.Back);
 				return;
 			case "network":
 				if (rest != "on" && rest != "off")
@@ -242,20 +241,20 @@ namespace Android.Host {
 			case "prefs":
 				foreach (var file in SharedPreferencesFile.Opened)
 					foreach (var kv in file.All)
-						output.WriteLine("pref: " + file.Name + " " + kv.Key + "=" + Bundle_Show(kv.Value));
+						output.WriteLine("pref: " + file.Name + " " + kv.Key + "=" + Android.OS.Bundle.Show(kv.Value));
 				return;
 			case "notifications":
 				foreach (var kv in SystemServices.Notifications.Active)
 					output.WriteLine("notification: " + kv.Key + " " + kv.Value.Title + " " + kv.Value.Text + (kv.Value.Actions.Count > 0 ? " [" + string.Join(", ", kv.Value.Actions.Select(x => x.Title)) + "]" : "") + (kv.Value.Sound != null ? " sound: " + kv.Value.Sound : ""));
 				return;
 			case "notification":
-				FireNotification(rest, ref exited);
+				FireNotification(rest);
 				return;
 			case "push":
 				Push(rest);
 				return;
 			case "menu":
-				Menu(rest, output, ref exited);
+				Menu(rest, output);
 				return;
 			}
 			string[] targetAndArg = SplitTarget(rest);
@@ -263,20 +262,20 @@ namespace Android.Host {
 			if (target.Length == 0)
 				throw new ArgumentException("unknown command or missing target: " + line);
 			View view = null;
-			Run(() => view = Find(target), ref exited);
+			Run(() => view = Find(target));
 			if (view == null)
 				throw new ArgumentException("no visible view " + target);
 			switch (cmd) {
 			case "tap":
-				Run(() => TapTarget(view).PerformClick(), ref exited);
+				Run(() => TapTarget(view).PerformClick());
 				break;
 			case "longtap":
-				Run(() => view.PerformLongClick(), ref exited);
+				Run(() => view.PerformLongClick());
 				break;
 			case "type":
 				if (!(view is TextView))
 					throw new ArgumentException(target + " is not a text field");
-				Run(() => ((TextView)view).Text = arg, ref exited);
+				Run(() => ((TextView)view).Text = arg);
 				break;
 			case "check":
 				if (!(view is CompoundButton))
@@ -287,11 +286,11 @@ namespace Android.Host {
 						box.Checked = arg == "on";
 					else
 						box.Toggle();
-				}, ref exited);
+				});
 				break;
 			case "pick":
 			case "longpick":
-				Pick(view, arg, cmd == "longpick", ref exited);
+				Pick(view, arg, cmd == "longpick");
 				break;
 			case "slide": {
 				var drag = view.GetType().GetMethod("Drag", new[] { typeof(float), typeof(float) });
@@ -299,7 +298,7 @@ namespace Android.Host {
 				if (drag == null || values.Length != 2)
 					throw new ArgumentException("slide <range slider> <low> <high>");
 				float low = float.Parse(values[0], CultureInfo.InvariantCulture), high = float.Parse(values[1], CultureInfo.InvariantCulture);
-				Run(() => drag.Invoke(view, new object[] { low, high }), ref exited);
+				Run(() => drag.Invoke(view, new object[] { low, high }));
 				break;
 			}
 			case "scroll": {
@@ -307,23 +306,19 @@ namespace Android.Host {
 				int position;
 				if (list == null || !int.TryParse(arg, out position))
 					throw new ArgumentException("scroll <list> <position>");
-				Run(() => list.SetSelection(position), ref exited);
+				Run(() => list.SetSelection(position));
 				break;
 			}
 			case "swipe": {
 				var pager = view as Android.Support.V4.View.ViewPager;
 				if (pager == null || (arg != "left" && arg != "right"))
 					throw new ArgumentException("swipe <pager> left|right (left shows the next page)");
-				Run(() => pager.SetCurrentItem(pager.CurrentItem + (arg == "left" ? 1 : -1), true), ref exited);
+				Run(() => pager.SetCurrentItem(pager.CurrentItem + (arg == "left" ? 1 : -1), true));
 				break;
 			}
 			default:
 				throw new ArgumentException("unknown command " + cmd + " (" + Help + ")");
 			}
-		}
-
-		static string Bundle_Show(object v) {
-			return Convert.ToString(v is bool b ? (b ? "true" : "false") : v, CultureInfo.InvariantCulture);
 		}
 
 		// "<target> <rest>" where a quoted target may hold spaces.
@@ -382,7 +377,7 @@ namespace Android.Host {
 			return view;
 		}
 
-		static void Pick(View view, string arg, bool longPick, ref bool exited) {
+		static void Pick(View view, string arg, bool longPick) {
 			var list = view as AdapterView;
 			if (list == null)
 				throw new ArgumentException("not a list or spinner");
@@ -413,20 +408,19 @@ namespace Android.Host {
 				}
 				var rowView = list.GetRow(p, false);
 				long id = list.RawAdapter.GetItemId(p);
-				int headers = list is ListView ? ((ListView)list).HeaderViewsCount : 0;
 				if (longPick)
-					list.PerformItemLongClick(rowView, p + headers, id);
+					list.PerformItemLongClick(rowView, p, id);
 				else
-					list.PerformItemClick(rowView, p + headers, id);
-			}, ref exited);
+					list.PerformItemClick(rowView, p, id);
+			});
 		}
 
-		static void Menu(string title, TextWriter output, ref bool exited) {
+		static void Menu(string title, TextWriter output) {
 			var top = ActivityManager.Top;
 			if (top == null)
 				throw new InvalidOperationException("no activity");
 			var menu = new OptionsMenu(top);
-			Run(() => top.PerformCreateOptionsMenu(menu), ref exited);
+			Run(() => top.PerformCreateOptionsMenu(menu));
 			if (title.Length == 0) {
 				foreach (var item in menu.Items)
 					output.WriteLine("menu: " + item.TitleFormatted + (item.IsEnabled ? "" : " [disabled]"));
@@ -437,10 +431,10 @@ namespace Android.Host {
 			var chosen = menu.Items.FirstOrDefault(i => string.Equals(i.TitleFormatted, title, StringComparison.OrdinalIgnoreCase));
 			if (chosen == null)
 				throw new ArgumentException("no menu item " + title);
-			Run(() => top.OnOptionsItemSelected(chosen), ref exited);
+			Run(() => top.OnOptionsItemSelected(chosen));
 		}
 
-		static void FireNotification(string rest, ref bool exited) {
+		static void FireNotification(string rest) {
 			var parts = SplitTarget(rest);
 			int id;
 			if (!int.TryParse(parts[0], out id))
@@ -461,7 +455,7 @@ namespace Android.Host {
 			if ((n.Flags & NotificationFlags.AutoCancel) != 0 && parts[1].Length == 0)
 				manager.Cancel(id);
 			if (pi != null)
-				Run(pi.Send, ref exited);
+				Run(pi.Send);
 		}
 
 		// A GCM message: broadcast to the app's receivers like Google Play services would.

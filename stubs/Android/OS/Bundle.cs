@@ -19,16 +19,8 @@ namespace Android.OS {
 			get { return map; }
 		}
 
-		public bool IsEmpty {
-			get { return map.Count == 0; }
-		}
-
 		public bool ContainsKey(string key) {
 			return map.ContainsKey(key);
-		}
-
-		public ICollection<string> KeySet() {
-			return map.Keys.ToList();
 		}
 
 		public void Remove(string key) {
@@ -60,10 +52,6 @@ namespace Android.OS {
 		}
 
 		public void PutLong(string key, long value) {
-			map[key] = value;
-		}
-
-		public void PutBoolean(string key, bool value) {
 			map[key] = value;
 		}
 

@@ -207,7 +207,6 @@ namespace Android.Preferences {
 
 	public partial class PreferenceActivity : Activity {
 		readonly List<Preference> preferences = new List<Preference>();
-		readonly List<int> resources = new List<int>();
 
 		public PreferenceActivity() {
 		}
@@ -218,7 +217,6 @@ namespace Android.Preferences {
 		public void AddPreferencesFromResource(int preferencesResId) {
 			string name = ResourceTable.GetEntryName(preferencesResId);
 			var root = XDocument.Load(Path.Combine(ResourceTable.ResourcesDirectory, "xml", name + ".xml")).Root;
-			resources.Add(preferencesResId);
 			Add(root);
 			Rebuild();
 		}

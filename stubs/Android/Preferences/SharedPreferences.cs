@@ -21,10 +21,8 @@ namespace Android.Content {
 		ISharedPreferencesEditor PutString(string key, string value);
 		ISharedPreferencesEditor PutInt(string key, int value);
 		ISharedPreferencesEditor PutLong(string key, long value);
-		ISharedPreferencesEditor PutFloat(string key, float value);
 		ISharedPreferencesEditor PutBoolean(string key, bool value);
 		ISharedPreferencesEditor Remove(string key);
-		ISharedPreferencesEditor Clear();
 		bool Commit();
 		void Apply();
 	}
@@ -35,7 +33,6 @@ namespace Android.Content {
 		string GetString(string key, string defValue);
 		int GetInt(string key, int defValue);
 		long GetLong(string key, long defValue);
-		float GetFloat(string key, float defValue);
 		bool GetBoolean(string key, bool defValue);
 		ISharedPreferencesEditor Edit();
 		void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
@@ -69,7 +66,6 @@ namespace Android.Preferences {
 					case "string": values[key] = e.Value; break;
 					case "int": values[key] = int.Parse(v, CultureInfo.InvariantCulture); break;
 					case "long": values[key] = long.Parse(v, CultureInfo.InvariantCulture); break;
-					case "float": values[key] = float.Parse(v, CultureInfo.InvariantCulture); break;
 					case "boolean": values[key] = v == "true"; break;
 					}
 				}
@@ -138,10 +134,6 @@ namespace Android.Preferences {
 			return Get(key, defValue);
 		}
 
-		public float GetFloat(string key, float defValue) {
-			return Get(key, defValue);
-		}
-
 		public bool GetBoolean(string key, bool defValue) {
 			return Get(key, defValue);
 		}
@@ -169,7 +161,7 @@ namespace Android.Preferences {
 					if (v is string s)
 						root.Add(new XElement("string", new XAttribute("name", kv.Key), s));
 					else
-						root.Add(new XElement(v is int ? "int" : v is long ? "long" : v is float ? "float" : "boolean",
+						root.Add(new XElement(v is int ? "int" : v is long ? "long" : "boolean",
 							new XAttribute("name", kv.Key), new XAttribute("value", v is bool b ? (b ? "true" : "false") : Convert.ToString(v, CultureInfo.InvariantCulture))));
 				}
 			}
@@ -177,13 +169,9 @@ namespace Android.Preferences {
 			new XDocument(root).Save(path);
 		}
 
-		void Apply(Dictionary<string, object> changes, HashSet<string> removed, bool clear) {
+		void Apply(Dictionary<string, object> changes, HashSet<string> removed) {
 			var changed = new List<string>();
 			lock (values) {
-				if (clear) {
-					changed.AddRange(values.Keys);
-					values.Clear();
-				}
 				foreach (var key in removed)
 					if (values.Remove(key))
 						changed.Add(key);
@@ -213,7 +201,6 @@ namespace Android.Preferences {
 			readonly SharedPreferencesFile file;
 			readonly Dictionary<string, object> changes = new Dictionary<string, object>();
 			readonly HashSet<string> removed = new HashSet<string>();
-			bool clear;
 
 			public Editor(SharedPreferencesFile file) {
 				this.file = file;
@@ -242,10 +229,6 @@ namespace Android.Preferences {
 				return Put(key, value);
 			}
 
-			public ISharedPreferencesEditor PutFloat(string key, float value) {
-				return Put(key, value);
-			}
-
 			public ISharedPreferencesEditor PutBoolean(string key, bool value) {
 				return Put(key, value);
 			}
@@ -254,13 +237,8 @@ namespace Android.Preferences {
 				return Put(key, null);
 			}
 
-			public ISharedPreferencesEditor Clear() {
-				clear = true;
-				return this;
-			}
-
 			public bool Commit() {
-				file.Apply(changes, removed, clear);
+				file.Apply(changes, removed);
 				return true;
 			}
 

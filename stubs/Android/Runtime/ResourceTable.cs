@@ -151,11 +151,6 @@ namespace Android.Runtime {
 			return name.StartsWith("android:") ? name.Substring(8) : name;
 		}
 
-		public static string GetTypeName(int id) {
-			string name = GetName(id);
-			return name == null ? null : name.Substring(0, name.IndexOf('/'));
-		}
-
 		// "@string/x", "@android:string/ok" and "?..." references to their text; any other value unchanged.
 		public static string ResolveText(Context ctx, string value) {
 			if (string.IsNullOrEmpty(value) || value[0] != '@')

@@ -12,9 +12,8 @@ using Android.Views;
 namespace Android.Support.V4.View {
 	public abstract partial class PagerAdapter : Java.Lang.Object {
 		public const int PositionUnchanged = -1;
-		public const int PositionNone = -2;
 
-		readonly List<DataSetObserver> observers = new List<DataSetObserver> ();
+		readonly DataSetObservable observers = new DataSetObservable ();
 
 		public PagerAdapter () {
 		}
@@ -57,21 +56,15 @@ namespace Android.Support.V4.View {
 		}
 
 		public virtual void NotifyDataSetChanged () {
-			DataSetObserver[] current;
-			lock (observers)
-				current = observers.ToArray ();
-			foreach (var observer in current)
-				observer.OnChanged ();
+			observers.Notify (o => o.OnChanged ());
 		}
 
 		public virtual void RegisterDataSetObserver (DataSetObserver observer) {
-			lock (observers)
-				observers.Add (observer);
+			observers.Register (observer);
 		}
 
 		public virtual void UnregisterDataSetObserver (DataSetObserver observer) {
-			lock (observers)
-				observers.Remove (observer);
+			observers.Unregister (observer);
 		}
 	}
 
@@ -82,18 +75,6 @@ namespace Android.Support.V4.View {
 			}
 
 			public int Position { get; private set; }
-		}
-
-		public class PageScrolledEventArgs : EventArgs {
-			public PageScrolledEventArgs (int position, float positionOffset, int positionOffsetPixels) {
-				Position = position;
-				PositionOffset = positionOffset;
-				PositionOffsetPixels = positionOffsetPixels;
-			}
-
-			public int Position { get; private set; }
-			public float PositionOffset { get; private set; }
-			public int PositionOffsetPixels { get; private set; }
 		}
 
 		class Observer : DataSetObserver {
@@ -111,7 +92,8 @@ namespace Android.Support.V4.View {
 		PagerAdapter adapter;
 		Observer observer;
 		int currentItem;
-		int offscreenPageLimit = 1;
+		// Pages kept on either side of the current one (the default OffscreenPageLimit).
+		const int offscreenPageLimit = 1;
 		bool firstLayout = true;
 		bool layoutPending;
 		readonly SortedDictionary<int, Java.Lang.Object> items = new SortedDictionary<int, Java.Lang.Object> ();
@@ -126,7 +108,6 @@ namespace Android.Support.V4.View {
 		}
 
 		public event EventHandler<PageSelectedEventArgs> PageSelected;
-		public event EventHandler<PageScrolledEventArgs> PageScrolled;
 
 		public PagerAdapter Adapter {
 			get { return adapter; }
@@ -152,14 +133,6 @@ namespace Android.Support.V4.View {
 			}
 		}
 
-		public int OffscreenPageLimit {
-			get { return offscreenPageLimit; }
-			set {
-				offscreenPageLimit = Math.Max (1, value);
-				Populate ();
-			}
-		}
-
 		public int CurrentItem {
 			get { return currentItem; }
 			set { SetCurrentItem (value, true); }
@@ -171,10 +144,7 @@ namespace Android.Support.V4.View {
 			item = Math.Max (0, Math.Min (item, adapter.Count - 1));
 			bool changed = item != currentItem;
 			currentItem = item;
-			if (!firstLayout) {
-				Populate ();
-				RaisePageScrolled (item);
-			}
+			Populate ();
 			if (changed)
 				RaisePageSelected (item);
 		}
@@ -201,13 +171,7 @@ namespace Android.Support.V4.View {
 				handler (this, new PageSelectedEventArgs (position));
 		}
 
-		void RaisePageScrolled (int position) {
-			var handler = PageScrolled;
-			if (handler != null)
-				handler (this, new PageScrolledEventArgs (position, 0, 0));
-		}
-
-		// Keeps the pages within OffscreenPageLimit of the current one instantiated, and no others.
+		// Keeps the pages within offscreenPageLimit of the current one instantiated, and no others.
 		void Populate () {
 			if (adapter == null || firstLayout)
 				return;

@@ -10,7 +10,7 @@ namespace Android.Text {
 
 	public partial class Html {
 		public static ISpanned FromHtml (string source) {
-			return new SpannedString (ToText (source));
+			return new SpannableString (ToText (source));
 		}
 
 		// Block tags and <br> become line breaks, other tags are dropped, entities decoded, runs of white space collapsed.
@@ -28,26 +28,6 @@ namespace Android.Text {
 			s = Regex.Replace (s, @"[ \t]*\n[ \t]*", "\n");
 			s = Regex.Replace (s, @"\n{3,}", "\n\n");
 			return s.Trim ();
-		}
-	}
-
-	class SpannedString : Java.Lang.Object, ISpanned {
-		readonly string text;
-
-		public SpannedString (string text) {
-			this.text = text ?? "";
-		}
-
-		public int Length () {
-			return text.Length;
-		}
-
-		public char CharAt (int index) {
-			return text [index];
-		}
-
-		public override string ToString () {
-			return text;
 		}
 	}
 }

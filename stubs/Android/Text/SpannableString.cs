@@ -1,6 +1,4 @@
-// Stand-in for Android's android.text.SpannableString and the spans the app sets on it: text with styled ranges.
-using System.Collections.Generic;
-
+// Stand-in for Android's android.text.SpannableString and the spans the app sets on it: text whose styled ranges the phone shows as plain text.
 namespace Android.Text {
 	public enum SpanTypes {
 		ExclusiveExclusive = 33,
@@ -9,13 +7,8 @@ namespace Android.Text {
 		InclusiveInclusive = 18
 	}
 
-	public partial interface ISpannable : ISpanned {
-		void SetSpan (Java.Lang.Object what, int start, int end, SpanTypes flags);
-	}
-
-	public partial class SpannableString : Java.Lang.Object, ISpannable {
+	public partial class SpannableString : Java.Lang.Object, ISpanned {
 		readonly string text;
-		readonly List<Java.Lang.Object> spans = new List<Java.Lang.Object> ();
 
 		public SpannableString (string source) {
 			text = source ?? "";
@@ -29,8 +22,8 @@ namespace Android.Text {
 			return text [index];
 		}
 
+		// The span only styles the text, which shows here as plain text.
 		public void SetSpan (Java.Lang.Object what, int start, int end, SpanTypes flags) {
-			spans.Add (what);
 		}
 
 		public override string ToString () {

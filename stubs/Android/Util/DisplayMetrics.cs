@@ -2,7 +2,5 @@
 namespace Android.Util {
 	public partial class DisplayMetrics : Java.Lang.Object {
 		public float Density { get; set; } = 1f;
-		public int WidthPixels { get; set; } = 480;
-		public int HeightPixels { get; set; } = 800;
 	}
 }

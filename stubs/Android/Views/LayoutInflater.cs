@@ -1,7 +1,6 @@
 // Stand-in for Android's android.view.LayoutInflater: builds view trees from the app's layout XML files.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -102,11 +101,7 @@ namespace Android.Views {
 					}
 					continue;
 				}
-				var child = CreateView (element, group);
-				if (child is ViewGroup)
-					InflateChildren (element, (ViewGroup)child);
-				child.FinishInflate ();
-				group.AddView (child);
+				Inflate (element, group, true);
 			}
 		}
 
@@ -213,18 +208,6 @@ namespace Android.Views {
 			Context = context;
 		}
 
-		public int AttributeCount {
-			get { return attributes.Count; }
-		}
-
-		public string GetAttributeName (int index) {
-			return attributes [index].Name.LocalName;
-		}
-
-		public string GetAttributeValue (int index) {
-			return attributes [index].Value;
-		}
-
 		// A null namespace matches the name in any namespace.
 		public string GetAttributeValue (string namespaceURI, string name) {
 			foreach (var a in attributes) {
@@ -248,26 +231,6 @@ namespace Android.Views {
 				return id != 0 ? Context.Resources.GetBoolean (id) : defaultValue;
 			}
 			return string.Equals (value, "true", StringComparison.OrdinalIgnoreCase);
-		}
-
-		public int GetAttributeIntValue (string namespaceURI, string attribute, int defaultValue) {
-			string value = GetAttributeValue (namespaceURI, attribute);
-			if (value == null)
-				return defaultValue;
-			if (value.StartsWith ("@")) {
-				int id = ResourceTable.ParseReference (value);
-				return id != 0 ? Context.Resources.GetInteger (id) : defaultValue;
-			}
-			int result;
-			if (value.StartsWith ("0x") && int.TryParse (value.Substring (2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out result))
-				return result;
-			return int.TryParse (value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
-		}
-
-		public float GetAttributeFloatValue (string namespaceURI, string attribute, float defaultValue) {
-			string value = GetAttributeValue (namespaceURI, attribute);
-			float result;
-			return value != null && float.TryParse (value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
 		}
 
 		public string GetText (string name) {

@@ -35,37 +35,17 @@ namespace Android.Views {
 		public bool IsEnabled { get; set; }
 	}
 
-	class ContextMenu : Java.Lang.Object, IContextMenu {
+	class ContextMenu : Android.Host.OptionsMenu, IContextMenu {
 		readonly View view;
-		readonly List<MenuItem> items = new List<MenuItem> ();
 		readonly List<View.IOnCreateContextMenuListener> creators = new List<View.IOnCreateContextMenuListener> ();
 		string header;
 
-		public ContextMenu (View view) {
+		public ContextMenu (View view) : base (view.Context) {
 			this.view = view;
 		}
 
 		internal void AddCreator (View.IOnCreateContextMenuListener listener) {
 			creators.Add (listener);
-		}
-
-		public IMenuItem Add (int groupId, int itemId, int order, int titleRes) {
-			return Add (groupId, itemId, order, view.Context.Resources.GetString (titleRes));
-		}
-
-		public IMenuItem Add (int groupId, int itemId, int order, string title) {
-			var item = new MenuItem { GroupId = groupId, ItemId = itemId, TitleFormatted = title, IsEnabled = true };
-			items.Add (item);
-			return item;
-		}
-
-		public void SetGroupEnabled (int group, bool enabled) {
-			foreach (var item in items.Where (i => i.GroupId == group))
-				item.IsEnabled = enabled;
-		}
-
-		public int Size () {
-			return items.Count;
 		}
 
 		public IContextMenu SetHeaderTitle (string title) {
@@ -84,7 +64,7 @@ namespace Android.Views {
 			var list = new LinearLayout (context);
 			if (header != null)
 				dialog.SetTitle (header);
-			foreach (var item in items) {
+			foreach (var item in Items) {
 				var button = new Button (context) { Text = item.TitleFormatted, Enabled = item.IsEnabled };
 				var picked = item;
 				button.Click += (sender, e) => {

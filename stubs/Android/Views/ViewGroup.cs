@@ -69,7 +69,7 @@ namespace Android.Views {
 		}
 
 		internal override View FindViewTraversal (int id) {
-			if (id == Id && id != -1)
+			if (base.FindViewTraversal (id) != null)
 				return this;
 			for (int i = 0; i < ChildCount; i++) {
 				var found = GetChildAt (i).FindViewTraversal (id);

@@ -34,10 +34,6 @@ namespace Android.Webkit {
 			get { return settings; }
 		}
 
-		public void LoadData (string data, string mimeType, string encoding) {
-			html = data;
-		}
-
 		public void LoadDataWithBaseURL (string baseUrl, string data, string mimeType, string encoding, string historyUrl) {
 			html = data;
 		}

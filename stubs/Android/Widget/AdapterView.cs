@@ -322,16 +322,12 @@ namespace Android.Widget {
 			set { RawAdapter = value; }
 		}
 
-		internal virtual int HeaderCount {
-			get { return 0; }
-		}
-
 		internal virtual int FooterCount {
 			get { return 0; }
 		}
 
 		internal int TotalCount {
-			get { return HeaderCount + AdapterCount + FooterCount; }
+			get { return AdapterCount + FooterCount; }
 		}
 
 		public int FirstVisiblePosition {
@@ -434,7 +430,6 @@ namespace Android.Widget {
 	}
 
 	public partial class ListView : AbsListView {
-		readonly List<View> headers = new List<View> ();
 		readonly List<View> footers = new List<View> ();
 
 		public ListView (Context context) : base (context) {
@@ -453,22 +448,9 @@ namespace Android.Widget {
 
 		public int DividerHeight { get; set; }
 
-		public void AddHeaderView (View v) {
-			headers.Add (v);
-			RequestLayout ();
-		}
-
 		public void AddFooterView (View v) {
 			footers.Add (v);
 			RequestLayout ();
-		}
-
-		public int HeaderViewsCount {
-			get { return headers.Count; }
-		}
-
-		internal override int HeaderCount {
-			get { return headers.Count; }
 		}
 
 		internal override int FooterCount {
@@ -476,9 +458,6 @@ namespace Android.Widget {
 		}
 
 		internal override View GetPositionView (int position) {
-			if (position < headers.Count)
-				return headers [position];
-			position -= headers.Count;
 			if (position < AdapterCount)
 				return GetRow (position, false);
 			return footers [position - AdapterCount];
@@ -492,10 +471,6 @@ namespace Android.Widget {
 			var found = base.FindViewTraversal (id);
 			if (found != null)
 				return found;
-			foreach (var v in headers) {
-				if (v.Parent == null && (found = v.FindViewTraversal (id)) != null)
-					return found;
-			}
 			foreach (var v in footers) {
 				if (v.Parent == null && (found = v.FindViewTraversal (id)) != null)
 					return found;

@@ -14,6 +14,29 @@ namespace Android.Database {
 		public virtual void OnInvalidated () {
 		}
 	}
+
+	// The observers of an adapter's data (android.database.DataSetObservable), told of a change on a copy of the list.
+	sealed class DataSetObservable {
+		readonly List<DataSetObserver> observers = new List<DataSetObserver> ();
+
+		public void Register (DataSetObserver observer) {
+			lock (observers)
+				observers.Add (observer);
+		}
+
+		public void Unregister (DataSetObserver observer) {
+			lock (observers)
+				observers.Remove (observer);
+		}
+
+		public void Notify (Action<DataSetObserver> call) {
+			DataSetObserver[] current;
+			lock (observers)
+				current = observers.ToArray ();
+			foreach (var observer in current)
+				call (observer);
+		}
+	}
 }
 
 namespace Android.Widget {
@@ -34,7 +57,7 @@ namespace Android.Widget {
 	}
 
 	public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter {
-		readonly List<DataSetObserver> observers = new List<DataSetObserver> ();
+		readonly DataSetObservable observers = new DataSetObservable ();
 
 		public BaseAdapter () {
 		}
@@ -55,29 +78,19 @@ namespace Android.Widget {
 		}
 
 		public virtual void RegisterDataSetObserver (DataSetObserver observer) {
-			lock (observers)
-				observers.Add (observer);
+			observers.Register (observer);
 		}
 
 		public virtual void UnregisterDataSetObserver (DataSetObserver observer) {
-			lock (observers)
-				observers.Remove (observer);
+			observers.Unregister (observer);
 		}
 
 		public virtual void NotifyDataSetChanged () {
-			DataSetObserver[] current;
-			lock (observers)
-				current = observers.ToArray ();
-			foreach (var observer in current)
-				observer.OnChanged ();
+			observers.Notify (o => o.OnChanged ());
 		}
 
 		public virtual void NotifyDataSetInvalidated () {
-			DataSetObserver[] current;
-			lock (observers)
-				current = observers.ToArray ();
-			foreach (var observer in current)
-				observer.OnInvalidated ();
+			observers.Notify (o => o.OnInvalidated ());
 		}
 	}
 

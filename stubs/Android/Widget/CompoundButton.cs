@@ -1,4 +1,4 @@
-// Stand-in for Android's android.widget checkable views (CompoundButton, CheckBox, RadioButton, ToggleButton, CheckedTextView).
+// Stand-in for Android's android.widget checkable views (CompoundButton, CheckBox, CheckedTextView).
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -76,28 +76,6 @@ namespace Android.Widget {
 		}
 
 		protected CheckBox (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer) {
-		}
-	}
-
-	public partial class RadioButton : CompoundButton {
-		public RadioButton (Context context) : base (context) {
-		}
-
-		public RadioButton (Context context, IAttributeSet attrs) : base (context, attrs) {
-		}
-
-		// A radio button is only switched on by a tap, never off.
-		public override void Toggle () {
-			if (!Checked)
-				base.Toggle ();
-		}
-	}
-
-	public partial class ToggleButton : CompoundButton {
-		public ToggleButton (Context context) : base (context) {
-		}
-
-		public ToggleButton (Context context, IAttributeSet attrs) : base (context, attrs) {
 		}
 	}
 

@@ -60,10 +60,6 @@ namespace Android.Widget {
 
 		protected ScrollView (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer) {
 		}
-
-		public bool FullScroll (FocusSearchDirection direction) {
-			return false;
-		}
 	}
 
 	public partial class HorizontalScrollView : FrameLayout {

@@ -66,11 +66,6 @@ namespace Android.Widget {
 			set { SetText (new Java.Lang.String (value), BufferType.Normal); }
 		}
 
-		public Java.Lang.ICharSequence TextFormatted {
-			get { return text; }
-			set { SetText (value, BufferType.Normal); }
-		}
-
 		public void SetText (int resid) {
 			SetText (new Java.Lang.String (Context.Resources.GetString (resid)), BufferType.Normal);
 		}
@@ -117,13 +112,6 @@ namespace Android.Widget {
 
 		public void SetTypeface (Typeface tf, TypefaceStyle style) {
 			Typeface = tf;
-		}
-
-		// What the keyboard's action key (Go, Done, Search...) does: raises EditorAction.
-		public virtual void OnEditorAction (ImeAction actionCode) {
-			var handler = EditorAction;
-			if (handler != null)
-				handler (this, new EditorActionEventArgs (true, actionCode, null));
 		}
 
 		internal override string DumpText () {

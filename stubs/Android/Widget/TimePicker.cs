@@ -1,4 +1,4 @@
-// Stand-in for Android's android.widget.TimePicker: picks an hour and a minute of the day.
+// Stand-in for Android's android.widget.TimePicker: a view of the quiet-hours dialog's layout (the app reads no time from it).
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -7,9 +7,6 @@ using Android.Views;
 
 namespace Android.Widget {
 	public partial class TimePicker : FrameLayout {
-		int hour;
-		int minute;
-
 		public TimePicker (Context context) : base (context) {
 		}
 
@@ -17,20 +14,6 @@ namespace Android.Widget {
 		}
 
 		protected TimePicker (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer) {
-		}
-
-		public Java.Lang.Integer CurrentHour {
-			get { return new Java.Lang.Integer (hour); }
-			set { hour = Math.Max (0, Math.Min (23, value.IntValue ())); }
-		}
-
-		public Java.Lang.Integer CurrentMinute {
-			get { return new Java.Lang.Integer (minute); }
-			set { minute = Math.Max (0, Math.Min (59, value.IntValue ())); }
-		}
-
-		internal override string DumpFlags () {
-			return "[" + hour.ToString ("00") + ":" + minute.ToString ("00") + "]";
 		}
 	}
 }

@@ -5,8 +5,5 @@ namespace Gcm.Client {
 		public const string INTENT_FROM_GCM_REGISTRATION_CALLBACK = "com.google.android.c2dm.intent.REGISTRATION";
 		public const string INTENT_FROM_GCM_MESSAGE = "com.google.android.c2dm.intent.RECEIVE";
 		public const string EXTRA_REGISTRATION_ID = "registration_id";
-		public const string EXTRA_UNREGISTERED = "unregistered";
-		public const string EXTRA_ERROR = "error";
-		public const string ERROR_SERVICE_NOT_AVAILABLE = "SERVICE_NOT_AVAILABLE";
 	}
 }

@@ -1,14 +1,11 @@
-// Stand-in for the Gcm.Client component's GcmServiceBase: an IntentService that turns GCM intents into OnRegistered/OnUnRegistered/OnMessage/OnError calls.
+// Stand-in for the Gcm.Client component's GcmServiceBase: an IntentService that turns GCM intents into OnRegistered/OnMessage calls (no registration error or unregistration comes in here).
 using System;
 using Android.App;
 using Android.Content;
 
 namespace Gcm.Client {
 	public abstract class GcmServiceBase : IntentService {
-		readonly string[] senderIds;
-
 		protected GcmServiceBase (params string[] senderIds) : base ("GCMIntentService") {
-			this.senderIds = senderIds;
 		}
 
 		internal static void RunIntentInService (Context context, Intent intent, Type serviceType) {
@@ -21,27 +18,11 @@ namespace Gcm.Client {
 			var context = ApplicationContext;
 			switch (intent.Action) {
 			case Constants.INTENT_FROM_GCM_REGISTRATION_CALLBACK:
-				HandleRegistration (context, intent);
+				OnRegistered (context, intent.GetStringExtra (Constants.EXTRA_REGISTRATION_ID));
 				break;
 			case Constants.INTENT_FROM_GCM_MESSAGE:
 				OnMessage (context, intent);
 				break;
-			}
-		}
-
-		void HandleRegistration (Context context, Intent intent) {
-			string registrationId = intent.GetStringExtra (Constants.EXTRA_REGISTRATION_ID);
-			string unregistered = intent.GetStringExtra (Constants.EXTRA_UNREGISTERED);
-			string error = intent.GetStringExtra (Constants.EXTRA_ERROR);
-			if (registrationId != null) {
-				OnRegistered (context, registrationId);
-			} else if (unregistered != null) {
-				OnUnRegistered (context, unregistered);
-			} else if (error == Constants.ERROR_SERVICE_NOT_AVAILABLE) {
-				if (OnRecoverableError (context, error))
-					GcmClient.Register (context, senderIds);
-			} else if (error != null) {
-				OnError (context, error);
 			}
 		}
 

@@ -84,38 +84,7 @@ namespace com.lanvoto.app.Fragments
         private static string GetChangeLogHtml(Android.Content.Res.Resources resources, Android.Content.Res.AssetManager assets)
         {
             var changeLog = OpenAndReadAsset("ChangeLog", assets);
-            if (string.IsNullOrEmpty(changeLog))
-            {
-                return null;
-            }
-            if (changeLog.StartsWith("<"))
-            {
-                return changeLog;
-            }
-
-            var html = new System.Text.StringBuilder("<html><body>");
-            var inList = false;
-            foreach (var rawLine in changeLog.Split('\n'))
-            {
-                var line = rawLine.Trim();
-                var isItem = line.StartsWith("-") || line.StartsWith("*");
-                if (isItem != inList)
-                {
-                    html.Append(isItem ? "<ul>" : "</ul>");
-                    inList = isItem;
-                }
-
-                if (isItem)
-                {
-                    html.AppendFormat("<li>{0}</li>", System.Net.WebUtility.HtmlEncode(line.Substring(1).Trim()));
-                }
-                else if (line.Length > 0)
-                {
-                    html.AppendFormat("<h4>{0}</h4>", System.Net.WebUtility.HtmlEncode(line));
-                }
-            }
-
-            return html.Append(inList ? "</ul></body></html>" : "</body></html>").ToString();
+            return string.IsNullOrEmpty(changeLog) ? null : changeLog;
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)

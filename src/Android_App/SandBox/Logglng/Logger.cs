@@ -69,8 +69,6 @@ namespace com.lanvoto.app
 
 		public static void LogException(Exception ex)
 		{
-			if (ex == null)
-				return;
 			Log(LogPriority.Error, ex.ToString());
 		}
 

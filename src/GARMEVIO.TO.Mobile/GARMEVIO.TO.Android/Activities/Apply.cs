@@ -679,10 +679,7 @@ namespace com.lanvoto.app.Activities
 				{
 					var spinner = new Spinner(this);
 					var items = new List<string> { "" };
-					if (selectionField.AvailableValues != null)
-						items.AddRange(selectionField.AvailableValues.Select(v => v.Text));
-					else
-						selectionField.AvailableValues = new FormFieldSelectionValueCollection();
+					items.AddRange(selectionField.AvailableValues.Select(v => v.Text));
 					spinner.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem, Android.Resource.Id.Text1, items);
 					var handler = Create_spinner_ItemSelected(selectionField);
 					spinner.ItemSelected += handler;

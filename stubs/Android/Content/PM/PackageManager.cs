@@ -1,11 +1,8 @@
-// Stand-in for Android.Content.PM.PackageManager: the app's launch intent, the activities an intent resolves to, and its version from the manifest.
+// Stand-in for Android.Content.PM.PackageManager: the app's launch intent and the activities an intent resolves to.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Android.Host;
-using Android.Runtime;
 
 namespace Android.Content.PM {
 	public enum LaunchMode {
@@ -37,12 +34,6 @@ namespace Android.Content.PM {
 		public string PackageName { get; set; }
 	}
 
-	public partial class PackageInfo : Java.Lang.Object {
-		public string PackageName { get; set; }
-		public string VersionName { get; set; }
-		public int VersionCode { get; set; }
-	}
-
 	public partial class PackageManager : Java.Lang.Object {
 		internal PackageManager() {
 		}
@@ -65,20 +56,6 @@ namespace Android.Content.PM {
 				|| (intent.Action == Intent.ActionView && (scheme == "http" || scheme == "https"))))
 				found.Add(new ResolveInfo(null));
 			return found;
-		}
-
-		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) {
-			var info = new PackageInfo { PackageName = packageName, VersionName = "1.0", VersionCode = 1 };
-			string file = Path.Combine(Path.GetDirectoryName(ResourceTable.ResourcesDirectory), "Properties", "AndroidManifest.xml");
-			if (File.Exists(file)) {
-				XNamespace android = "http://schemas.android.com/apk/res/android";
-				var root = XDocument.Load(file).Root;
-				info.VersionName = (string)root.Attribute(android + "versionName") ?? info.VersionName;
-				int code;
-				if (int.TryParse((string)root.Attribute(android + "versionCode"), out code))
-					info.VersionCode = code;
-			}
-			return info;
 		}
 	}
 }

@@ -71,7 +71,7 @@ namespace Android.Content.Res {
 			}
 		}
 
-		XElement Find(int id, string expectedType) {
+		XElement Find(int id) {
 			string name = ResourceTable.GetName(id);
 			XElement e;
 			if (name == null || !values.TryGetValue(name, out e))
@@ -79,19 +79,19 @@ namespace Android.Content.Res {
 			return e;
 		}
 
-		string Raw(int id, string type) {
+		string Raw(int id) {
 			string text;
 			if (framework != null && framework.TryGetValue(id, out text))
 				return text;
-			return Resolve(Find(id, type).Value, type);
+			return Resolve(Find(id).Value);
 		}
 
-		string Resolve(string value, string type) {
+		string Resolve(string value) {
 			value = value.Trim();
 			if (value.StartsWith("@")) {
 				int id = ResourceTable.ParseReference(value);
 				if (id != 0)
-					return Raw(id, type);
+					return Raw(id);
 			}
 			return value;
 		}
@@ -131,7 +131,7 @@ namespace Android.Content.Res {
 			string text;
 			if (framework != null && framework.TryGetValue(id, out text))
 				return text;
-			var e = Find(id, "string");
+			var e = Find(id);
 			string value = e.Value.Trim();
 			if (value.StartsWith("@") && ResourceTable.ParseReference(value) != 0)
 				return GetString(ResourceTable.ParseReference(value));
@@ -147,12 +147,8 @@ namespace Android.Content.Res {
 			return string.Concat(e.Nodes().Select(n => n is XText t ? t.Value : n.ToString(SaveOptions.DisableFormatting)));
 		}
 
-		public string GetText(int id) {
-			return GetString(id);
-		}
-
 		public string GetQuantityText(int id, int quantity) {
-			var e = Find(id, "plurals");
+			var e = Find(id);
 			string wanted = quantity == 0 ? "zero" : quantity == 1 ? "one" : "other";
 			var item = e.Elements("item").FirstOrDefault(i => (string)i.Attribute("quantity") == wanted)
 				?? e.Elements("item").FirstOrDefault(i => (string)i.Attribute("quantity") == (quantity == 1 ? "one" : "other"))
@@ -160,12 +156,8 @@ namespace Android.Content.Res {
 			return Unescape(InnerText(item));
 		}
 
-		public string GetQuantityString(int id, int quantity, params Java.Lang.Object[] formatArgs) {
-			return JavaFormat.Format(GetQuantityText(id, quantity), formatArgs);
-		}
-
 		public string[] GetStringArray(int id) {
-			return Find(id, "array").Elements("item").Select(i => {
+			return Find(id).Elements("item").Select(i => {
 				string v = i.Value.Trim();
 				int r = v.StartsWith("@") ? ResourceTable.ParseReference(v) : 0;
 				return r != 0 ? GetString(r) : Unescape(InnerText(i));
@@ -173,31 +165,19 @@ namespace Android.Content.Res {
 		}
 
 		public int[] GetIntArray(int id) {
-			return Find(id, "array").Elements("item").Select(i => ParseInt(Resolve(i.Value, "integer"))).ToArray();
+			return Find(id).Elements("item").Select(i => ParseInt(Resolve(i.Value))).ToArray();
 		}
 
 		public int GetInteger(int id) {
-			return ParseInt(Raw(id, "integer"));
+			return ParseInt(Raw(id));
 		}
 
 		public bool GetBoolean(int id) {
-			return string.Equals(Raw(id, "bool"), "true", StringComparison.OrdinalIgnoreCase);
-		}
-
-		public float GetDimension(int id) {
-			string v = Raw(id, "dimen");
-			int i = 0;
-			while (i < v.Length && (char.IsDigit(v[i]) || v[i] == '.' || v[i] == '-'))
-				i++;
-			return float.Parse(v.Substring(0, i), CultureInfo.InvariantCulture) * DisplayMetrics.Density;
-		}
-
-		public int GetDimensionPixelSize(int id) {
-			return (int)(GetDimension(id) + 0.5f);
+			return string.Equals(Raw(id), "true", StringComparison.OrdinalIgnoreCase);
 		}
 
 		public Android.Graphics.Color GetColor(int id) {
-			return new Android.Graphics.Color(ParseColor(Raw(id, "color")));
+			return new Android.Graphics.Color(ParseColor(Raw(id)));
 		}
 
 		internal static int ParseColor(string v) {

@@ -11,8 +11,6 @@ namespace Android.Support.V4.App {
 	using View = global::Android.Views.View;
 
 	public partial class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener {
-		bool cancelable = true;
-
 		public DialogFragment() {
 		}
 
@@ -20,15 +18,6 @@ namespace Android.Support.V4.App {
 		}
 
 		public Dialog Dialog { get; private set; }
-
-		public bool Cancelable {
-			get { return cancelable; }
-			set {
-				cancelable = value;
-				if (Dialog != null)
-					Dialog.SetCancelable(value);
-			}
-		}
 
 		public void Show(FragmentManager manager, string tag) {
 			manager.BeginTransaction().Add(this, tag).Commit();
@@ -59,7 +48,7 @@ namespace Android.Support.V4.App {
 
 		internal override View PerformCreateView(LayoutInflater inflater, ViewGroup container) {
 			Dialog = OnCreateDialog(null);
-			Dialog.SetCancelable(cancelable);
+			Dialog.SetCancelable(true);
 			Dialog.SetOnCancelListener(this);
 			Dialog.SetOnDismissListener(this);
 			var view = OnCreateView(inflater, null, null);
@@ -78,7 +67,6 @@ namespace Android.Support.V4.App {
 
 	public partial class ListFragment : Fragment {
 		ListView list;
-		TextView empty;
 
 		public ListFragment() {
 		}
@@ -98,11 +86,6 @@ namespace Android.Support.V4.App {
 			}
 		}
 
-		public void SetEmptyText(string text) {
-			if (empty != null)
-				empty.Text = text;
-		}
-
 		// Without its own layout, a list (android:list) and an empty text (android:empty).
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) {
 			var root = new FrameLayout(Activity);
@@ -116,7 +99,7 @@ namespace Android.Support.V4.App {
 		public override void OnViewCreated(View view, Bundle savedInstanceState) {
 			base.OnViewCreated(view, savedInstanceState);
 			list = view.FindViewById<ListView>(Android.Resource.Id.List);
-			empty = view.FindViewById<TextView>(Android.Resource.Id.Empty);
+			var empty = view.FindViewById<TextView>(Android.Resource.Id.Empty);
 			if (list != null) {
 				if (empty != null)
 					list.EmptyView = empty;

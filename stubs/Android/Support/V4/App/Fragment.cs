@@ -43,12 +43,10 @@ namespace Android.Support.V4.App {
 
 		internal bool IsRemoving { get; set; }
 
-		public bool IsDetached { get; internal set; }
-
-		public bool IsHidden { get; internal set; }
+		internal bool IsDetached { get; set; }
 
 		public bool IsVisible {
-			get { return IsAdded && !IsHidden && View != null && View.Visibility == ViewStates.Visible; }
+			get { return IsAdded && View != null && View.Visibility == ViewStates.Visible; }
 		}
 
 		public Resources Resources {

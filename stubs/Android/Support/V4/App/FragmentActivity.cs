@@ -82,11 +82,6 @@ namespace Android.Support.V4.App {
 			StartActivityForResult(intent, requestCode < 0 ? -1 : ((index + 1) << 16) + (requestCode & 0xffff));
 		}
 
-		public override void OnBackPressed() {
-			if (!SupportFragmentManager.PopBackStackImmediate())
-				base.OnBackPressed();
-		}
-
 		// <fragment class="..." android:id="..."/> in a layout: the fragment is added at once and its view stands in the layout.
 		View LayoutInflater.IFactory.OnCreateView(string name, Context context, IAttributeSet attrs) {
 			if (name != "fragment")

@@ -13,7 +13,6 @@ namespace Android.Support.V4.App {
 		readonly FragmentActivity activity;
 		readonly List<Fragment> added = new List<Fragment>();
 		readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
-		readonly Stack<FragmentTransaction> backStack = new Stack<FragmentTransaction>();
 		FragmentState state = FragmentState.Initializing;
 
 		internal FragmentManager(FragmentActivity activity) {
@@ -24,20 +23,12 @@ namespace Android.Support.V4.App {
 			get { return added; }
 		}
 
-		public int BackStackEntryCount {
-			get { return backStack.Count; }
-		}
-
 		public FragmentTransaction BeginTransaction() {
 			return new FragmentTransaction(this);
 		}
 
 		public Fragment FindFragmentById(int id) {
 			return added.LastOrDefault(f => f.Id == id) ?? added.LastOrDefault(f => f.ContainerId == id);
-		}
-
-		public Fragment FindFragmentByTag(string tag) {
-			return added.LastOrDefault(f => f.Tag == tag);
 		}
 
 		internal void Enqueue(FragmentTransaction t) {
@@ -57,21 +48,8 @@ namespace Android.Support.V4.App {
 					pending.RemoveAt(0);
 				}
 				any = true;
-				t.Run(false);
-				if (t.BackStackName != null || t.AddedToBackStack)
-					backStack.Push(t);
+				t.Run();
 			}
-		}
-
-		public bool PopBackStackImmediate() {
-			if (backStack.Count == 0)
-				return false;
-			backStack.Pop().Run(true);
-			return true;
-		}
-
-		public void PopBackStack() {
-			Phone.Post(() => PopBackStackImmediate());
 		}
 
 		internal void AddFragment(Fragment f, int containerId, string tag, ViewGroup container = null) {
@@ -124,14 +102,6 @@ namespace Android.Support.V4.App {
 			f.Activity = null;
 		}
 
-		internal void AttachFragment(Fragment f) {
-			if (!f.IsDetached)
-				return;
-			f.IsDetached = false;
-			CreateView(f, f.ContainerId != 0 ? activity.FindViewById(f.ContainerId) as ViewGroup : null);
-			MoveTo(f, state);
-		}
-
 		// Brings one fragment up or down to the given state, one step at a time.
 		void MoveTo(Fragment f, FragmentState target) {
 			while (f.State < target && !f.IsDetached) {
@@ -181,15 +151,11 @@ namespace Android.Support.V4.App {
 
 	public partial class FragmentTransaction : Java.Lang.Object {
 		readonly FragmentManager manager;
-		readonly List<Action<bool>> ops = new List<Action<bool>>();
+		readonly List<Action> ops = new List<Action>();
 
 		internal FragmentTransaction(FragmentManager manager) {
 			this.manager = manager;
 		}
-
-		internal string BackStackName { get; private set; }
-
-		internal bool AddedToBackStack { get; private set; }
 
 		public FragmentTransaction Add(int containerViewId, Fragment fragment) {
 			return Add(containerViewId, fragment, null);
@@ -200,12 +166,7 @@ namespace Android.Support.V4.App {
 		}
 
 		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) {
-			ops.Add(pop => {
-				if (pop)
-					manager.RemoveFragment(fragment, false);
-				else
-					manager.AddFragment(fragment, containerViewId, tag);
-			});
+			ops.Add(() => manager.AddFragment(fragment, containerViewId, tag));
 			return this;
 		}
 
@@ -214,67 +175,27 @@ namespace Android.Support.V4.App {
 		}
 
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) {
-			List<Fragment> old = null;
-			ops.Add(pop => {
-				if (!pop) {
-					old = manager.Added.Where(f => f.ContainerId == containerViewId).ToList();
-					foreach (var f in old)
-						manager.RemoveFragment(f, false);
-					manager.AddFragment(fragment, containerViewId, tag);
-				} else {
-					manager.RemoveFragment(fragment, false);
-					foreach (var f in old)
-						manager.AddFragment(f, containerViewId, f.Tag);
-				}
+			ops.Add(() => {
+				foreach (var f in manager.Added.Where(f => f.ContainerId == containerViewId).ToList())
+					manager.RemoveFragment(f, false);
+				manager.AddFragment(fragment, containerViewId, tag);
 			});
 			return this;
 		}
 
 		public FragmentTransaction Remove(Fragment fragment) {
-			int container = fragment.ContainerId;
-			ops.Add(pop => {
-				if (pop)
-					manager.AddFragment(fragment, container, fragment.Tag);
-				else
-					manager.RemoveFragment(fragment, false);
-			});
+			ops.Add(() => manager.RemoveFragment(fragment, false));
 			return this;
 		}
 
 		public FragmentTransaction Detach(Fragment fragment) {
-			ops.Add(pop => {
-				if (pop)
-					manager.AttachFragment(fragment);
-				else
-					manager.RemoveFragment(fragment, true);
-			});
+			ops.Add(() => manager.RemoveFragment(fragment, true));
 			return this;
 		}
 
-		public FragmentTransaction Attach(Fragment fragment) {
-			ops.Add(pop => {
-				if (pop)
-					manager.RemoveFragment(fragment, true);
-				else
-					manager.AttachFragment(fragment);
-			});
-			return this;
-		}
-
-		public FragmentTransaction AddToBackStack(string name) {
-			AddedToBackStack = true;
-			BackStackName = name;
-			return this;
-		}
-
-		internal void Run(bool pop) {
-			if (pop) {
-				for (int i = ops.Count - 1; i >= 0; i--)
-					ops[i](true);
-			} else {
-				foreach (var op in ops)
-					op(false);
-			}
+		internal void Run() {
+			foreach (var op in ops)
+				op();
 		}
 
 		public int Commit() {

@@ -1,8 +1,5 @@
-// Stand-in for the support library's Android.Support.V4.Content.ContextCompat: resources through a context.
+// Stand-in for the support library's Android.Support.V4.Content.ContextCompat: the app names this namespace (and calls nothing in it).
 namespace Android.Support.V4.Content {
 	public static partial class ContextCompat {
-		public static Android.Graphics.Color GetColor(Android.Content.Context context, int id) {
-			return context.Resources.GetColor(id);
-		}
 	}
 }
