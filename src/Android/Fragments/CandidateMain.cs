@@ -181,8 +181,12 @@ namespace com.lanvoto.app.Fragments
 
 		private bool ValidateCredentials ()
 		{
-			var email = Layout.txtEmail.Text.Trim();
-			return System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$") && Layout.txtPassword.Text.Trim().Length > 0;
+			return IsEmailAddress(Layout.txtEmail.Text.Trim()) && Layout.txtPassword.Text.Trim().Length > 0;
+		}
+
+		internal static bool IsEmailAddress (string email)
+		{
+			return System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 		}
 
 		private void credentialsChangedHandler (object sender, TextChangedEventArgs e)

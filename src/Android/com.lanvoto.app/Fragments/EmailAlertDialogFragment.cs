@@ -72,7 +72,7 @@ namespace com.lanvoto.app.Fragments
             }
 
             var email = Helper.txtEmail.Text.Trim();
-            dialog.GetButton((int)DialogButtonType.Positive).Enabled = email.Length == 0 || System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+            dialog.GetButton((int)DialogButtonType.Positive).Enabled = email.Length == 0 || CandidateMain.IsEmailAddress(email);
         }
 
         public override void OnStart()

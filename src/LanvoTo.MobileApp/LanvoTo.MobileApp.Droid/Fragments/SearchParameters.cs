@@ -14,7 +14,6 @@ using Android.Widget;
 using Android.Support.V4.App;
 using Android.Text;
 using Android.Provider;
-using Android.Hardware;
 using Android.Locations;
 using Android.Preferences;
 using Android.Text.Style;

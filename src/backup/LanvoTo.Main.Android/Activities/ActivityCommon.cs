@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using Log = Android.Util.Log;
-using Android.Media;
 
 namespace com.lanvoto.app.Activities
 {

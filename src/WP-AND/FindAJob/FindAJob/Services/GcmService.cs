@@ -9,7 +9,6 @@ using Gcm.Client;
 using LanvoTo.API;
 using Android.Support.V4.App;
 using System.Threading.Tasks;
-using Android.Support.V4.Content;
 using Android.Graphics;
 using System.Net.Http;
 using Android.Preferences;
