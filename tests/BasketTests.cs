@@ -21,6 +21,13 @@ namespace LanvoTo.Tests {
 			}
 		}
 
+		// Opens the application form for the first job in the basket.
+		static void ApplyForFirstInBasket(Phone phone) {
+			phone.Do("tap ic_action_basket");
+			phone.Do("pick list 0");
+			phone.Do("tap collections_add_to_photos");
+		}
+
 		// Files for the picker in the app's documents folder, where it opens first.
 		static string Documents(Phone phone) {
 			var docs = Path.Combine(phone.DataDir, "Documents");
@@ -80,7 +87,7 @@ namespace LanvoTo.Tests {
 			using (var server = new JobServerFixture()) {
 				using (var phone = new Phone(server.BaseUrl)) {
 					phone.SignIn();
-				phone.Do("back");
+					phone.Do("back");
 					phone.Do("tap ic_action_basket");
 					var basket = phone.Show();
 					Assert.Contains("\"QA Engineer\"", basket);
@@ -90,7 +97,7 @@ namespace LanvoTo.Tests {
 				}
 				using (var phone = new Phone(server.BaseUrl)) {
 					phone.SignIn();
-				phone.Do("back");
+					phone.Do("back");
 					phone.Do("tap ic_action_basket");
 					phone.Do("tap navigation_refresh");
 					var basket = phone.Show();
@@ -107,9 +114,7 @@ namespace LanvoTo.Tests {
 				Documents(phone);
 				phone.SignIn();
 				phone.Do("back");
-				phone.Do("tap ic_action_basket");
-				phone.Do("pick list 0");
-				phone.Do("tap collections_add_to_photos");
+				ApplyForFirstInBasket(phone);
 				var form = phone.Show();
 				Assert.Contains("app__Apply_txtApplyingFor TextView \"QA Engineer\"", form);
 				Assert.Contains("500 EditText \"Jane\"", form);
@@ -132,9 +137,7 @@ namespace LanvoTo.Tests {
 			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);
-				phone.Do("tap ic_action_basket");
-				phone.Do("pick list 0");
-				phone.Do("tap collections_add_to_photos");
+				ApplyForFirstInBasket(phone);
 				phone.Do("tap No");
 				phone.Do("type 502 ann@");
 				phone.Do(Send);
@@ -155,9 +158,7 @@ namespace LanvoTo.Tests {
 			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);
-				phone.Do("tap ic_action_basket");
-				phone.Do("pick list 0");
-				phone.Do("tap collections_add_to_photos");
+				ApplyForFirstInBasket(phone);
 				Assert.Contains("\"Fill in this form with your candidate details?\"", phone.Show());
 				phone.Do("check chkDontRemind on");
 				phone.Do("tap No");
@@ -184,9 +185,7 @@ namespace LanvoTo.Tests {
 
 				phone.Do("back");
 				AddFromResults(phone, 5, 6);
-				phone.Do("tap ic_action_basket");
-				phone.Do("pick list 0");
-				phone.Do("tap collections_add_to_photos");
+				ApplyForFirstInBasket(phone);
 				var form = phone.Show();
 				Assert.Contains("500 EditText \"Ann\"", form);
 				Assert.Contains("504 Spinner [selected: Yes]", form);
@@ -211,9 +210,7 @@ namespace LanvoTo.Tests {
 				var docs = Documents(phone);
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);
-				phone.Do("tap ic_action_basket");
-				phone.Do("pick list 0");
-				phone.Do("tap collections_add_to_photos");
+				ApplyForFirstInBasket(phone);
 				phone.Do("tap No");
 				phone.Do("tap btnAddRemove");
 				var picker = phone.Show();
@@ -242,9 +239,7 @@ namespace LanvoTo.Tests {
 				Documents(phone);
 				phone.Do("tap ic_action_search");
 				AddFromResults(phone, 0);
-				phone.Do("tap ic_action_basket");
-				phone.Do("pick list 0");
-				phone.Do("tap collections_add_to_photos");
+				ApplyForFirstInBasket(phone);
 				phone.Do("tap No");
 				phone.Do("tap btnAddRemove");
 				Assert.Contains("btnSelectFile Button \"Select file\" [disabled]", phone.Show());
