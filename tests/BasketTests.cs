@@ -133,6 +133,23 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
+		public void Applying_for_the_last_row_leaves_no_row_checked_to_remove() {
+			using (var phone = new Phone(_server.BaseUrl)) {
+				Documents(phone);
+				phone.Do("tap ic_action_search");
+				AddFromResults(phone, 0, 1);
+				phone.Do("tap ic_action_basket");
+				phone.Do("pick list 1");
+				phone.Do("tap collections_add_to_photos");
+				phone.Do("tap No");
+				FillAndSend(phone);
+				Assert.Contains("\"navigation_cancel\" [disabled]", phone.Show());
+				phone.Do("tap navigation_cancel");
+				Assert.Contains("#0 - JobBasketItemLayout [unchecked]", phone.Show());
+			}
+		}
+
+		[Fact]
 		public void Failed_validation_shows_each_fields_failures() {
 			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap ic_action_search");

@@ -253,5 +253,19 @@ namespace LanvoTo.Tests {
 				}
 			}
 		}
+
+		// A "Notify between" value that is not two times of day is no quiet hours.
+		[Fact]
+		public void Quiet_hours_that_are_not_two_times_hold_no_notification() {
+			using (var phone = new Phone(_server.BaseUrl)) {
+				phone.SignIn();
+				phone.Do("tap Settings");
+				phone.Do("check \"Quiet hours\" on");
+				phone.Do("tap \"Notify between (Start and end time, for example 7:30-20:30)\"");
+				phone.Do("type 7:30-20:30 soon");
+				phone.Do("tap OK");
+				Assert.Contains("notification: 1", phone.Do("push JSNotification=NewMessages"));
+			}
+		}
 	}
 }

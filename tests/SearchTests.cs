@@ -202,7 +202,7 @@ namespace LanvoTo.Tests {
 				Assert.Matches("\"QA Engineer\"[^#]*Viewed just now", list);
 				Assert.DoesNotMatch("\"Senior C# Developer\"\n.*\n.*Viewed", list);
 				phone.Do("pick list 2");
-				Assert.Contains("toast: Opening the application form", phone.Do("tap ic_action_apply"));
+				Assert.Contains("toast: Applying for this job", phone.Do("tap ic_action_apply"));
 				Assert.Matches("over Apply|\\(Apply\\)", phone.Show());
 			}
 		}

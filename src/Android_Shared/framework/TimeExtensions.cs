@@ -8,15 +8,19 @@ namespace com.lanvoto.app
 	public static class TimeExtensions
 	{
 		/// <summary>
-		/// Reads a list of times of day such as "7:30-20:30" (separated by '-' or ',')
+		/// Reads a list of times of day such as "7:30-20:30" (separated by '-' or ','), leaving out what is not a time
 		/// </summary>
 		public static IEnumerable<TimeSpan> ToTimes(this string text)
 		{
 			if (string.IsNullOrWhiteSpace(text))
 				return Enumerable.Empty<TimeSpan>();
-			return text.Split(new[] { '-', ',' }, StringSplitOptions.RemoveEmptyEntries)
-				.Select(s => TimeSpan.ParseExact(s.Trim(), new[] { @"h\:mm", @"hh\:mm", @"h", @"hh" }, CultureInfo.InvariantCulture))
-				.ToList();
+			var times = new List<TimeSpan> ();
+			foreach (var s in text.Split(new[] { '-', ',' }, StringSplitOptions.RemoveEmptyEntries)) {
+				TimeSpan time;
+				if (TimeSpan.TryParseExact(s.Trim(), new[] { @"h\:mm", @"hh\:mm", @"h", @"hh" }, CultureInfo.InvariantCulture, out time))
+					times.Add(time);
+			}
+			return times;
 		}
 
 		static TimeSpan Age(DateTime value)

@@ -18,7 +18,7 @@ using Android.Widget;
 
 namespace Android.Host {
 	public static class PhoneConsole {
-		const string Help = "commands: show, tap <target>, longtap <target>, type <target> <text>, check <target> [on|off], pick <target> <index|text>, longpick <target> <index>, slide <target> <low> <high>, scroll <list> <position>, swipe <pager> left|right, back, menu [<title>], notifications, notification <n> [<action>], push key=value..., network on|off, location <lat> <lon>, wait, prefs, quit";
+		const string Help = "commands: show, tap <target>, longtap <target>, type <target> <text>, check <target> [on|off], pick <target> <index|text>, longpick <target> <index>, slide <target> <low> <high>, scroll <list> <position>, swipe <pager> left|right, back, menu [<title>], notifications, notification <n> [<action>], push key=value..., network on|off|wifi|mobile, location <lat> <lon>, wait, prefs, quit";
 		static readonly TimeSpan IdleTimeout = TimeSpan.FromSeconds(30);
 
 		// Each run of the app is a process of its own: a fresh load of the stand-in and the app, so that an exit (Java.Lang.JavaSystem.Exit) really restarts it.
@@ -133,6 +133,8 @@ namespace Android.Host {
 				if (alarm.Data != null)
 					next.Add("data=" + alarm.Data);
 			}
+			if (ConnectivityManager.NetworkType == ConnectivityType.Mobile)
+				next.Add("--network=mobile");
 			if (!ConnectivityManager.NetworkOn)
 				next.Add("--network=off");
 			return next.ToArray();
@@ -161,7 +163,7 @@ namespace Android.Host {
 					continue;
 				}
 				if (a.StartsWith("--network=")) {
-					ConnectivityManager.NetworkOn = a.Substring(10) != "off";
+					SwitchNetwork(a.Substring(10));
 					continue;
 				}
 				if (intent == null)
@@ -196,6 +198,15 @@ namespace Android.Host {
 			return intent;
 		}
 
+		// "off" switches the network off, "on" on; "wifi" and "mobile" switch it on as that kind of network.
+		static void SwitchNetwork(string state) {
+			if (state != "on" && state != "off" && state != "wifi" && state != "mobile")
+				throw new ArgumentException("network on|off|wifi|mobile");
+			ConnectivityManager.NetworkOn = state != "off";
+			if (state == "wifi" || state == "mobile")
+				ConnectivityManager.NetworkType = state == "wifi" ? ConnectivityType.Wifi : ConnectivityType.Mobile;
+		}
+
 		// Extras from text: true/false become booleans, whole numbers ints, anything else strings.
 		static void PutExtra(Intent intent, string key, string value) {
 			int n;
@@ -224,9 +235,7 @@ namespace Android.Host {
 				Run(ActivityManager.Back);
 				return;
 			case "network":
-				if (rest != "on" && rest != "off")
-					throw new ArgumentException("network on|off");
-				ConnectivityManager.NetworkOn = rest == "on";
+				SwitchNetwork(rest);
 				output.WriteLine("network: " + rest);
 				return;
 			case "location": {
@@ -281,11 +290,10 @@ namespace Android.Host {
 				if (!(view is CompoundButton))
 					throw new ArgumentException(target + " is not checkable");
 				var box = (CompoundButton)view;
+				// a change of state goes as the user's tap, so the app's Click handlers run
 				Run(() => {
-					if (arg == "on" || arg == "off")
-						box.Checked = arg == "on";
-					else
-						box.Toggle();
+					if ((arg != "on" && arg != "off") || box.Checked != (arg == "on"))
+						box.PerformClick();
 				});
 				break;
 			case "pick":
@@ -392,11 +400,21 @@ namespace Android.Host {
 					if (item != null && string.Equals(item.ToString(), arg, StringComparison.OrdinalIgnoreCase))
 						position = i;
 				}
-				for (int i = 0; i < count && position < 0; i++) {
-					var row = list.RawAdapter.GetView(i, null, list);
-					if (Visible(row).OfType<TextView>().Any(t => string.Equals(t.Text, arg, StringComparison.OrdinalIgnoreCase)))
-						position = i;
+				// rows are made and bound on the UI thread, some once their job has loaded: read their text when the app is idle
+				var rows = new List<View>();
+				if (position < 0) {
+					Run(() => {
+						for (int i = 0; i < count; i++)
+							rows.Add(list.RawAdapter.GetView(i, null, list));
+					});
+					Phone.WaitForIdle(IdleTimeout);
 				}
+				Run(() => {
+					for (int i = 0; i < rows.Count && position < 0; i++) {
+						if (Visible(rows[i]).OfType<TextView>().Any(t => string.Equals(t.Text, arg, StringComparison.OrdinalIgnoreCase)))
+							position = i;
+					}
+				});
 			}
 			if (position < 0 || position >= count)
 				throw new ArgumentException("no item " + arg + " (" + count + " items)");

@@ -1,4 +1,4 @@
-// Stand-in for Android.Net.ConnectivityManager and NetworkInfo: one Wi-Fi network that the console can switch off and on.
+// Stand-in for Android.Net.ConnectivityManager and NetworkInfo: one network, Wi-Fi or mobile, that the console can switch off and on.
 namespace Android.Net {
 	public enum ConnectivityType {
 		Mobile = 0,
@@ -10,7 +10,7 @@ namespace Android.Net {
 		}
 
 		public ConnectivityType Type {
-			get { return ConnectivityType.Wifi; }
+			get { return ConnectivityManager.NetworkType; }
 		}
 
 		public bool IsConnected {
@@ -23,7 +23,7 @@ namespace Android.Net {
 	}
 
 	public partial class ConnectivityManager : Java.Lang.Object {
-		static readonly NetworkInfo wifi = new NetworkInfo();
+		static readonly NetworkInfo network = new NetworkInfo();
 
 		internal ConnectivityManager() {
 		}
@@ -31,8 +31,11 @@ namespace Android.Net {
 		// Switched by the console's "network on|off".
 		public static bool NetworkOn { get; set; } = true;
 
+		// Switched by the console's "network wifi|mobile".
+		public static ConnectivityType NetworkType { get; set; } = ConnectivityType.Wifi;
+
 		public NetworkInfo ActiveNetworkInfo {
-			get { return NetworkOn ? wifi : null; }
+			get { return NetworkOn ? network : null; }
 		}
 	}
 }

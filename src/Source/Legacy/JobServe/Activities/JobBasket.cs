@@ -204,7 +204,7 @@ namespace com.lanvoto.app.Activities
 
 		void ClearAll()
 		{
-			for (var position = 0; position < _adapter.Count; position++)
+			foreach (var position in ListViewExtensions.CheckedItemPositionsList(this.ListView))
 				this.ListView.SetItemChecked(position, false);
 
 			this.UpdateButtons();
@@ -215,8 +215,11 @@ namespace com.lanvoto.app.Activities
 			var ids = new List<string>();
 			foreach (var p in ListViewExtensions.CheckedItemPositionsList(this.ListView))
 			{
-				var item = _adapter[p];
-				ids.Add(item.PermanentID);
+				if (p < _adapter.Count)
+				{
+					var item = _adapter[p];
+					ids.Add(item.PermanentID);
+				}
 			}
 
 			if (ids.Count > 0)
