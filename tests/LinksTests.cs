@@ -103,11 +103,9 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void Search_prompts_once_for_the_change_log_after_a_version_change() {
-			var data = Phone.NewDataDir();
+			var data = Phone.NewDataDir("2.0.0");
 			try {
-				// the first run that opens the database finds the new version
-				using (var phone = new Phone(_server.BaseUrl, data))
-					phone.Do("tap ic_action_search");
+				// the first start after the update, signed out, finds the new version
 				using (var phone = new Phone(_server.BaseUrl, data)) {
 					Assert.Contains("LanvoTo has been updated. Would you like to see what has changed?", phone.Screen);
 					phone.Do("tap \"Show me\"");

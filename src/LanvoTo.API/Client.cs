@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using LanvoTo.API.Data;
 
 namespace LanvoTo.API {
 	/// <summary>The app's settings store, kept by the app (local values stay on the device, roaming ones follow the user).</summary>
@@ -65,16 +66,20 @@ namespace LanvoTo.API {
 	public class Client : IClient {
 		readonly Uri _baseAddress;
 		readonly Lazy<HttpClient> _http;
+		readonly IAPIRepository _repository;
+		readonly CachedCall<int> _checkedVersionID;
 		bool _candidateIsSigningIn;
 
 		/// <summary>
 		/// A client of the job server at baseAddress. Every call is an HTTP request (see Wire) sent through
-		/// one HttpClient that factory creates; the candidate's token is kept in settings.
+		/// one HttpClient that factory creates; the candidate's token is kept in settings, the core data in repository.
 		/// </summary>
-		public Client(IClientSettings settings, DefaultHttpClientFactory factory, Uri baseAddress) {
+		public Client(IClientSettings settings, DefaultHttpClientFactory factory, Uri baseAddress, IAPIRepository repository) {
 			Settings = settings;
 			_baseAddress = baseAddress.AbsoluteUri.EndsWith("/") ? baseAddress : new Uri(baseAddress.AbsoluteUri + "/");
 			_http = new Lazy<HttpClient>(() => factory.CreateClient(new WebRequestParameters()));
+			_repository = repository;
+			_checkedVersionID = new CachedCall<int>(CheckVersion);
 			JobSearchService = new JobSearchService(this);
 			JobService = new JobService(this);
 			CountryService = new CountryService(this);
@@ -241,6 +246,30 @@ namespace LanvoTo.API {
 
 		public Task<JobApplicationResult> Apply(JobApplicationForm form) {
 			return Call<JobApplicationResult>("Client", "Apply", ("form", form));
+		}
+
+		/// <summary>
+		/// A call whose answer the repository keeps for the server version that GetCurrentVersion reports:
+		/// the kept answer is used while that version is the latest checked one, else the server is asked again.
+		/// </summary>
+		internal async Task<T> CallKept<T>(string service, string method) {
+			var key = Wire.Path(service, method);
+			var versionID = await _checkedVersionID.Get().ConfigureAwait(false);
+			var kept = await _repository.GetObjectCache(key).ConfigureAwait(false);
+			if (kept != null && kept.CheckedWebServiceVersionID == versionID)
+				return APITypes.FromString<T>(kept.Data);
+			var result = await Call<T>(service, method).ConfigureAwait(false);
+			await _repository.SetObjectCache(key, versionID, APITypes.ToString(result)).ConfigureAwait(false);
+			return result;
+		}
+
+		// The ID of the checked version that is the server's current one, stored as a new one when it differs from the latest.
+		async Task<int> CheckVersion() {
+			var current = await GetCurrentVersion().ConfigureAwait(false);
+			var latest = await _repository.GetLatestCheckedWebServiceVersion().ConfigureAwait(false);
+			if (latest == null || latest.CodeVersion != current.CodeVersion || latest.CodeTimestamp != current.CodeTimestamp || latest.ConfigTimestamp != current.ConfigTimestamp)
+				latest = await _repository.AddCheckedWebServiceVersion(current).ConfigureAwait(false);
+			return latest.ID;
 		}
 
 		internal async Task<T> Call<T>(string service, string method, params (string Name, object Value)[] args) {

@@ -139,5 +139,11 @@ namespace LanvoTo.API {
 
 	[DataContract(Namespace = APITypes.Namespace)]
 	public class WebServiceVersion {
+		[DataMember]
+		public string CodeVersion { get; set; }
+		[DataMember]
+		public string CodeTimestamp { get; set; }
+		[DataMember]
+		public string ConfigTimestamp { get; set; }
 	}
 }

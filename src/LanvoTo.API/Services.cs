@@ -59,7 +59,7 @@ namespace LanvoTo.API {
 		readonly CachedCall<CountryCollection> _all;
 
 		internal CountryService(Client client) {
-			_all = new CachedCall<CountryCollection>(() => client.Call<CountryCollection>("Country", "GetAll"));
+			_all = new CachedCall<CountryCollection>(() => client.CallKept<CountryCollection>("Country", "GetAll"));
 		}
 
 		public Task<CountryCollection> GetUnderlyingCollection() {
@@ -71,7 +71,7 @@ namespace LanvoTo.API {
 		readonly CachedCall<CurrencyCollection> _all;
 
 		internal CurrencyService(Client client) {
-			_all = new CachedCall<CurrencyCollection>(() => client.Call<CurrencyCollection>("Currency", "GetAll"));
+			_all = new CachedCall<CurrencyCollection>(() => client.CallKept<CurrencyCollection>("Currency", "GetAll"));
 		}
 
 		public Task<CurrencyCollection> GetUnderlyingCollection() {
@@ -88,7 +88,7 @@ namespace LanvoTo.API {
 		readonly CachedCall<IndustryCollection> _all;
 
 		internal IndustryService(Client client) {
-			_all = new CachedCall<IndustryCollection>(() => client.Call<IndustryCollection>("Industry", "GetAll"));
+			_all = new CachedCall<IndustryCollection>(() => client.CallKept<IndustryCollection>("Industry", "GetAll"));
 		}
 
 		public Task<IndustryCollection> GetUnderlyingCollection() {
@@ -108,7 +108,7 @@ namespace LanvoTo.API {
 		readonly CachedCall<JobTypeCollection> _all;
 
 		internal JobTypeService(Client client) {
-			_all = new CachedCall<JobTypeCollection>(() => client.Call<JobTypeCollection>("JobType", "GetAll"));
+			_all = new CachedCall<JobTypeCollection>(() => client.CallKept<JobTypeCollection>("JobType", "GetAll"));
 		}
 
 		public Task<JobTypeCollection> GetUnderlyingCollection() {
@@ -121,8 +121,8 @@ namespace LanvoTo.API {
 		readonly CachedCall<SalaryFrequencyCollection> _frequencies;
 
 		internal SalaryService(Client client) {
-			_all = new CachedCall<SalaryBandsCollection>(() => client.Call<SalaryBandsCollection>("Salary", "GetAll"));
-			_frequencies = new CachedCall<SalaryFrequencyCollection>(() => client.Call<SalaryFrequencyCollection>("Salary", "GetSalaryFrequencies"));
+			_all = new CachedCall<SalaryBandsCollection>(() => client.CallKept<SalaryBandsCollection>("Salary", "GetAll"));
+			_frequencies = new CachedCall<SalaryFrequencyCollection>(() => client.CallKept<SalaryFrequencyCollection>("Salary", "GetSalaryFrequencies"));
 		}
 
 		public Task<SalaryBandsCollection> GetUnderlyingCollection() {
@@ -154,7 +154,7 @@ namespace LanvoTo.API {
 		readonly CachedCall<ValueListsIndex> _index;
 
 		internal JobSearchValueListsService(Client client) {
-			_index = new CachedCall<ValueListsIndex>(() => client.Call<ValueListsIndex>("JobSearchValueLists", "GetIndex"));
+			_index = new CachedCall<ValueListsIndex>(() => client.CallKept<ValueListsIndex>("JobSearchValueLists", "GetIndex"));
 		}
 
 		public Task<ValueListsIndex> GetIndex() {

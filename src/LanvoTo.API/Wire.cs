@@ -19,7 +19,7 @@ namespace LanvoTo.API {
 	/// [C] = needs TokenHeader of a signed-in candidate, else SignInRequired.
 	///
 	/// Client/GetSessionID() -> string
-	/// Client/GetCurrentVersion() -> WebServiceVersion
+	/// Client/GetCurrentVersion() -> WebServiceVersion (a new one when the server's code or data changes)
 	/// Client/CandidateSignIn(email: string, password: string) -> string (token; wrong credentials: SignInRequired)
 	///     a token stays valid until the server stops; a call with an unknown token answers SignInRequired (the client then signs out)
 	/// Client/GetCurrentCandidateDetails() -> Candidate [C]

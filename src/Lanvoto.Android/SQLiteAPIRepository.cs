@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using SQLite;
+using LanvoTo.API;
 using LanvoTo.API.Data;
 using System.IO;
 
@@ -90,6 +91,39 @@ namespace com.lanvoto.app
 				else
 					throw new InvalidOperationException ("The database initialisation task didn't complete successfully, but didn't throw an exception either.");
 			});
+		}
+
+		public async Task<ICheckedWebServiceVersion> GetLatestCheckedWebServiceVersion ()
+		{
+			return await GetLatestCheckedWebServiceVersion (await GetConnection ());
+		}
+
+		public async Task<ICheckedWebServiceVersion> AddCheckedWebServiceVersion (WebServiceVersion version)
+		{
+			return await Insert (await GetConnection (), new CheckedWebServiceVersion {
+				DateTicks = DateTime.UtcNow.Ticks,
+				CodeVersion = version.CodeVersion,
+				CodeTimestamp = version.CodeTimestamp,
+				ConfigTimestamp = version.ConfigTimestamp
+			});
+		}
+
+		public async Task<IObjectCache> GetObjectCache (string key)
+		{
+			return await GetObjectCache (await GetConnection (), key);
+		}
+
+		public async Task SetObjectCache (string key, int checkedWebServiceVersionID, string data)
+		{
+			var connection = await GetConnection ();
+			var obj = (ObjectCache)await GetObjectCache (connection, key);
+			if (obj == null) {
+				await Insert (connection, new ObjectCache { Key = key, CheckedWebServiceVersionID = checkedWebServiceVersionID, Data = data });
+				return;
+			}
+			obj.CheckedWebServiceVersionID = checkedWebServiceVersionID;
+			obj.Data = data;
+			await Update (connection, obj);
 		}
 
 		protected virtual Task<ICheckedWebServiceVersion> GetLatestCheckedWebServiceVersion (SQLiteAsyncConnection connection)

@@ -54,6 +54,7 @@ namespace JobServer {
 		public List<JobRecord> Jobs = new List<JobRecord>();
 		public List<CandidateRecord> Candidates = new List<CandidateRecord>();
 		public XElement Form;
+		public WebServiceVersion Version;
 
 		public static Data Load(string path) {
 			var root = XDocument.Load(path).Root;
@@ -62,6 +63,8 @@ namespace JobServer {
 				PermalinkFormat = (string)root.Attribute("permalink"),
 				Form = root.Element("Form")
 			};
+			var version = root.Element("Version");
+			data.Version = new WebServiceVersion { CodeVersion = (string)version.Attribute("code"), CodeTimestamp = (string)version.Attribute("codeTimestamp"), ConfigTimestamp = (string)version.Attribute("configTimestamp") };
 			foreach (var e in root.Element("Currencies").Elements()) {
 				data.Currencies.Add(new Currency { ID = (string)e.Attribute("id"), DisplayName = (string)e.Attribute("name"), Symbol = (string)e.Attribute("symbol") });
 				data.PerUSD[(string)e.Attribute("id")] = (decimal)e.Attribute("perUSD");

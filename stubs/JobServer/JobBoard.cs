@@ -15,7 +15,7 @@ namespace JobServer {
 
 		public void AddRoutes(IDictionary<string, Func<Call, object>> routes) {
 			routes[Wire.Path("Client", "GetSessionID")] = c => Guid.NewGuid().ToString("N");
-			routes[Wire.Path("Client", "GetCurrentVersion")] = c => new WebServiceVersion();
+			routes[Wire.Path("Client", "GetCurrentVersion")] = c => _data.Version;
 			routes[Wire.Path("Client", "GeoLocate")] = c => GeoLocate(c.Arg<double>("latitude"), c.Arg<double>("longitude"), c.Arg<string>("countryCode"));
 			routes[Wire.Path("Client", "GetJobFromUrl")] = c => {
 				var job = JobFromUrl(c.Arg<string>("url"));

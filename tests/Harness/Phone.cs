@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 
 namespace LanvoTo.Tests.Harness {
 	// Runs the app in the phone console as a program and types commands into it, one at a time.
@@ -39,9 +41,14 @@ namespace LanvoTo.Tests.Harness {
 		/// <summary>What the console printed for the last command (the start-up for the first).</summary>
 		public string Screen { get; private set; }
 
-		public static string NewDataDir() {
+		/// <summary>A new data folder, as a run of lastRunVersion of the app left it (by default the app's own version: no change-log prompt).</summary>
+		public static string NewDataDir(string lastRunVersion = null) {
 			var dir = Path.Combine(Path.GetTempPath(), "lanvoto-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
+			Directory.CreateDirectory(Path.Combine(dir, "shared_prefs"));
+			lastRunVersion = lastRunVersion ?? XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "values", "strings.xml")).Root
+				.Elements("string").First(e => (string)e.Attribute("name") == "app_version").Value;
+			new XElement("map", new XElement("string", new XAttribute("name", "lastrunversion"), lastRunVersion))
+				.Save(Path.Combine(dir, "shared_prefs", "LanvoTo.ClientSettings.Local.xml"));
 			return dir;
 		}
 

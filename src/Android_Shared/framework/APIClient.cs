@@ -17,7 +17,7 @@ namespace com.lanvoto.app
 		static LanvoTo.API.Client CreateClient()
 		{
 			var settings = new SharedPreferencesClientSettings(Application.Context);
-			var client = new LanvoTo.API.Client(settings, new ConnectivityAwareClientFactory(), BaseAddress);
+			var client = new LanvoTo.API.Client(settings, new ConnectivityAwareClientFactory(), BaseAddress, SQLiteData.Instance);
 			client.RequestLog = new HttpRequestLog();
 			return client;
 		}
