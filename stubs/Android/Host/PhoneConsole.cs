@@ -401,20 +401,20 @@ namespace Android.Host {
 						position = i;
 				}
 				// rows are made and bound on the UI thread, some once their job has loaded: read their text when the app is idle
-				var rows = new List<View>();
 				if (position < 0) {
+					var rows = new List<View>();
 					Run(() => {
 						for (int i = 0; i < count; i++)
 							rows.Add(list.RawAdapter.GetView(i, null, list));
 					});
 					Phone.WaitForIdle(IdleTimeout);
+					Run(() => {
+						for (int i = 0; i < rows.Count && position < 0; i++) {
+							if (Visible(rows[i]).OfType<TextView>().Any(t => string.Equals(t.Text, arg, StringComparison.OrdinalIgnoreCase)))
+								position = i;
+						}
+					});
 				}
-				Run(() => {
-					for (int i = 0; i < rows.Count && position < 0; i++) {
-						if (Visible(rows[i]).OfType<TextView>().Any(t => string.Equals(t.Text, arg, StringComparison.OrdinalIgnoreCase)))
-							position = i;
-					}
-				});
 			}
 			if (position < 0 || position >= count)
 				throw new ArgumentException("no item " + arg + " (" + count + " items)");
