@@ -77,8 +77,12 @@ namespace LanvoTo.Tests {
 				basket = phone.Show();
 				Assert.DoesNotContain("Front-end Developer (React)", basket);
 				Assert.Contains("#1 - JobBasketItemLayout [unchecked]", basket);
+				phone.Do("pick list 1");
 				phone.Do("longpick list 1");
 				Assert.Contains("job_txtPosition TextView \"QA Engineer\"", phone.Show());
+				phone.Do("check job_chkInBasket off");
+				phone.Do("back");
+				Assert.Contains("\"navigation_cancel\" [disabled]", phone.Show());
 			}
 		}
 
@@ -146,6 +150,25 @@ namespace LanvoTo.Tests {
 				Assert.Contains("\"navigation_cancel\" [disabled]", phone.Show());
 				phone.Do("tap navigation_cancel");
 				Assert.Contains("#0 - JobBasketItemLayout [unchecked]", phone.Show());
+			}
+		}
+
+		[Fact]
+		public void A_form_that_failed_to_load_shows_once_reloaded_after_sign_in() {
+			using (var server = new JobServerFixture())
+			using (var phone = new Phone(server.BaseUrl)) {
+				phone.Do("tap ic_action_search");
+				AddFromResults(phone, 0);
+				phone.Do("tap ic_action_basket");
+				phone.Do("pick list 0");
+				phone.Do("network off");
+				phone.Do("tap collections_add_to_photos");
+				phone.Do("network on");
+				phone.Do("tap btnRetry");
+				phone.SignIn();
+				phone.Do("back");
+				phone.Do("tap Reload");
+				Assert.Contains("500 EditText \"Jane\"", phone.Show());
 			}
 		}
 

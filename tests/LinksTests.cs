@@ -185,6 +185,20 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
+		public void A_push_for_several_searches_opens_the_messages_tab_of_the_running_app() {
+			using (var server = new JobServerFixture())
+			using (var phone = new Phone(server.BaseUrl)) {
+				phone.SignIn();
+				phone.Do("tap \"Saved searches (2)\"");
+				phone.Do("tap 1");
+				phone.Do("tap \"Switch on push alerts\"");
+				Assert.Contains("2 saved searches have new jobs", phone.Do("push JSNotification=NewMessages"));
+				phone.Do("notification 1");
+				Assert.Contains("[page 2/3: Messages (2 unread)]", phone.Show());
+			}
+		}
+
+		[Fact]
 		public void Mark_read_leaves_nothing_new_to_notify_and_a_silent_sound_is_kept() {
 			using (var server = new JobServerFixture())
 			using (var phone = new Phone(server.BaseUrl)) {

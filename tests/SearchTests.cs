@@ -1,3 +1,4 @@
+using System.IO;
 using LanvoTo.Tests.Harness;
 using Xunit;
 
@@ -54,12 +55,16 @@ namespace LanvoTo.Tests {
 
 		[Fact]
 		public void Salary_range_leaves_out_unknown_salaries_until_the_box_is_cleared() {
-			using (var phone = new Phone(_server.BaseUrl)) {
+			var data = Phone.NewDataDir();
+			using (var phone = new Phone(_server.BaseUrl, data)) {
 				phone.Do("tap \"More options\"");
 				phone.Do("slide rngSalary 40000 60000");
 				var form = phone.Show();
 				Assert.Contains("txtSalary TextView \"£40,000 - £60,000\"", form);
 				Assert.Contains("chkUnknownSalaries CheckBox \"Leave out jobs without a salary\" [checked]", form);
+				phone.Do("tap ic_action_search");
+			}
+			using (var phone = new Phone(_server.BaseUrl, data)) {
 				phone.Do("tap ic_action_search");
 				var results = phone.Show();
 				Assert.Contains("Financial Analyst", results);
@@ -70,6 +75,7 @@ namespace LanvoTo.Tests {
 				phone.Do("tap ic_action_search");
 				Assert.Contains("Field Sales Executive", phone.Show());
 			}
+			Directory.Delete(data, true);
 		}
 
 		[Fact]
@@ -90,10 +96,13 @@ namespace LanvoTo.Tests {
 			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap \"More options\"");
 				phone.Do("pick spnJobType Contract");
+				phone.Do("slide rngSalary 40000 60000");
 				phone.Do("tap \"Fewer options\"");
 				Assert.DoesNotContain("spnJobType", phone.Show());
 				phone.Do("tap ic_action_search");
 				Assert.Contains("Senior C# Developer", phone.Show());
+				phone.Do("scroll list 15");
+				Assert.Contains("Field Sales Executive", phone.Show());
 			}
 		}
 

@@ -371,6 +371,7 @@ namespace com.lanvoto.app.Activities
 
 		private async Task FetchAndBindForm()
 		{
+			_exception = null;
 			IsGettingForm = true;
 			try
 			{	// get form - maybe not safe

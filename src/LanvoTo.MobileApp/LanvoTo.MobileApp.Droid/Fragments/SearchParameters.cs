@@ -305,8 +305,8 @@ namespace com.lanvoto.app.Fragments
 			if (AutoCheckUnknownSalaries)
 			{
 				if (Search.Salaries != null
-				 && (Search.Salaries.Lower.HasValue || Search.Salaries.Upper.HasValue)
-				 && (Search.Salaries.RangeIDs != null && Search.Salaries.RangeIDs.Count > 0))
+				 && (Search.Salaries.Lower.HasValue || Search.Salaries.Upper.HasValue
+				 || (Search.Salaries.RangeIDs != null && Search.Salaries.RangeIDs.Count > 0)))
 				{
 					Search.ExcludeUnknownSalaries = true;
 				}
@@ -373,8 +373,8 @@ namespace com.lanvoto.app.Fragments
 			if (AutoCheckUnknownSalaries)
 			{
 				if (Search.Salaries != null
-				 && (Search.Salaries.Lower.HasValue || Search.Salaries.Upper.HasValue)
-				 && (Search.Salaries.RangeIDs != null && Search.Salaries.RangeIDs.Count > 0))
+				 && (Search.Salaries.Lower.HasValue || Search.Salaries.Upper.HasValue
+				 || (Search.Salaries.RangeIDs != null && Search.Salaries.RangeIDs.Count > 0)))
 				{
 					Search.ExcludeUnknownSalaries = true;
 				}
@@ -690,6 +690,7 @@ namespace com.lanvoto.app.Fragments
 				{
 					Search.Salaries = null;
 				}
+				Search.ExcludeUnknownSalaries = defaultSearch.ExcludeUnknownSalaries;
 			}
 			if (SearchMode_Sort == SearchMode.Advanced)
 			{

@@ -471,6 +471,15 @@ namespace com.lanvoto.app.Activities
                 return;
             }
 
+            if ("Messages".Equals(intent.GetStringExtra("Action"), StringComparison.OrdinalIgnoreCase))
+            {
+                var activityIntent = new Intent(this, typeof(Candidate));
+                activityIntent.PutExtra("Action", "Messages");
+                this.LogVerbose("Starting messages activity from search");
+                StartActivity(activityIntent);
+                return;
+            }
+
             var searchModelIDFromIntent = intent.GetStringExtra("searchid");
             if (searchModelIDFromIntent == null)
             {

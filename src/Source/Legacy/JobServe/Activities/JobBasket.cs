@@ -107,7 +107,7 @@ namespace com.lanvoto.app.Activities
 
 		void _adapter_BasketChanged()
 		{
-			this.UpdateButtons();
+			this.RunOnUiThreadIfRequired(() => this.ClearAll());
 		}
 
 		void ApplySelected()
