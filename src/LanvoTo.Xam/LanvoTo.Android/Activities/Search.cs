@@ -366,12 +366,7 @@ namespace com.lanvoto.app.Activities
 
                 if ("Messages".Equals(action, StringComparison.OrdinalIgnoreCase))
                 {
-                    var activityIntent = new Intent(this, typeof(Candidate));
-                    activityIntent.PutExtra("Action", action);
-                    this.SetTrackingInfoOverrideToIntent(activityIntent, null);
-                    this.TrackingInfoOverride = null;
-                    this.LogVerbose("Starting messages activity from search");
-                    StartActivity(activityIntent);
+                    StartMessagesActivity(action);
                     navigatingAway = true;
                 }
             }
@@ -462,6 +457,16 @@ namespace com.lanvoto.app.Activities
             ShowHideSaveSearchAction();
         }
 
+        void StartMessagesActivity(string action)
+        {
+            var activityIntent = new Intent(this, typeof(Candidate));
+            activityIntent.PutExtra("Action", action);
+            this.SetTrackingInfoOverrideToIntent(activityIntent, null);
+            this.TrackingInfoOverride = null;
+            this.LogVerbose("Starting messages activity from search");
+            StartActivity(activityIntent);
+        }
+
         protected override void OnNewIntent(Android.Content.Intent intent)
         {
             LogEventVerbose("OnNewIntent");
@@ -471,12 +476,10 @@ namespace com.lanvoto.app.Activities
                 return;
             }
 
-            if ("Messages".Equals(intent.GetStringExtra("Action"), StringComparison.OrdinalIgnoreCase))
+            var action = intent.GetStringExtra("Action");
+            if ("Messages".Equals(action, StringComparison.OrdinalIgnoreCase))
             {
-                var activityIntent = new Intent(this, typeof(Candidate));
-                activityIntent.PutExtra("Action", "Messages");
-                this.LogVerbose("Starting messages activity from search");
-                StartActivity(activityIntent);
+                StartMessagesActivity(action);
                 return;
             }
 
