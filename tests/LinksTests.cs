@@ -135,6 +135,36 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
+		public void After_a_retry_a_search_without_network_opens_disconnected_again() {
+			using (var phone = new Phone(_server.BaseUrl)) {
+				phone.Do("network off");
+				phone.Do("tap ic_action_search");
+				phone.Do("network on");
+				phone.Do("tap btnRetry");
+				phone.Do("network off");
+				phone.Do("tap ic_action_search");
+				Assert.Contains("(Disconnected)", phone.Show());
+			}
+		}
+
+		[Fact]
+		public void After_a_retry_a_basket_refresh_without_network_opens_disconnected_again() {
+			using (var phone = new Phone(_server.BaseUrl)) {
+				phone.Do("tap ic_action_search");
+				phone.Do("pick list 0");
+				phone.Do("check job_chkInBasket on");
+				phone.Do("tap ic_action_basket");
+				phone.Do("network off");
+				phone.Do("tap navigation_refresh");
+				phone.Do("network on");
+				phone.Do("tap btnRetry");
+				phone.Do("network off");
+				phone.Do("tap navigation_refresh");
+				Assert.Contains("(Disconnected)", phone.Show());
+			}
+		}
+
+		[Fact]
 		public void Retry_stays_while_the_server_does_not_answer() {
 			var port = JobServerFixture.FreePort();
 			var server = JobServerFixture.OnPort(port);

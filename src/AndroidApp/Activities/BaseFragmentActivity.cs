@@ -143,7 +143,7 @@ namespace com.lanvoto.app.Activities
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 
-			if (_subscribedToReqManager && requestCode == RequestReturningFromDisconnected)
+			if (AutoHandleNotConnected && requestCode == RequestReturningFromDisconnected)
 			{
 				LogVerbose("Returning from DisconnectedActivity");
 				_calledDisconnectedActivity = false;

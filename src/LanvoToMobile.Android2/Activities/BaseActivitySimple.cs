@@ -124,7 +124,7 @@ namespace com.lanvoto.app.Activities
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (_subscribedToReqManager && requestCode == 32000)
+            if (AutoHandleNotConnected && requestCode == 32000)
             {
                 // return from DisconnectedActivity
                 LogVerbose("Returning from DisconnectedActivity");

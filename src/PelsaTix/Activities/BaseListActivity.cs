@@ -135,7 +135,7 @@ namespace com.lanvoto.app.Activities
 		protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
-			if (_subscribedToReqManager && requestCode == 32000)
+			if (AutoHandleNotConnected && requestCode == 32000)
 			{
 				LogVerbose("Returning from DisconnectedActivity");
 				_calledDisconnectedActivity = false;

@@ -117,7 +117,7 @@ namespace com.lanvoto.app.Activities {
 
 		protected override void OnActivityResult (int requestCode, Result resultCode, Intent data) {
 			base.OnActivityResult (requestCode, resultCode, data);
-			if(_subscribedToReqManager && requestCode == 32000) {
+			if(AutoHandleNotConnected && requestCode == 32000) {
 				LogVerbose("Returning from DisconnectedActivity");
 				_calledDisconnectedActivity = false;
 			}
