@@ -86,6 +86,29 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
+		public void Saved_searches_say_sign_in_on_return_after_signing_out_on_another_profile_screen() {
+			using (var server = new JobServerFixture())
+			using (var phone = new Phone(server.BaseUrl)) {
+				phone.Do("tap ic_action_search");
+				phone.Do("pick list 0");
+				phone.Do("check job_chkInBasket on");
+				phone.Do("back");
+				phone.SignIn();
+				phone.Do("tap \"Saved searches (2)\"");
+				phone.Do("tap ic_action_basket");
+				phone.Do("pick list 0");
+				phone.Do("tap collections_add_to_photos");
+				phone.Do("tap \"My profile\"");
+				phone.Do("tap \"Jane Doe\"");
+				phone.Do("tap btnLogout");
+				// back past the form's sign-in prompt, the form and the basket
+				for (var i = 0; i < 4; i++)
+					phone.Do("back");
+				Assert.Contains("empty TextView \"Sign in to see your saved searches.\"", phone.Show());
+			}
+		}
+
+		[Fact]
 		public void Alerts_switch_off_and_on_and_their_settings_are_kept_on_the_server() {
 			using (var server = new JobServerFixture()) {
 				using (var phone = new Phone(server.BaseUrl)) {

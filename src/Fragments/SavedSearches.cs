@@ -100,6 +100,7 @@ using System.Threading.Tasks;
     {
       base.OnResume();
       this.AppModel.PropertyChanged += AppModel_PropertyChanged;
+      UpdateEmptyText();
     }
 
 
