@@ -43,7 +43,7 @@ namespace com.lanvoto.app.Services
 			if (strIDs == null || strIDs.Length == 0)
 				return;
 
-			HandleIntentAsync(intent.Action, strIDs);
+			HandleIntentAsync(intent.Action, strIDs).Wait();
 		}
 
 		private async Task HandleIntentAsync(string action, string[] messageIDs)
@@ -101,8 +101,9 @@ namespace com.lanvoto.app.Services
 						break;
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Logger.LogException(ex);
 			}
 		}
 	}
