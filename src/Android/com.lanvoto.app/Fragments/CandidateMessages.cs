@@ -87,8 +87,14 @@ namespace com.lanvoto.app.Fragments
             if (messageCollection != null && !_isMarkingUnseen)
             {
                 _isMarkingUnseen = true;
-                await messageCollection.MarkAllSeen();
-                _isMarkingUnseen = false;
+                try
+                {
+                    await messageCollection.MarkAllSeen();
+                }
+                finally
+                {
+                    _isMarkingUnseen = false;
+                }
             }
         }
 
@@ -325,6 +331,12 @@ namespace com.lanvoto.app.Fragments
             }
 
             BindMessages();
+        }
+
+        public override void OnDestroyView()
+        {
+            base.OnDestroyView();
+            _adapter?.Dispose();
         }
 
         private void AppModel_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -180,8 +180,11 @@ namespace com.lanvoto.app
 
 		private void Bind()
 		{
-			_actions = GetActions().ToArray();
-			NotifyDataSetChanged();
+			AppModel.RunOnMainThread(() =>
+			{
+				_actions = GetActions().ToArray();
+				base.NotifyDataSetChanged();
+			});
 		}
 
 		private IEnumerable<Java.Lang.ICharSequence> GetActions()
@@ -210,6 +213,13 @@ namespace com.lanvoto.app
 		public override void NotifyDataSetChanged()
 		{
 			AppModel.RunOnMainThread(() => base.NotifyDataSetChanged());
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				AppModel.Instance.PropertyChanged -= Instance_PropertyChanged;
+			base.Dispose(disposing);
 		}
 
 		public override View GetView(int position, View convertView, ViewGroup parent)
@@ -271,6 +281,13 @@ namespace com.lanvoto.app
 		private void NotifyUIDataSetChanged()
 		{			
 			Context.RunOnUiThread(() => NotifyDataSetChanged());
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				AppModel.PropertyChanged -= AppModel_PropertyChanged;
+			base.Dispose(disposing);
 		}
 
 		private void AppModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
