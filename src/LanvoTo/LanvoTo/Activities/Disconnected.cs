@@ -41,7 +41,7 @@ namespace com.lanvoto.app.Activities
 
         protected override void OnCreated(Bundle savedInstanceState)
         {
-            if (!IsRunning)
+            if (!IsRunning || savedInstanceState != null)
             {
                 IsRunning = true;
 
