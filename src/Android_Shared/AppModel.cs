@@ -850,7 +850,7 @@ namespace com.lanvoto.app {
 			var sjss = SavedJobSearches;
 			if (sjss == null)
 				return;
-			var s = sjss.Where (i => i.PushNotifyConfiguration == null);
+			var s = sjss.Where (i => i.PushNotifyConfiguration == null).ToList ();
 			if (!s.Any ())
 				return;
 			var conf = new SavedJobSearchAlertConfigurationCollection ();
@@ -868,6 +868,8 @@ namespace com.lanvoto.app {
 				OnPropertyChanged ("SavedJobSearches");
 			} catch (Exception) {
 				LoadingSavedJobSearches = false;
+				foreach (var ss in s)
+					ss.PushNotifyConfiguration = null;
 			}
 		}
 

@@ -245,11 +245,11 @@ namespace com.lanvoto.app.Fragments
 						}
 					}
 
-					this.Activity.RunOnUiThread(() =>
+					RunOnUiThread(() =>
 						{
 							if (t.IsFaulted || !t.Result)
 							{
-								if (ConnectivityAwareMessageHandler.IsConnected)
+								if (ConnectivityAwareMessageHandler.IsConnected && this.Activity != null)
 								{
 									Toast toast = Toast.MakeText(this.Activity, Resource.String.cannot_connect_to_jobserve, ToastLength.Long);
 									toast.Show();

@@ -120,7 +120,7 @@ namespace com.lanvoto.app
                 }
                 catch (NotConnectedException ncex)
                 {
-                    OnRequestFailed(null, ncex);
+                    OnRequestFailed(request, ncex);
                     tcs.SetException(ncex);
                     return tcs.Task;
                 }

@@ -124,6 +124,9 @@ namespace com.lanvoto.app.Activities
                     _tabs.SetCurrentItem(1, true);
                 }
             }
+
+            if (savedInstanceState == null)
+                OnNewIntent(Intent);
         }
 
         protected override void OnNewIntent(Intent intent)
