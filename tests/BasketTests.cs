@@ -87,6 +87,26 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
+		public void Basket_reloads_after_a_load_that_failed_with_the_network_off() {
+			using (var phone = new Phone(_server.BaseUrl)) {
+				phone.Do("tap ic_action_search");
+				AddFromResults(phone, 0, 1, 2);
+				phone.Do("tap ic_action_basket");
+				phone.Do("longpick list 0");
+				phone.Do("network off");
+				phone.Do("check job_chkInBasket off");
+				phone.Do("network on");
+				phone.Do("tap btnRetry");
+				phone.Do("back");
+				phone.Do("pick list 1");
+				phone.Do("tap navigation_cancel");
+				var basket = phone.Show();
+				Assert.DoesNotContain("Front-end Developer (React)", basket);
+				Assert.Contains("\"QA Engineer\"", basket);
+			}
+		}
+
+		[Fact]
 		public void Signed_in_basket_is_kept_on_the_server() {
 			using (var server = new JobServerFixture()) {
 				using (var phone = new Phone(server.BaseUrl)) {

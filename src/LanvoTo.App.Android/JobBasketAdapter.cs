@@ -62,39 +62,45 @@ namespace com.lanvoto.app
                 OnBasketChanged();
                 return;
             }
-			JobCollection jobs = await APIClient.JobService.GetJobs(ids);
-			var jobModel = new List<JobModel>(jobs.Count);
-
-			// track non-returned jobs so we can remove them from the basket
-			var notReturned = new List<int>();
-			var notReturnedIDs = new List<string>();
-
-			int i = 0;
-			foreach (var info in jobs.Zip(ids, (job, id) => new { job, id }))
+			try
 			{
-				if (info.job != null)
-				{
-					var additional = new JobAdditional(info.job, true);
-					await additional.LoadTask;
-					jobModel.Add(new JobModel(info.job, additional));
-				}
-				else
-				{
-					notReturned.Add(i);
-					notReturnedIDs.Add(ids[i]); // no matter how many items not returned, ids[i] is correct
-				}
-				i++;
-			}
+				JobCollection jobs = await APIClient.JobService.GetJobs(ids);
+				var jobModel = new List<JobModel>(jobs.Count);
 
-			if (notReturned.Count > 0)
+				// track non-returned jobs so we can remove them from the basket
+				var notReturned = new List<int>();
+				var notReturnedIDs = new List<string>();
+
+				int i = 0;
+				foreach (var info in jobs.Zip(ids, (job, id) => new { job, id }))
+				{
+					if (info.job != null)
+					{
+						var additional = new JobAdditional(info.job, true);
+						await additional.LoadTask;
+						jobModel.Add(new JobModel(info.job, additional));
+					}
+					else
+					{
+						notReturned.Add(i);
+						notReturnedIDs.Add(ids[i]); // no matter how many items not returned, ids[i] is correct
+					}
+					i++;
+				}
+
+				if (notReturned.Count > 0)
+				{
+					// remove jobs which go not get returned
+					await AppModel.Instance.RemoveFromJobBasket(notReturnedIDs);
+				}
+
+				Jobs = jobModel;
+				OnBasketChanged();
+			}
+			finally
 			{
-				// remove jobs which go not get returned
-				await AppModel.Instance.RemoveFromJobBasket(notReturnedIDs);
+				_isLoading = false;
 			}
-
-			Jobs = jobModel;
-			OnBasketChanged();
-            _isLoading = false;
 		}
 
 		private bool _isLoading;
