@@ -672,10 +672,13 @@ namespace com.lanvoto.app {
 							return TaskHelpers.CompletedTask;
 						}
 						OnJobBasketChanged ();
-						return APIClient.Client.SetJobBasket (_jobBasket);
+						if (!Client.CandidateIsSignedIn) {
+							return TaskHelpers.CompletedTask;
+						}
+						return APIClient.Client.SetJobBasket (new IDCollection (_jobBasket));
 					}
 				}
-			});
+			}).Unwrap ();
 		}
 
 		public Task RefreshJobBasket () {
