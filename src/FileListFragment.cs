@@ -145,7 +145,8 @@ namespace com.lanvoto.app.Fragments
         {
             base.OnResume();
 
-            MoveTo(InitialDirectory ?? DefaultInitialDirectory);
+            if (_directory == null)
+                MoveTo(InitialDirectory ?? DefaultInitialDirectory);
         }
 
 

@@ -294,6 +294,28 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
+		public void File_picker_keeps_its_folder_and_file_when_another_screen_covered_it() {
+			using (var server = new JobServerFixture())
+			using (var phone = new Phone(server.BaseUrl)) {
+				var docs = Documents(phone);
+				phone.SignIn();
+				phone.Do("back");
+				ApplyForFirstInBasket(phone);
+				phone.Do("tap btnAddRemove");
+				phone.Do("pick list cvs");
+				phone.Do("pick list cv.txt");
+				phone.Do("network off");
+				phone.Do("push JSNotification=NewMessages");
+				phone.Do("network on");
+				phone.Do("tap btnRetry");
+				var picker = phone.Show();
+				Assert.Contains("txtCurrentDirectory TextView \"" + Path.Combine(docs, "cvs") + "\"", picker);
+				Assert.Contains("btnSelectFile Button \"Select file\"", picker);
+				Assert.DoesNotContain("[disabled]", picker);
+			}
+		}
+
+		[Fact]
 		public void File_picker_refuses_files_too_large_too_small_or_of_another_type() {
 			using (var phone = new Phone(_server.BaseUrl)) {
 				Documents(phone);
