@@ -266,6 +266,23 @@ namespace LanvoTo.Tests {
 			}
 		}
 
+		// Whole hours of one digit, such as "2-3", are times of day too.
+		[Fact]
+		public void Quiet_hours_given_as_one_digit_hours_hold_notifications_outside_them() {
+			var hour = DateTime.Now.Hour;
+			var times = hour >= 1 && hour <= 4 ? "6-7" : "2-3";
+			using (var phone = new Phone(_server.BaseUrl)) {
+				phone.SignIn();
+				phone.Do("tap Settings");
+				phone.Do("check \"Quiet hours\" on");
+				phone.Do("tap \"Notify between (Start and end time, for example 7:30-20:30)\"");
+				phone.Do("type 7:30-20:30 " + times);
+				phone.Do("tap OK");
+				phone.Do("push JSNotification=NewMessages");
+				Assert.DoesNotContain("notification:", phone.Do("notifications"));
+			}
+		}
+
 		// A "Notify between" value that is not two times of day is no quiet hours.
 		[Fact]
 		public void Quiet_hours_that_are_not_two_times_hold_no_notification() {

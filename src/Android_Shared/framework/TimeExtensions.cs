@@ -17,7 +17,7 @@ namespace com.lanvoto.app
 			var times = new List<TimeSpan> ();
 			foreach (var s in text.Split(new[] { '-', ',' }, StringSplitOptions.RemoveEmptyEntries)) {
 				TimeSpan time;
-				if (TimeSpan.TryParseExact(s.Trim(), new[] { @"h\:mm", @"hh\:mm", @"h", @"hh" }, CultureInfo.InvariantCulture, out time))
+				if (TimeSpan.TryParseExact(s.Trim(), new[] { @"h\:mm", @"hh\:mm", @"%h", @"hh" }, CultureInfo.InvariantCulture, out time))
 					times.Add(time);
 			}
 			return times;
