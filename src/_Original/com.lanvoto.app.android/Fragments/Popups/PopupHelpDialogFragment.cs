@@ -15,9 +15,15 @@ namespace com.lanvoto.app.Fragments
 	public class PopupHelpDialogFragment : Android.Support.V4.App.DialogFragment
 	{
 		// -----------------------------------
+		public PopupHelpDialogFragment()
+		{
+		}
+
+		// -----------------------------------
 		public PopupHelpDialogFragment(int layoutResource)
 		{
-			LayoutResource = layoutResource;
+			Arguments = new Bundle();
+			Arguments.PutInt(BundleArg_LayoutResource, layoutResource);
 		}
 
 		// -----------------------------------
@@ -34,6 +40,8 @@ namespace com.lanvoto.app.Fragments
 		}
 
 		// -----------------------------------
-		private readonly int LayoutResource;
+		private const string BundleArg_LayoutResource = "layoutResource";
+
+		private int LayoutResource { get { return Arguments.GetInt(BundleArg_LayoutResource); } }
 	}
 }
