@@ -19,6 +19,10 @@ namespace com.lanvoto.app
         private readonly Context _context;
         private readonly TabItem[] _tabs;
         private List<TabItem> _visibleTabs;
+        private List<TabItem> _pagedTabs;
+
+        // the pager's POSITION_NONE: the page's fragment is dropped and made anew
+        private const int PositionDropped = -2;
 
         public TabItemFragmentPagerAdapter(Context context, FragmentManager fragmentManager, params TabItem[] tabs)
             : base(fragmentManager)
@@ -26,6 +30,7 @@ namespace com.lanvoto.app
             _context = context;
             _tabs = tabs;
             UpdateVisibleTabs();
+            _pagedTabs = _visibleTabs;
             foreach (var tab in _tabs)
             {
                 tab.PropertyChanged += Tab_PropertyChanged;
@@ -40,6 +45,14 @@ namespace com.lanvoto.app
         public override Fragment GetItem(int position)
         {
             return Fragment.Instantiate(_context, _visibleTabs[position].FragmentType);
+        }
+
+        public override int GetItemPosition(Java.Lang.Object @object)
+        {
+            // a fragment stays while its tab keeps its page; a moved or hidden tab's fragment goes
+            var type = Java.Lang.Class.FromType(@object.GetType()).Name;
+            var position = _visibleTabs.FindIndex(t => t.FragmentType == type);
+            return position >= 0 && position == _pagedTabs.FindIndex(t => t.FragmentType == type) ? PositionUnchanged : PositionDropped;
         }
 
         public override Java.Lang.ICharSequence GetPageTitleFormatted(int position)
@@ -83,8 +96,10 @@ namespace com.lanvoto.app
         {
             if (e.PropertyName == "Visible")
             {
+                _pagedTabs = _visibleTabs;
                 UpdateVisibleTabs();
                 NotifyDataSetChanged();
+                _pagedTabs = _visibleTabs;
             }
             else if (((TabItem)sender).Visible)
             {
