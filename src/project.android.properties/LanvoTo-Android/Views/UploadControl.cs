@@ -240,6 +240,10 @@ namespace com.lanvoto.app.Views
             if (FileValue != null)
             {
                 FileValue = null;
+
+                var handler = FileValueChanged;
+                if (handler != null)
+                    handler(this, EventArgs.Empty);
             }
             else
             {
