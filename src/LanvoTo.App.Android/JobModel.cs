@@ -245,7 +245,7 @@ namespace com.lanvoto.app
                 return TaskHelpers.CompletedTask;
             newValue = DateTime.UtcNow;
             DateTime newValueLocal = newValue.Value;
-            return SQLiteData.Instance.SetJobViewedNow(Job.PermanentID, newValueLocal).ContinueWith(t => {
+            return SQLiteData.Instance.SetJobViewedNow(Job.PermanentID, newValueLocal).Then(() => {
                 _lastViewedString = null;
                 JobAdditional.LastViewedUTC = newValueLocal;
             });
@@ -258,7 +258,7 @@ namespace com.lanvoto.app
                 return TaskHelpers.CompletedTask;
             newValue = DateTime.UtcNow;
             DateTime newValueLocal = newValue.Value;
-            return SQLiteData.Instance.InsertOrUpdateJobApplication(Job.PermanentID, newValueLocal).ContinueWith(t => {
+            return SQLiteData.Instance.InsertOrUpdateJobApplication(Job.PermanentID, newValueLocal).Then(() => {
                 _appliedString = null;
                 JobAdditional.AppliedUTC = newValueLocal;
             });
