@@ -87,6 +87,26 @@ namespace LanvoTo.Tests {
 		}
 
 		[Fact]
+		public void Basket_reloads_after_a_load_that_failed_with_the_network_off() {
+			using (var phone = new Phone(_server.BaseUrl)) {
+				phone.Do("tap ic_action_search");
+				AddFromResults(phone, 0, 1, 2);
+				phone.Do("tap ic_action_basket");
+				phone.Do("longpick list 0");
+				phone.Do("network off");
+				phone.Do("check job_chkInBasket off");
+				phone.Do("network on");
+				phone.Do("tap btnRetry");
+				phone.Do("back");
+				phone.Do("pick list 1");
+				phone.Do("tap navigation_cancel");
+				var basket = phone.Show();
+				Assert.DoesNotContain("Front-end Developer (React)", basket);
+				Assert.Contains("\"QA Engineer\"", basket);
+			}
+		}
+
+		[Fact]
 		public void Signed_in_basket_is_kept_on_the_server() {
 			using (var server = new JobServerFixture()) {
 				using (var phone = new Phone(server.BaseUrl)) {
@@ -270,6 +290,28 @@ namespace LanvoTo.Tests {
 				Assert.Contains("txtStatus TextView \"No file uploaded\"", phone.Show());
 				phone.Do("tap btnAddRemove");
 				Assert.Contains("txtCurrentDirectory TextView \"" + Path.Combine(docs, "cvs") + "\"", phone.Show());
+			}
+		}
+
+		[Fact]
+		public void File_picker_keeps_its_folder_and_file_when_another_screen_covered_it() {
+			using (var server = new JobServerFixture())
+			using (var phone = new Phone(server.BaseUrl)) {
+				var docs = Documents(phone);
+				phone.SignIn();
+				phone.Do("back");
+				ApplyForFirstInBasket(phone);
+				phone.Do("tap btnAddRemove");
+				phone.Do("pick list cvs");
+				phone.Do("pick list cv.txt");
+				phone.Do("network off");
+				phone.Do("push JSNotification=NewMessages");
+				phone.Do("network on");
+				phone.Do("tap btnRetry");
+				var picker = phone.Show();
+				Assert.Contains("txtCurrentDirectory TextView \"" + Path.Combine(docs, "cvs") + "\"", picker);
+				Assert.Contains("btnSelectFile Button \"Select file\"", picker);
+				Assert.DoesNotContain("[disabled]", picker);
 			}
 		}
 
