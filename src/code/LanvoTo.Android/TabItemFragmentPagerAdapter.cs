@@ -21,9 +21,6 @@ namespace com.lanvoto.app
         private List<TabItem> _visibleTabs;
         private List<TabItem> _pagedTabs;
 
-        // the pager's POSITION_NONE: the page's fragment is dropped and made anew
-        private const int PositionDropped = -2;
-
         public TabItemFragmentPagerAdapter(Context context, FragmentManager fragmentManager, params TabItem[] tabs)
             : base(fragmentManager)
         {
@@ -52,7 +49,7 @@ namespace com.lanvoto.app
             // a fragment stays while its tab keeps its page; a moved or hidden tab's fragment goes
             var type = Java.Lang.Class.FromType(@object.GetType()).Name;
             var position = _visibleTabs.FindIndex(t => t.FragmentType == type);
-            return position >= 0 && position == _pagedTabs.FindIndex(t => t.FragmentType == type) ? PositionUnchanged : PositionDropped;
+            return position >= 0 && position == _pagedTabs.FindIndex(t => t.FragmentType == type) ? PositionUnchanged : PositionNone;
         }
 
         public override Java.Lang.ICharSequence GetPageTitleFormatted(int position)
@@ -96,7 +93,6 @@ namespace com.lanvoto.app
         {
             if (e.PropertyName == "Visible")
             {
-                _pagedTabs = _visibleTabs;
                 UpdateVisibleTabs();
                 NotifyDataSetChanged();
                 _pagedTabs = _visibleTabs;

@@ -12,6 +12,7 @@ using Android.Views;
 namespace Android.Support.V4.View {
 	public abstract partial class PagerAdapter : Java.Lang.Object {
 		public const int PositionUnchanged = -1;
+		public const int PositionNone = -2;
 
 		readonly DataSetObservable observers = new DataSetObservable ();
 

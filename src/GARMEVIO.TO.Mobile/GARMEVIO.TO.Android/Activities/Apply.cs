@@ -285,8 +285,15 @@ namespace com.lanvoto.app.Activities
 				                        		_lblInProgress.SetText(Resource.String.app__Apply_Complete_SingleJob);
 				                        	}
 				                        });
-				// remove from basket
-				await AppModel.RemoveFromJobBasket(_form.JobIDs);
+				// remove from basket; the application is recorded even when the server's basket is not updated
+				try
+				{
+					await AppModel.RemoveFromJobBasket(_form.JobIDs);
+				}
+				catch (Exception ex)
+				{
+					Logger.LogException(ex);
+				}
 
 				foreach (var job in _form.JobIDs)
 				{
