@@ -389,7 +389,12 @@ namespace com.lanvoto.app
 
             await task.Task;
 
-            return new JobModel(task.Jobs[key.PagePosition], task.JobAdditional[key.PagePosition]);
+            if (task.Jobs == null)
+            {
+                return null;
+            }
+
+            return new JobModel(task.Jobs[key.PagePosition], task.JobAdditional == null ? null : task.JobAdditional[key.PagePosition]);
         }
 
         public Job GetJob(int position)
@@ -458,10 +463,10 @@ namespace com.lanvoto.app
                 lock (_locker)
                 {
                     IsLoadingNextPage = false;
-                    _availableResultCount += task.Results.JobIDs.Count;
+                    _availableResultCount = _pageTasks.Sum(p => p.Results == null ? 0 : p.Results.JobIDs.Count);
                 }
 
-                OnResultsPageAdded(task.Results, pageId);
+                OnResultsPageAdded(task.Results, pageId + 1);
             });
         }
 
