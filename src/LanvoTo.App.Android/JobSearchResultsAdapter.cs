@@ -6,6 +6,7 @@ using Android.Support.V4.View;
 using Android.Views;
 using Android.Widget;
 using LanvoTo.API;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace com.lanvoto.app
@@ -14,6 +15,7 @@ namespace com.lanvoto.app
 	{
 		private readonly Activity Activity;
 		private readonly SearchModel Search;
+		private readonly Dictionary<View, Task<JobModel>> RowTasks = new Dictionary<View, Task<JobModel>>();
 		public JobSearchResultsAdapter(Activity activity, SearchModel search)
 		{
 			Activity = activity;
@@ -116,7 +118,12 @@ namespace com.lanvoto.app
 
 		private void BindItem(Task<JobModel> jobTask, View view, ResultBinder binder)
 		{
-			jobTask.Then(j => BindItem(j, view, binder));
+			RowTasks[view] = jobTask;
+			jobTask.Then(j => Activity.RunOnUiThread(() =>
+			{
+				if (RowTasks[view] == jobTask)
+					BindItem(j, view, binder);
+			}));
 		}
 	}
 }

@@ -93,8 +93,10 @@ namespace com.lanvoto.app.Fragments
 					this.ListView.SetSelectionFromTop(this._restorePosition, 0);
 			}
 
-			if (this._search != null)
+			if (this._search != null) {
+				this._search.PropertyChanged -= Search_PropertyChanged;
 				this._search.PropertyChanged += Search_PropertyChanged;
+			}
 		}
 
 		public override void OnSaveInstanceState (Bundle outState)
@@ -108,6 +110,9 @@ namespace com.lanvoto.app.Fragments
 
 		async void RefreshVisible()
 		{
+			if (this._resultsAdapter == null)
+				return;
+
 			for (int i = this.ListView.FirstVisiblePosition; i <= this.ListView.LastVisiblePosition; i++) {
 				if (i >= this._resultsAdapter.Count)
 					continue;
@@ -185,7 +190,8 @@ namespace com.lanvoto.app.Fragments
 
             var newAdapter = new JobSearchResultsAdapter(this.Activity, this._search);
             this.ListAdapter = this._resultsAdapter = newAdapter;
-            oldAdapter.Dispose();
+            if (oldAdapter != null)
+                oldAdapter.Dispose();
             newAdapter.NotifyDataSetInvalidated();
 
 			if (this.Activity.Intent.GetBooleanExtra ("autorun", false)) {
