@@ -33,7 +33,10 @@ namespace com.lanvoto.app.Fragments
 					_search = AppModel.Instance.GetSearchFromCache(id);
 			
 				if (_search == null)
-					return null;
+				{
+					Dismiss();
+					return base.OnCreateDialog(bundle);
+				}
 			}
 			
 			View view = Activity.LayoutInflater.Inflate(Resource.Layout.industries_list, null);

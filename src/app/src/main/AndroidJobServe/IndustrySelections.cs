@@ -166,7 +166,10 @@ namespace com.lanvoto.app
                 }
 
                 view.FindViewById(out chkSelected, Resource.Id.chkSelected);
+                if (!_createdCheckboxes.Contains(chkSelected))
+                    _createdCheckboxes.Add(chkSelected);
 
+                chkSelected.CheckedChange -= this.chkSelected_CheckedChange;
                 chkSelected.CheckedChange += this.chkSelected_CheckedChange;
                 if (chkSelected.Tag != null)
                 {
