@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using LanvoTo.Tests.Harness;
 using Xunit;
 
@@ -50,6 +51,19 @@ namespace LanvoTo.Tests {
 				Assert.Contains("\"C# Developer\"", results);
 				Assert.Contains("Staff Nurse - Cardiology", results);
 				Assert.DoesNotContain("London", results);
+			}
+		}
+
+		// With no fix, the search gives up on the location after 15 seconds.
+		[Fact]
+		public void Find_location_without_a_fix_gives_the_button_back_for_a_retry() {
+			using (var phone = new Phone(_server.BaseUrl)) {
+				phone.Do("tap btnFindLocation");
+				Thread.Sleep(16000);
+				Assert.Contains("btnFindLocation Button \"Find my location\"", phone.Show());
+				phone.Do("location 53.48 -2.24");
+				phone.Do("tap btnFindLocation");
+				Assert.Contains("txtLocationText EditText \"Manchester\"", phone.Show());
 			}
 		}
 

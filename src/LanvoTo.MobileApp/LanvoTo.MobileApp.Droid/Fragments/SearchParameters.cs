@@ -204,6 +204,10 @@ namespace com.lanvoto.app.Fragments
 		public override void OnDestroyView()
 		{
 			base.OnDestroyView();
+			if (_model != null)
+			{
+				_model.PropertyChanged -= Search_PropertyChanged;
+			}
 			Layout.Dispose();
 		}
 
@@ -1195,6 +1199,12 @@ namespace com.lanvoto.app.Fragments
 			catch (Exception)
 			{
 			}
+
+			if (FindingLocation && Activity != null)
+			{
+				Toast.MakeText(Activity, Resource.String.search_parameters_error_gettinglocation, ToastLength.Long).Show();
+				FindingLocation = false;
+			}
 		}
 
 		async Task SetLocationFromAndroid(Android.Locations.Location location)
@@ -1204,10 +1214,9 @@ namespace com.lanvoto.app.Fragments
 			if (geoMatch != null && geoMatch.Location != null)
 			{
 				_apiLocation = geoMatch.Location;
+				EnsureLocationAddedToSearch(false);
+				Search.Locations[0] = _apiLocation;
 			}
-
-			EnsureLocationAddedToSearch(false);
-			Search.Locations[0] = _apiLocation;
 
 			RunOnUiThread(() =>
 			{
@@ -1230,7 +1239,13 @@ namespace com.lanvoto.app.Fragments
 				return;
 			}
 
-			SetLocationFromAndroid(location);
+			SetLocationFromAndroid(location).ContinueWith(t => RunOnUiThread(() =>
+			{
+				if (Activity != null)
+				{
+					Toast.MakeText(Activity, Resource.String.search_parameters_error_gettinglocation, ToastLength.Long).Show();
+				}
+			}), TaskContinuationOptions.OnlyOnFaulted);
 
 			FindingLocation = false;
 		}
