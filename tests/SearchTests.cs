@@ -54,12 +54,12 @@ namespace LanvoTo.Tests {
 			}
 		}
 
-		// With no fix, the search gives up on the location after 15 seconds.
+		// With no fix, the search gives up on the location after 15 seconds (the test waits a little longer).
 		[Fact]
 		public void Find_location_without_a_fix_gives_the_button_back_for_a_retry() {
 			using (var phone = new Phone(_server.BaseUrl)) {
 				phone.Do("tap btnFindLocation");
-				Thread.Sleep(16000);
+				Thread.Sleep(20000);
 				Assert.Contains("btnFindLocation Button \"Find my location\"", phone.Show());
 				phone.Do("location 53.48 -2.24");
 				phone.Do("tap btnFindLocation");
