@@ -139,7 +139,7 @@ namespace Android.Content.Res {
 		}
 
 		public string GetString(int id, params Java.Lang.Object[] formatArgs) {
-			return JavaFormat.Format(GetString(id), formatArgs);
+			return Java.Lang.String.Format(GetString(id), formatArgs);
 		}
 
 		// Text of a string element, its markup (<b>, <i>, ...) kept as written.

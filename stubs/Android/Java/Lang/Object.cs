@@ -28,5 +28,9 @@ namespace Java.Lang {
 		public override string ToString() {
 			return base.ToString();
 		}
+
+		public static implicit operator Object(int value) {
+			return new Integer(value);
+		}
 	}
 }

@@ -19,9 +19,9 @@ namespace com.lanvoto.app
 		/// <summary>
 		/// A Java format string (%d, %s...) filled with args
 		/// </summary>
-		public static Java.Lang.ICharSequence F(string format, params object[] args)
+		public static Java.Lang.ICharSequence F(string format, params Java.Lang.Object[] args)
 		{
-			return new Java.Lang.String(Android.Runtime.JavaFormat.Format(format, args));
+			return new Java.Lang.String(Java.Lang.String.Format(format, args));
 		}
 	}
 }
