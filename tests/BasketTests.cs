@@ -3,7 +3,7 @@ using LanvoTo.Tests.Harness;
 using Xunit;
 
 namespace LanvoTo.Tests {
-	// Jobs 6 to 8: the job basket, applying with the server's form, the file picker; a test that signs in has a job server of its own, as it changes the account.
+	// The job basket, applying with the server's form, the file picker; a test that signs in has a job server of its own, as it changes the account.
 	public class BasketTests : IClassFixture<JobServerFixture> {
 		const string Send = "tap location_actions_apply_active";
 		readonly JobServerFixture _server;

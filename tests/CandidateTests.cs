@@ -2,7 +2,7 @@ using LanvoTo.Tests.Harness;
 using Xunit;
 
 namespace LanvoTo.Tests {
-	// Jobs 9 to 12: sign in and out, saved searches and their alerts, save search, messages; each test on a job server of its own, as they change the account.
+	// Sign in and out, saved searches and their alerts, save search, messages; each test on a job server of its own, as they change the account.
 	public class CandidateTests {
 		[Fact]
 		public void Sign_in_loads_the_candidate_searches_and_messages_and_sign_out_clears_them() {

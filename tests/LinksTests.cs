@@ -3,7 +3,7 @@ using LanvoTo.Tests.Harness;
 using Xunit;
 
 namespace LanvoTo.Tests {
-	// Jobs 2, 13, 14, 15: links and launcher intents, preferences, the Disconnected screen, push notifications.
+	// Links and launcher intents, preferences, the Disconnected screen, push notifications.
 	public class LinksTests : IClassFixture<JobServerFixture> {
 		const string View = "action=android.intent.action.VIEW";
 		const string Launcher = "--component=com.lanvoto.app.Activities.Splash";
@@ -14,7 +14,7 @@ namespace LanvoTo.Tests {
 			_server = server;
 		}
 
-		// Job 2: links and launcher intents
+		// Links and launcher intents
 
 		[Fact]
 		public void Job_link_opens_the_job() {
@@ -59,7 +59,7 @@ namespace LanvoTo.Tests {
 			}
 		}
 
-		// Job 13: preferences
+		// Preferences
 
 		[Fact]
 		public void Settings_show_the_change_log_the_licences_and_the_alerts() {
@@ -118,7 +118,7 @@ namespace LanvoTo.Tests {
 			}
 		}
 
-		// Job 14: disconnected
+		// Disconnected
 
 		[Fact]
 		public void With_the_network_off_a_search_opens_disconnected_and_retry_returns() {
@@ -184,7 +184,7 @@ namespace LanvoTo.Tests {
 			}
 		}
 
-		// Job 15: push
+		// Push
 
 		[Fact]
 		public void Start_registers_for_push_and_switching_push_off_removes_it() {

@@ -4,7 +4,7 @@ using LanvoTo.Tests.Harness;
 using Xunit;
 
 namespace LanvoTo.Tests {
-	// Jobs 3 to 5: the search form, its results and the job detail, against the job server's jobs.xml.
+	// The search form, its results and the job detail, against the job server's jobs.xml.
 	public class SearchTests : IClassFixture<JobServerFixture> {
 		readonly JobServerFixture _server;
 

@@ -3,7 +3,7 @@ using LanvoTo.Tests.Harness;
 using Xunit;
 
 namespace LanvoTo.Tests {
-	// Job 1: the launcher loads the core data from the job server (kept for the server's version), then opens Search; Retry when that fails.
+	// The launcher loads the core data from the job server (kept for the server's version), then opens Search; Retry when that fails.
 	public class StartupTests : IClassFixture<JobServerFixture> {
 		readonly JobServerFixture _server;
 
