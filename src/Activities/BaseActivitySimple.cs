@@ -76,33 +76,27 @@ namespace com.lanvoto.app.Activities
             }
         }
 
-        private void ConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage arg1, Exception arg2)
+        private void ConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage request, Exception exception)
         {
-            Action showConnectionError = null;
+            OnConnectivityAwareMessageHandler_RequestFailed(request, exception);
 
-            OnConnectivityAwareMessageHandler_RequestFailed(arg1, arg2);
-
-            if (arg2 is NotConnectedException)
+            if (exception is NotConnectedException)
             {
-                if (showConnectionError == null)
+                RunOnUiThreadIfRequired(() =>
                 {
-                    showConnectionError = new Action(() =>
+                    // are we still waiting on this activity?
+                    if (!_calledDisconnectedActivity && !Disconnected.IsRunning)
                     {
-                        // are we still waiting on this activity?
-                        if (!_calledDisconnectedActivity && !Disconnected.IsRunning)
-                        {
-                            _calledDisconnectedActivity = true;
-                            LogVerbose("Showing DisconnectedActivity as web request manager threw NotConnectedException");
-                            Intent showDisconnected = new Intent(this, typeof (Disconnected));
-                            StartActivityForResult(showDisconnected, 32000);
-                        }
-                    });
-                }
-                RunOnUiThreadIfRequired(showConnectionError);
+                        _calledDisconnectedActivity = true;
+                        LogVerbose("Showing DisconnectedActivity as web request manager threw NotConnectedException");
+                        Intent showDisconnected = new Intent(this, typeof (Disconnected));
+                        StartActivityForResult(showDisconnected, ActivityCommon.REQUEST_CODE_DISCONNECTED);
+                    }
+                });
             }
         }
 
-        protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage arg1, Exception arg2)
+        protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage request, Exception exception)
         {
         }
 
@@ -124,7 +118,7 @@ namespace com.lanvoto.app.Activities
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (AutoHandleNotConnected && requestCode == 32000)
+            if (AutoHandleNotConnected && requestCode == ActivityCommon.REQUEST_CODE_DISCONNECTED)
             {
                 // return from DisconnectedActivity
                 LogVerbose("Returning from DisconnectedActivity");
@@ -442,8 +436,8 @@ namespace com.lanvoto.app.Activities
 
         protected void LogEventVerbose([CallerMemberName] string eventName = null)
         {
-            var type = GetType().Name;
-            LogVerbose("Activity event for {0}: {1}", type, eventName);
+            var typeName = GetType().Name;
+            LogVerbose("Activity event for {0}: {1}", typeName, eventName);
         }
 
         protected void LogVerbose(string format, params object[] formatArgs)

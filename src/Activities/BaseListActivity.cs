@@ -89,11 +89,11 @@ namespace com.lanvoto.app.Activities
 			_subscribedToReqManager = false;
 		}
 
-		private void ConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage arg1, System.Exception arg2)
+		private void ConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage request, System.Exception exception)
 		{
-			OnConnectivityAwareMessageHandler_RequestFailed(arg1, arg2);
+			OnConnectivityAwareMessageHandler_RequestFailed(request, exception);
 
-			if (arg2 is NotConnectedException)
+			if (exception is NotConnectedException)
 			{
 				RunOnUiThreadIfRequired(() =>
 				{
@@ -102,7 +102,7 @@ namespace com.lanvoto.app.Activities
 						_calledDisconnectedActivity = true;
 						LogVerbose("Showing DisconnectedActivity as web request manager threw NotConnectedException");
 						var disconnectIntent = new Intent(this, typeof (Disconnected));
-						StartActivityForResult(disconnectIntent, 32000);
+						StartActivityForResult(disconnectIntent, ActivityCommon.REQUEST_CODE_DISCONNECTED);
 					}
 				});
 			}
@@ -111,7 +111,7 @@ namespace com.lanvoto.app.Activities
 		/// <summary>
 		/// Override to handle specific connection failures, under the assumption only the error is of interest and not the request (which could have occured in any thread) 
 		/// </summary>
-		protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage arg1, System.Exception arg2)
+		protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage request, System.Exception exception)
 		{
 			
 		}
@@ -135,7 +135,7 @@ namespace com.lanvoto.app.Activities
 		protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
-			if (AutoHandleNotConnected && requestCode == 32000)
+			if (AutoHandleNotConnected && requestCode == ActivityCommon.REQUEST_CODE_DISCONNECTED)
 			{
 				LogVerbose("Returning from DisconnectedActivity");
 				_calledDisconnectedActivity = false;
@@ -243,15 +243,13 @@ namespace com.lanvoto.app.Activities
 
 		private void RemoveTrackingInfoFromIntentInternal(Intent intent)
 		{
-			var hasTrackingInfo = intent.HasExtra("trackingInfo");
-			if (hasTrackingInfo)
+			if (intent.HasExtra("trackingInfo"))
 				intent.RemoveExtra("trackingInfo");
 		}
 
 		private void RemoveTrackingInfoFromBundleInternal(Bundle bundle)
 		{
-			var hasTrackingInfo = bundle.ContainsKey("trackingInfo");
-			if (hasTrackingInfo)
+			if (bundle.ContainsKey("trackingInfo"))
 				bundle.Remove("trackingInfo");
 		}
 
@@ -570,7 +568,7 @@ namespace com.lanvoto.app.Activities
 		{
 			var imm = Android.Views.InputMethods.InputMethodManager.FromContext(this);
 			if (imm != null && CurrentFocus != null)
-				imm.HideSoftInputFromWindow(CurrentFocus.WindowToken, 0);
+				imm.HideSoftInputFromWindow(CurrentFocus.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
 		}
 
 		protected void LogEventVerbose([CallerMemberName] string eventName = null)

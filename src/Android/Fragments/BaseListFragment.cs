@@ -50,26 +50,26 @@ namespace com.lanvoto.app.Fragments
 			var imm = Android.Views.InputMethods.InputMethodManager.FromContext(Activity);
 			if (imm != null && Activity.CurrentFocus != null)
 			{
-				imm.HideSoftInputFromWindow(Activity.CurrentFocus.WindowToken, 0);
+				imm.HideSoftInputFromWindow(Activity.CurrentFocus.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
 			}
 		}
 
-		public override void OnCreate (Android.OS.Bundle p0)
+		public override void OnCreate (Android.OS.Bundle savedInstanceState)
 		{
 			this.LogEventVerbose();
-			base.OnCreate (p0);
+			base.OnCreate (savedInstanceState);
 		}
 
-		public override void OnAttach (Android.App.Activity p0)
+		public override void OnAttach (Android.App.Activity activity)
 		{
 			this.LogEventVerbose();
-			base.OnAttach (p0);
+			base.OnAttach (activity);
 		}
 
-		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
+		public override Android.Views.View OnCreateView (Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
 		{
 			this.LogEventVerbose();
-			return base.OnCreateView (p0, p1, p2);
+			return base.OnCreateView (inflater, container, savedInstanceState);
 		}
 
 		public override void OnResume ()

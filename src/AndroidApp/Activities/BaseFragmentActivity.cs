@@ -98,11 +98,11 @@ namespace com.lanvoto.app.Activities
 			}
 		}
 
-        void ConnectivityAwareMessageHandler_RequestFailed(System.Net.Http.HttpRequestMessage arg1, Exception arg2)
+        void ConnectivityAwareMessageHandler_RequestFailed(System.Net.Http.HttpRequestMessage request, Exception exception)
 		{
-            OnConnectivityAwareMessageHandler_RequestFailed(arg1, arg2);
+            OnConnectivityAwareMessageHandler_RequestFailed(request, exception);
 
-            if (arg2 is NotConnectedException)
+            if (exception is NotConnectedException)
             {
                 // on the UI thread, call the disconnected activity (if not already running)
 			    Action action = () =>
@@ -111,8 +111,8 @@ namespace com.lanvoto.app.Activities
 					    {
 						    _calledDisconnectedActivity = true;
 						    LogVerbose("Showing DisconnectedActivity as web request manager threw NotConnectedException");
-						    var disconnectedActivity = new Intent(this, typeof(Disconnected));
-						    StartActivityForResult(disconnectedActivity, RequestReturningFromDisconnected);
+						    var intent = new Intent(this, typeof(Disconnected));
+						    StartActivityForResult(intent, RequestReturningFromDisconnected);
 					    }
 				    };
 
@@ -127,7 +127,7 @@ namespace com.lanvoto.app.Activities
 		/// <remarks>
 		/// THIS MAY NOT BE ON THE UI THREAD.
 		/// </remarks>
-        protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(System.Net.Http.HttpRequestMessage arg1, Exception arg2)
+        protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(System.Net.Http.HttpRequestMessage request, Exception exception)
 		{
 		}
 
@@ -539,8 +539,8 @@ namespace com.lanvoto.app.Activities
 
 		protected virtual bool NavigateFromMenuOptionTo(Type activityType, int menuItemID)
 		{
-			var newActivity = GetIntentForMenuOption(activityType, menuItemID);
-			StartActivity(newActivity);
+			var intent = GetIntentForMenuOption(activityType, menuItemID);
+			StartActivity(intent);
 			return true;
 		}
 
@@ -594,14 +594,13 @@ namespace com.lanvoto.app.Activities
 		{
 			var inputMethodManager = InputMethodManager.FromContext(this);
 			if (inputMethodManager != null && CurrentFocus != null)
-				inputMethodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, 0);
+				inputMethodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, HideSoftInputFlags.None);
 		}
 
 		protected void LogEventVerbose([CallerMemberName]string eventName = null)
 		{
 			var name = GetType().Name;
-			var displayName = name;
-			LogVerbose("Activity event for {0}: {1}", displayName, eventName);
+			LogVerbose("Activity event for {0}: {1}", name, eventName);
 		}
 
 		protected void LogVerbose(string format, params object[] formatArgs)

@@ -90,21 +90,21 @@ namespace com.lanvoto.app.Activities {
 			}
 		}
 
-		void ConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage arg1, Exception arg2) {
-			OnConnectivityAwareMessageHandler_RequestFailed(arg1, arg2);
-			if(arg2 is NotConnectedException) {
+		void ConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage request, Exception exception) {
+			OnConnectivityAwareMessageHandler_RequestFailed(request, exception);
+			if(exception is NotConnectedException) {
 				this.RunOnUiThreadIfRequired(() => {
 					if(!_calledDisconnectedActivity && !Disconnected.IsRunning) {
 						_calledDisconnectedActivity = true;
 						LogVerbose("Showing DisconnectedActivity as web request manager threw NotConnectedException");
 						var intent = new Intent(this, typeof(com.lanvoto.app.Activities.Disconnected));
-						this.StartActivityForResult(intent, 32000);
+						this.StartActivityForResult(intent, ActivityCommon.REQUEST_CODE_DISCONNECTED);
 					}
 				});
 			}
 		}
 
-		protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage arg1, Exception arg2) {
+		protected virtual void OnConnectivityAwareMessageHandler_RequestFailed(HttpRequestMessage request, Exception exception) {
 		}
 
 		protected virtual void TrackPaused() {
@@ -117,7 +117,7 @@ namespace com.lanvoto.app.Activities {
 
 		protected override void OnActivityResult (int requestCode, Result resultCode, Intent data) {
 			base.OnActivityResult (requestCode, resultCode, data);
-			if(AutoHandleNotConnected && requestCode == 32000) {
+			if(AutoHandleNotConnected && requestCode == ActivityCommon.REQUEST_CODE_DISCONNECTED) {
 				LogVerbose("Returning from DisconnectedActivity");
 				_calledDisconnectedActivity = false;
 			}
@@ -479,7 +479,7 @@ namespace com.lanvoto.app.Activities {
 		protected void HideSoftKeyboard() {
 			InputMethodManager imm = InputMethodManager.FromContext(this);
 			if(imm != null && this.CurrentFocus != null)
-				imm.HideSoftInputFromWindow(this.CurrentFocus.WindowToken, 0);
+				imm.HideSoftInputFromWindow(this.CurrentFocus.WindowToken, HideSoftInputFlags.None);
 		}
 		
 		protected void LogEventVerbose([CallerMemberName]string eventName = null) {
