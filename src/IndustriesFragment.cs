@@ -19,9 +19,9 @@ namespace com.lanvoto.app.Fragments
             _search = search;
         }
 
-	    public override View OnCreateView (LayoutInflater p0, ViewGroup p1, Bundle p2)
+	    public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 	    {
-		    return base.OnCreateView (p0, p1, p2);
+		    return base.OnCreateView (inflater, container, savedInstanceState);
 	    }
 
 	    public override Dialog OnCreateDialog(Bundle bundle)
@@ -53,7 +53,7 @@ namespace com.lanvoto.app.Fragments
 			select_all.Click += (object o, EventArgs evt) => { adapter.SelectAll(); };
 			select_none.Click += (object o, EventArgs evt) => { adapter.SelectNone(); };
 			
-			if ((int)Android.OS.Build.VERSION.SdkInt < 11)
+			if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb)
 			{
 			    Button ok;
 			    Button cancel;
@@ -98,9 +98,9 @@ namespace com.lanvoto.app.Fragments
 
         private void OnOk()
         {
-            com.lanvoto.app.Activities.Search s = this.Activity as com.lanvoto.app.Activities.Search;
-            if (s != null && s.ParametersFragment != null)
-              s.ParametersFragment.BindIndustryButtonText();
+            com.lanvoto.app.Activities.Search searchActivity = this.Activity as com.lanvoto.app.Activities.Search;
+            if (searchActivity != null && searchActivity.ParametersFragment != null)
+              searchActivity.ParametersFragment.BindIndustryButtonText();
         }
 
 	    public override void OnSaveInstanceState (Bundle outState)

@@ -34,7 +34,7 @@ namespace com.lanvoto.app {
 			_savedJobSearchesTask = CreateSavedJobSearchesTask ();
 			_candidateMessagesTask = CreateCandidateMessagesTask ();
 			_jobBasketTask = CreateJobBasketTask ();
-			((INotifyPropertyChanged) Client).PropertyChanged += Client_PropertyChanged;
+			Client.PropertyChanged += Client_PropertyChanged;
 		}
 
 		public static void RunOnMainThread (Action action) {
@@ -119,33 +119,24 @@ namespace com.lanvoto.app {
 				CoreDataTaskCompleted = false;
 				Logger.LogInfo ("Initialising GCM client");
 				GcmSetup ();
-				var t_defaultSearch = APIClient.JobSearchService.CreateDefaultSearch ();
-				_defaultSearch = await t_defaultSearch;
+				_defaultSearch = await APIClient.JobSearchService.CreateDefaultSearch ();
 				Logger.LogInfo ("Got default search from server");
-				var t_countries = APIClient.CountryService.GetUnderlyingCollection ();
-				Countries = await t_countries;
+				Countries = await APIClient.CountryService.GetUnderlyingCollection ();
 				Logger.LogInfo ("Got countries from server");
-				var t_currencies = APIClient.CurrencyService.GetUnderlyingCollection ();
-				Currencies = await t_currencies;
+				Currencies = await APIClient.CurrencyService.GetUnderlyingCollection ();
 				Logger.LogInfo ("Got currencies from server");
-				var t_industries = APIClient.IndustryService.GetUnderlyingCollection ();
-				Industries = await t_industries;
+				Industries = await APIClient.IndustryService.GetUnderlyingCollection ();
 				Logger.LogInfo ("Got industries from server");
-				var t_jobTypes = APIClient.JobTypeService.GetUnderlyingCollection ();
-				JobTypes = await t_jobTypes;
+				JobTypes = await APIClient.JobTypeService.GetUnderlyingCollection ();
 				Logger.LogInfo ("Got job types from server");
-				var t_salaryBands = APIClient.SalaryService.GetUnderlyingCollection ();
-				SalaryBands = await t_salaryBands;
+				SalaryBands = await APIClient.SalaryService.GetUnderlyingCollection ();
 				Logger.LogInfo ("Got salary bands from server");
-				var t_salaryFreq = APIClient.SalaryService.GetSalaryFrequencies ();
-				SalaryFrequencies = await t_salaryFreq;
+				SalaryFrequencies = await APIClient.SalaryService.GetSalaryFrequencies ();
 				Logger.LogInfo ("Got salary frequencies from server");
-				var t_searchValueLists = APIClient.JobSearchValueListsService.GetIndex ();
-				SearchValueLists = await t_searchValueLists;
+				SearchValueLists = await APIClient.JobSearchValueListsService.GetIndex ();
 				Logger.LogInfo ("Got search value lists from server");
 				Logger.LogInfo ("All search parameter tasks complete");
-				var t_sessionID = APIClient.Client.GetSessionID ();
-				SessionID = await t_sessionID;
+				SessionID = await APIClient.Client.GetSessionID ();
 			} catch (Exception ex) {
 				Logger.LogException (ex);
 				CoreDataFailed ();
@@ -274,21 +265,21 @@ namespace com.lanvoto.app {
 				if (cm == null)
 					return DefaultPageSizeMobile;
 				if (cm.ActiveNetworkInfo != null) {
-					var rdr = PreferenceManager.GetDefaultSharedPreferences (Application.Context);
-					string sz;
+					var preferences = PreferenceManager.GetDefaultSharedPreferences (Application.Context);
+					string pageSizeText;
 					if (cm.ActiveNetworkInfo.Type == ConnectivityType.Wifi) {
-						sz = rdr.GetString (Application.Context.Resources.GetString (Resource.String.SettingsDefaultPageSizeWifiKey), "0");
-						if (sz == "0") {
+						pageSizeText = preferences.GetString (Application.Context.Resources.GetString (Resource.String.SettingsDefaultPageSizeWifiKey), "0");
+						if (pageSizeText == "0") {
 							return DefaultPageSizeWifi;
 						} else {
-							return int.Parse (sz);
+							return int.Parse (pageSizeText);
 						}
 					}
-					sz = rdr.GetString (Application.Context.Resources.GetString (Resource.String.SettingsDefaultPageSizeMobileKey), "0");
-					if (sz == "0") {
+					pageSizeText = preferences.GetString (Application.Context.Resources.GetString (Resource.String.SettingsDefaultPageSizeMobileKey), "0");
+					if (pageSizeText == "0") {
 						return DefaultPageSizeMobile;
 					} else {
-						return int.Parse (sz);
+						return int.Parse (pageSizeText);
 					}
 				}
 				return Application.Context.Resources.GetInteger (Resource.Integer.DefaultPageSizeMobile);
@@ -307,8 +298,7 @@ namespace com.lanvoto.app {
 		public static string NotificationSound { 
 			get {
 				var preferences = PreferenceManager.GetDefaultSharedPreferences (Application.Context);
-				var ringtoneStr = preferences.GetString (Application.Context.GetString (Resource.String.SettingsNotificationSoundKey), Settings.System.DefaultNotificationUri.ToString ());
-				return ringtoneStr;
+				return preferences.GetString (Application.Context.GetString (Resource.String.SettingsNotificationSoundKey), Settings.System.DefaultNotificationUri.ToString ());
 			}
 		}
 
@@ -373,7 +363,6 @@ namespace com.lanvoto.app {
 		}
 
 		public static SavedJobSearchPushNotifyConfiguration CreateDefaultPushNotifyConfiguration () {
-			var preferences = PreferenceManager.GetDefaultSharedPreferences (Application.Context);
 			var config = new SavedJobSearchPushNotifyConfiguration ();
 			config.Frequency = TimeSpan.FromHours (DefaultAlertPushInterval);
 			return config;
@@ -577,12 +566,12 @@ namespace com.lanvoto.app {
 							changed = true;
 						}
 					} else {
-						var ls = new HashSet<string> (value);
-						value = new IDCollection (ls);
-						if (_jobBasketLookup.SetEquals (ls)) {
+						var lookup = new HashSet<string> (value);
+						value = new IDCollection (lookup);
+						if (_jobBasketLookup.SetEquals (lookup)) {
 							return;
 						}
-						_jobBasketLookup = ls;
+						_jobBasketLookup = lookup;
 						_jobBasket = value;
 						changed = true;
 					}
@@ -605,11 +594,10 @@ namespace com.lanvoto.app {
 		public Task JobBasketTask { get { _jobBasketTask.EnsureHasRun (); return _jobBasketTask.Task; } }
 
 		ReusableLazyTask CreateJobBasketTask () {
-			var t = new ReusableLazyTask (async () => {
+			return new ReusableLazyTask (async () => {
 				Logger.LogInfo ("Getting job basket...");
 				JobBasket = await APIClient.Client.GetJobBasket ();
 			}, init: false);
-			return t;
 		}
 
 		public bool IsInJobBasket (string permanentID) {
@@ -818,8 +806,7 @@ namespace com.lanvoto.app {
 				}
 				Logger.LogInfo ("Getting saved searches (and alerts) from client...");
 				try {
-					var s = await SavedJobSearchModelCollection.Load ();
-					var smc = s;
+					var smc = await SavedJobSearchModelCollection.Load ();
 					if (_signedInCandidateDetails != null) {
 						Logger.LogInfo ("Setting Saved Job Searches");
 						LoadingSavedJobSearches = false;
@@ -850,14 +837,14 @@ namespace com.lanvoto.app {
 				return;
 			}
 			await SavedJobSearchesTask;
-			var sjss = SavedJobSearches;
-			if (sjss == null)
+			var savedSearches = SavedJobSearches;
+			if (savedSearches == null)
 				return;
-			var s = sjss.Where (i => i.PushNotifyConfiguration == null).ToList ();
-			if (!s.Any ())
+			var searchesWithoutPush = savedSearches.Where (i => i.PushNotifyConfiguration == null).ToList ();
+			if (!searchesWithoutPush.Any ())
 				return;
 			var conf = new SavedJobSearchAlertConfigurationCollection ();
-			foreach (var ss in s) {
+			foreach (var ss in searchesWithoutPush) {
 				if (ss.EmailAlertConfiguration != null) {
 					conf.Add (ss.EmailAlertConfiguration);
 				}
@@ -871,7 +858,7 @@ namespace com.lanvoto.app {
 				OnPropertyChanged ("SavedJobSearches");
 			} catch (Exception) {
 				LoadingSavedJobSearches = false;
-				foreach (var ss in s)
+				foreach (var ss in searchesWithoutPush)
 					ss.PushNotifyConfiguration = null;
 			}
 		}
@@ -952,8 +939,7 @@ namespace com.lanvoto.app {
 				try {
 					LoadingCandidateMessages = true;
 					Logger.LogInfo ("Getting messages from client...");
-					var mc = await MessageCollectionModel.Load ();
-					var model = mc;
+					var model = await MessageCollectionModel.Load ();
 					RunOnMainThread (() => {
 						if (_signedInCandidateDetails != null) {
 							Logger.LogInfo ("Setting Candidate Messages");

@@ -43,7 +43,7 @@ namespace com.lanvoto.app
         {
             ID = id;
 
-            _searchLoad = AppModel.Instance.CoreDataTask.ContinueWith(tjs =>
+            _searchLoad = AppModel.Instance.CoreDataTask.ContinueWith(t =>
             {
                 Search = AppModel.Instance.CreateDefaultSearch();
             });
@@ -53,7 +53,7 @@ namespace com.lanvoto.app
         {
             IsSavedSearch = true;
             ID = savedSearch.ID;
-            Search = ((JobSearch)savedSearch).Clone();
+            Search = savedSearch.Clone();
         }
 
         public SearchModel(JobSearch search, string id, bool cloneSearch=true) : this()
@@ -113,7 +113,7 @@ namespace com.lanvoto.app
                             _search.PageSize = pageSize;
                         }
 
-                        AppModel.Instance.CoreDataTask.ContinueWith(tjs => Industries = new IndustrySelections(AppModel.Instance.Industries, _search));
+                        AppModel.Instance.CoreDataTask.ContinueWith(t => Industries = new IndustrySelections(AppModel.Instance.Industries, _search));
                     }
                     else
                     {
@@ -260,9 +260,7 @@ namespace com.lanvoto.app
             {
                 try
                 {
-                    var jobs = await APIClient.JobService.GetJobs(results.JobIDs);
-
-                    results.Jobs = jobs;
+                    results.Jobs = await APIClient.JobService.GetJobs(results.JobIDs);
                 }
                 catch (Exception ex)
                 {
@@ -333,12 +331,12 @@ namespace com.lanvoto.app
             }
             else
             {
-                var inset = position % pageSize;
+                var pagePosition = position % pageSize;
 
                 return new JobKey
                 {
-                    Page = (position - inset) / pageSize,
-                    PagePosition = inset,
+                    Page = (position - pagePosition) / pageSize,
+                    PagePosition = pagePosition,
                     OverallPosition = position
                 };
             }
@@ -442,19 +440,18 @@ namespace com.lanvoto.app
                     IsLoadingNextPage = true;
                     _pageTasks.Add(task = new ResultsPageTask(this, _pageTasks.Count + 1));
 
-                    var taskId = _pageTasks.Count - 1;
-                    SetupPageContinuation(taskId, task);
+                    SetupPageContinuation(_pageTasks.Count - 1, task);
                 }
             });
         }
 
-        Task SetupPageContinuation(int pageId, ResultsPageTask task)
+        Task SetupPageContinuation(int pageIndex, ResultsPageTask task)
         {
             if (task == null)
             {
                 lock (_locker)
                 {
-                    task = _pageTasks[pageId];
+                    task = _pageTasks[pageIndex];
                 }
             }
 
@@ -466,7 +463,7 @@ namespace com.lanvoto.app
                     _availableResultCount = _pageTasks.Sum(p => p.Results == null ? 0 : p.Results.JobIDs.Count);
                 }
 
-                OnResultsPageAdded(task.Results, pageId + 1);
+                OnResultsPageAdded(task.Results, pageIndex + 1);
             });
         }
 
@@ -477,8 +474,6 @@ namespace com.lanvoto.app
 
         public Task<string> Save(Context context, string name = null)
         {
-            var client = APIClient.Client;
-
             return null;
         }
 
@@ -694,10 +689,10 @@ namespace com.lanvoto.app
                 get { return _search; }
             }
 
-            public ResultsPageTask(SearchModel search, int page, JobSearchResults results=null, List<JobAdditional> jobAdditional=null)
+            public ResultsPageTask(SearchModel searchModel, int page, JobSearchResults results=null, List<JobAdditional> jobAdditional=null)
             {
-                _searchModel = search;
-                _search = search.Search.Clone();
+                _searchModel = searchModel;
+                _search = searchModel.Search.Clone();
                 _search.JobIDsOnly = true;
                 _search.Page = page;
 

@@ -33,12 +33,12 @@ namespace com.lanvoto.app.Fragments
 
 		private DateTime? _lastAutoRun;
 
-		public override void OnCreate (Bundle p0)
+		public override void OnCreate (Bundle savedInstanceState)
 		{
-			base.OnCreate (p0);
+			base.OnCreate (savedInstanceState);
 
-			if (p0 != null && p0.ContainsKey("lastAutoRun")) {
-				this._lastAutoRun = new DateTime (p0.GetLong("lastAutoRun"));
+			if (savedInstanceState != null && savedInstanceState.ContainsKey("lastAutoRun")) {
+				this._lastAutoRun = new DateTime (savedInstanceState.GetLong("lastAutoRun"));
 			}
 		}
 		
@@ -48,7 +48,7 @@ namespace com.lanvoto.app.Fragments
 
 			this._restorePosition = 0;
 
-			if (requestCode == 32001 && data != null) {
+			if (requestCode == ActivityCommon.REQUEST_CODE_JOBDETAIL && data != null) {
 				this._restorePosition = data.GetIntExtra("position", -1);
 
 				if (this._restorePosition != -1) {
@@ -104,7 +104,7 @@ namespace com.lanvoto.app.Fragments
 			base.OnSaveInstanceState (outState);
 
 			if (this._lastAutoRun != null) {
-				outState.PutLong ("lastAutoRun", (this._lastAutoRun as DateTime?).Value.Ticks);
+				outState.PutLong ("lastAutoRun", this._lastAutoRun.Value.Ticks);
 			}
 		}
 
@@ -215,7 +215,7 @@ namespace com.lanvoto.app.Fragments
 			if (this.SearchActivity != null)
 				this.SearchActivity.SetTrackingInfoOverrideToIntent (intent, null);
 
-			this.StartActivityForResult (intent, 32001);
+			this.StartActivityForResult (intent, ActivityCommon.REQUEST_CODE_JOBDETAIL);
 		}
 
 		public override void OnPause()

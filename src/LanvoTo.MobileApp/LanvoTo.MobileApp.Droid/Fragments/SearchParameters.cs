@@ -103,9 +103,9 @@ namespace com.lanvoto.app.Fragments
 		{
 		}
 
-		public override void OnCreate(Bundle p0)
+		public override void OnCreate(Bundle savedInstanceState)
 		{
-			base.OnCreate(p0);
+			base.OnCreate(savedInstanceState);
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -123,32 +123,32 @@ namespace com.lanvoto.app.Fragments
 			_simpleModeViews = Layout.AllViews.Where(v => v.Tag != null && v.Tag.ToString().Equals(_simpleModeTag));
 			_advancedModeViews = Layout.AllViews.Where(v => v.Tag != null && v.Tag.ToString().Equals(_advancedModeTag));
 
-			var val = Layout.spnJobAge.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_Age);
+			var tag = Layout.spnJobAge.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_Age);
 
-			val = Layout.spnMaxDistance.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_Distance);
+			tag = Layout.spnMaxDistance.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_Distance);
 
-			val = Layout.btnSelectIndustries.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_Industries);
+			tag = Layout.btnSelectIndustries.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_Industries);
 
-			val = Layout.spnJobType.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_JobType);
+			tag = Layout.spnJobType.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_JobType);
 
-			val = Layout.txtSkills.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_Keywords);
+			tag = Layout.txtSkills.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_Keywords);
 
-			val = Layout.txtLocationText.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_Location);
+			tag = Layout.txtLocationText.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_Location);
 
-			val = Layout.txtRole.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_Role);
+			tag = Layout.txtRole.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_Role);
 
-			val = Layout.rngSalary.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_SalaryRate);
+			tag = Layout.rngSalary.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_SalaryRate);
 
-			val = Layout.spnSortOrder.Tag.ToString();
-			Enum.TryParse(val, out SearchMode_Sort);
+			tag = Layout.spnSortOrder.Tag.ToString();
+			Enum.TryParse(tag, out SearchMode_Sort);
 
 			Layout.txtSkills.TextChanged += this.txtSkills_TextChanged;
 			Layout.txtRole.TextChanged += this.txtRole_TextChanged;
@@ -187,16 +187,14 @@ namespace com.lanvoto.app.Fragments
 		{
 			if (CurrentSearchMode == SearchMode.Simple)
 			{
-				var mode = SearchMode.Advanced;
-				PreferredSearchMode = CurrentSearchMode = mode;
+				PreferredSearchMode = CurrentSearchMode = SearchMode.Advanced;
 			}
 			else
 			{
 				ResetAdvancedParameters();
 				BindUIToSearch(false);
 
-				var mode = SearchMode.Simple;
-				PreferredSearchMode = CurrentSearchMode = mode;
+				PreferredSearchMode = CurrentSearchMode = SearchMode.Simple;
 			}
 		}
 
@@ -254,10 +252,10 @@ namespace com.lanvoto.app.Fragments
 
 				base.UserVisibleHint = value;
 
-				var a = SearchActivity;
-				if (a != null)
+				var searchActivity = SearchActivity;
+				if (searchActivity != null)
 				{
-					a.UpdateSearchOrRefreshAction();
+					searchActivity.UpdateSearchOrRefreshAction();
 				}
 			}
 		}
@@ -352,8 +350,7 @@ namespace com.lanvoto.app.Fragments
 		{
 			if (AppModel.CoreDataInitialising)
 			{
-				var t = AppModel.CoreDataTask;
-				t.ContinueWith((t2) => { RunOnUiThread(() => { InitialBind(); }); });
+				AppModel.CoreDataTask.ContinueWith((t) => { RunOnUiThread(() => { InitialBind(); }); });
 				return;
 			}
 
@@ -462,13 +459,13 @@ namespace com.lanvoto.app.Fragments
 
 		private void BindSpinnerEvent(Spinner spinner, EventHandler<AdapterView.ItemSelectedEventArgs> handler)
 		{
-			DelegatingSpinnerSelectedHandler bdss = null;
-			if (!_spinnerEvents.TryGetValue(spinner.Id, out bdss))
+			DelegatingSpinnerSelectedHandler selectedHandler = null;
+			if (!_spinnerEvents.TryGetValue(spinner.Id, out selectedHandler))
 			{
-				_spinnerEvents[spinner.Id] = bdss = new DelegatingSpinnerSelectedHandler(spinner);
+				_spinnerEvents[spinner.Id] = selectedHandler = new DelegatingSpinnerSelectedHandler(spinner);
 			}
 
-			bdss.ItemSelected += handler;
+			selectedHandler.ItemSelected += handler;
 		}
 		private void BindSpinnerEvents()
 		{
@@ -827,10 +824,10 @@ namespace com.lanvoto.app.Fragments
 			// else if the max age is still null, or doesn't correlate to one of our values, select the last index in the list
 			// and set the max age to the value selected
 			vli = _jobAgeAdapter[_jobAgeAdapter.Count - 1];
-			int n = 0;
-			if (int.TryParse(vli.Value, out n))
+			int maxAge = 0;
+			if (int.TryParse(vli.Value, out maxAge))
 			{
-				Search.MaxAge = n;
+				Search.MaxAge = maxAge;
 			}
 			Layout.spnJobAge.SetSelection(_jobAgeAdapter.Count - 1);
 
@@ -883,10 +880,10 @@ namespace com.lanvoto.app.Fragments
 			// else if the max distance is still null, or doesn't correlate to one of our values, set it to the "no limit" (last) index in the list
 			// and set the max distance to the value selected
 			vli = _maxDistanceAdapter[_maxDistanceAdapter.Count - 1];
-			double d = 0;
-			if (double.TryParse(vli.Value, out d))
+			double maxDistance = 0;
+			if (double.TryParse(vli.Value, out maxDistance))
 			{
-				Search.MaxDistance = d;
+				Search.MaxDistance = maxDistance;
 			}
 
 			Layout.spnMaxDistance.SetSelection(_maxDistanceAdapter.Count - 1);
@@ -940,7 +937,7 @@ namespace com.lanvoto.app.Fragments
 			var sr = _salaryBands.Ranges.FirstOrDefault(s => s.Upper == null);
 			float max = (int)sr.Lower.Value + 1;
 
-			Layout.rngSalary.MaxValue = (float)max;
+			Layout.rngSalary.MaxValue = max;
 			if (resetSearchSalary)
 			{
 				Search.Salaries = null;
@@ -981,20 +978,20 @@ namespace com.lanvoto.app.Fragments
 					var lowerID = Search.Salaries.RangeIDs.OrderBy(sb => sb).First();
 					var upperID = Search.Salaries.RangeIDs.OrderByDescending(sb => sb).First();
 
-					var l = _salaryBands.Ranges.FirstOrDefault(s => s.ID == lowerID);
-					var u = _salaryBands.Ranges.FirstOrDefault(s => s.ID == upperID);
+					var lowerRange = _salaryBands.Ranges.FirstOrDefault(s => s.ID == lowerID);
+					var upperRange = _salaryBands.Ranges.FirstOrDefault(s => s.ID == upperID);
 
-					if (l != null && l.Lower != null)
+					if (lowerRange != null && lowerRange.Lower != null)
 					{
-						Layout.rngSalary.LeftValue = (int)l.Lower.Value;
+						Layout.rngSalary.LeftValue = (int)lowerRange.Lower.Value;
 					}
 					else
 					{
 						Layout.rngSalary.LeftValue = 0;
 					}
-					if (u != null && u.Upper != null)
+					if (upperRange != null && upperRange.Upper != null)
 					{
-						Layout.rngSalary.RightValue = (int)u.Upper.Value;
+						Layout.rngSalary.RightValue = (int)upperRange.Upper.Value;
 					}
 					else
 					{
@@ -1297,19 +1294,19 @@ namespace com.lanvoto.app.Fragments
 						Slider.RequestFocus();
 					}
 
-					var a = ParametersFragment.SearchActivity;
-					if (a != null)
+					var searchActivity = ParametersFragment.SearchActivity;
+					if (searchActivity != null)
 					{
-						a.ViewPager.SwipeEnabled = false;
+						searchActivity.ViewPager.SwipeEnabled = false;
 					}
 					ParametersFragment.ScrollView.ScrollEnabled = false;
 				}
 				else if (e.ActionMasked == MotionEventActions.Up || e.ActionMasked == MotionEventActions.PointerUp || e.ActionMasked == MotionEventActions.Cancel)
 				{
-					var a = ParametersFragment.SearchActivity;
-					if (a != null)
+					var searchActivity = ParametersFragment.SearchActivity;
+					if (searchActivity != null)
 					{
-						a.ViewPager.SwipeEnabled = true;
+						searchActivity.ViewPager.SwipeEnabled = true;
 					}
 					ParametersFragment.ScrollView.ScrollEnabled = true;
 				}

@@ -305,9 +305,9 @@ namespace com.lanvoto.app.Activities
             }
 
             {
-                var searchModelID2 = AppModel.AddSearchToCache(js, null);
+                var searchModelID = AppModel.AddSearchToCache(js, null);
                 var intent = new Intent();
-                intent.PutExtra("searchid", searchModelID2);
+                intent.PutExtra("searchid", searchModelID);
                 OnNewIntent(intent);
             }
         }

@@ -65,13 +65,13 @@ namespace com.lanvoto.app
             }
         }
 
-        public void SetSelected(IDCollection iDCollection)
+        public void SetSelected(IDCollection industryIDs)
         {
-            if (iDCollection.NotNullAndAny())
+            if (industryIDs.NotNullAndAny())
             {
                 foreach (var i in this._selections)
                     i.Selected = false;
-                foreach (var i in this._selections.Join(iDCollection, i => i.Industry.ID, id => id, (i, id) => i))
+                foreach (var i in this._selections.Join(industryIDs, i => i.Industry.ID, id => id, (i, id) => i))
                     i.Selected = true;
             }
             else
