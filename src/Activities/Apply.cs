@@ -240,7 +240,7 @@ namespace com.lanvoto.app.Activities
 		private async void SendApplication()
 		{
 			var cvField = _form.OfType<FormCVField>().SingleOrDefault();
-			bool allowCVUpload = false;
+			bool cvUploaded = false;
 			bool signedIn = AppModel.Instance.SignedInCandidate != null;
 			if (cvField != null)
 			{
@@ -250,7 +250,7 @@ namespace com.lanvoto.app.Activities
 					var fileValue = fileField.Value as FormFieldFileValue;
 					if (fileValue != null)
 					{
-						allowCVUpload = (fileValue.ID != null) && (fileValue.FileName != null);
+						cvUploaded = (fileValue.ID != null) && (fileValue.FileName != null);
 					}
 				}
 			}
@@ -302,29 +302,29 @@ namespace com.lanvoto.app.Activities
 
 				await SQLiteData.Instance.StoreQuestionsAnswers(_form);
 
-				if (signedIn && allowCVUpload && !ClientSettings.GetLocal("cvuploadnotified", false))
+				if (signedIn && cvUploaded && !ClientSettings.GetLocal("cvuploadnotified", false))
 				{
 					// add invite to upload cv
-					var d = new ConfirmDialogFragment(Resource.String.cvuploaded_title, Resource.String.cvuploaded_message, Android.Resource.String.Ok, 0, Resource.String.cvuploaded_yes, true);
+					var cvUploadedDialog = new ConfirmDialogFragment(Resource.String.cvuploaded_title, Resource.String.cvuploaded_message, Android.Resource.String.Ok, 0, Resource.String.cvuploaded_yes, true);
 
 					EventHandler<DialogClickEventArgs> dlgClick = (o, e) =>
 					{
-						bool showDialogAgain = (d.chkDontRemindChecked ?? false) == false;
+						bool showDialogAgain = (cvUploadedDialog.chkDontRemindChecked ?? false) == false;
 						if (!showDialogAgain)
 							ClientSettings.SetLocal("cvuploadnotified", true, true);
 
-						var resultData2 = new Intent();
-						resultData2.PutExtra(BundleArg_JobIDs, _form.JobIDs.ToArray());
+						var resultData = new Intent();
+						resultData.PutExtra(BundleArg_JobIDs, _form.JobIDs.ToArray());
 						if (result.AutoRegistrationResult != null)
-							resultData2.PutExtra("autoRegistered", true);
+							resultData.PutExtra("autoRegistered", true);
 						
-						SetResult(Result.Ok, resultData2);
+						SetResult(Result.Ok, resultData);
 						Finish();
 					};
 
-					d.Ok += dlgClick;
-					d.Cancel += dlgClick;
-					d.Show(SupportFragmentManager, "cvuploaded");
+					cvUploadedDialog.Ok += dlgClick;
+					cvUploadedDialog.Cancel += dlgClick;
+					cvUploadedDialog.Show(SupportFragmentManager, "cvuploaded");
 				}
 				else
 				{
@@ -408,9 +408,9 @@ namespace com.lanvoto.app.Activities
 				firstJob = await APIClient.JobService.GetJob(_jobIDs[0]);
 				RunOnUiThreadIfRequired(() =>
 				                        {
-				                        	var s = new SpannableString(_form.JobIDs.Count > 1 ? "applying for multiple jobs" : firstJob.Title);
-					s.SetSpan(new UnderlineSpan(), 0, s.Length(), SpanTypes.ExclusiveExclusive);
-					_txtApplyingFor.SetText(s, TextView.BufferType.Spannable);
+				                        	var underlinedTitle = new SpannableString(_form.JobIDs.Count > 1 ? "applying for multiple jobs" : firstJob.Title);
+					underlinedTitle.SetSpan(new UnderlineSpan(), 0, underlinedTitle.Length(), SpanTypes.ExclusiveExclusive);
+					_txtApplyingFor.SetText(underlinedTitle, TextView.BufferType.Spannable);
 					var company = firstJob.Agency.Name;
 					var location = firstJob.AdvertisedLocation.Entity.Name;
 					
@@ -494,10 +494,10 @@ namespace com.lanvoto.app.Activities
 		{
 			if (field == null)
 				return false;
-			var mf = field as FormMultiField;
-			if (mf != null)
+			var multiField = field as FormMultiField;
+			if (multiField != null)
 			{
-				return HasErrors(mf.Fields);
+				return HasErrors(multiField.Fields);
 			}
 
 			return field.ValidationFailures != null && field.ValidationFailures.Count > 0;

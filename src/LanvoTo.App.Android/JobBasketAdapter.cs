@@ -65,7 +65,7 @@ namespace com.lanvoto.app
 			try
 			{
 				JobCollection jobs = await APIClient.JobService.GetJobs(ids);
-				var jobModel = new List<JobModel>(jobs.Count);
+				var jobModels = new List<JobModel>(jobs.Count);
 
 				// track non-returned jobs so we can remove them from the basket
 				var notReturned = new List<int>();
@@ -78,7 +78,7 @@ namespace com.lanvoto.app
 					{
 						var additional = new JobAdditional(info.job, true);
 						await additional.LoadTask;
-						jobModel.Add(new JobModel(info.job, additional));
+						jobModels.Add(new JobModel(info.job, additional));
 					}
 					else
 					{
@@ -94,7 +94,7 @@ namespace com.lanvoto.app
 					await AppModel.Instance.RemoveFromJobBasket(notReturnedIDs);
 				}
 
-				Jobs = jobModel;
+				Jobs = jobModels;
 				OnBasketChanged();
 			}
 			finally

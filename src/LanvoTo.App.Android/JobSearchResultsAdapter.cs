@@ -24,7 +24,7 @@ namespace com.lanvoto.app
 			Search.ResultsPageAdded += Search_ResultsPageAdded;
 		}
 
-		void Search_ResultsPageAdded(SearchModel arg1, JobSearchResults arg2, int arg3)
+		void Search_ResultsPageAdded(SearchModel search, JobSearchResults results, int pageNo)
 		{
 			if (Looper.MyLooper() != Activity.MainLooper)
 			{

@@ -25,8 +25,7 @@ namespace com.lanvoto.app
 				var child = actions.GetChildAt(i);
 				if (child != null)
 				{
-					var tag = child.Tag;
-					var asBarAction = tag as LegacyBarAction;
+					var asBarAction = child.Tag as LegacyBarAction;
 					if (action.Equals(asBarAction))
 						return child;
 				}

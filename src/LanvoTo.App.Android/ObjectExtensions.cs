@@ -19,8 +19,7 @@ namespace com.lanvoto.app
         {
             if (value == null)
                 return null;
-            var holder = new JavaHolder(value);
-            return holder;
+            return new JavaHolder(value);
         }
 
         public static void ThrowIfNull<TObject>(this TObject value, string paramName, string message = null)

@@ -30,7 +30,7 @@ namespace com.lanvoto.app
 			view.FindViewById(out txtSummary, Resource.Id.job_summary);
 			defaultTextColor = new Color(txtPosition.CurrentTextColor);
 			defaultMinorTextColor = new Color(txtPosted.CurrentTextColor);
-			fadedTextColor = new Color((int)defaultTextColor.R, (int)defaultTextColor.G, (int)defaultTextColor.B, defaultTextColor.A / 2);
+			fadedTextColor = new Color(defaultTextColor.R, defaultTextColor.G, defaultTextColor.B, defaultTextColor.A / 2);
 		}
 
 		/// <summary>

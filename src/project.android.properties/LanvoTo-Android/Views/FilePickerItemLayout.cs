@@ -8,7 +8,7 @@ namespace com.lanvoto.app.Views
     {
         private bool _checked;
 
-        public FilePickerItemLayout(Context p0, IAttributeSet p1) : base(p0, p1)
+        public FilePickerItemLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 

@@ -6,7 +6,7 @@ namespace com.lanvoto.app.Views
     // a basket row checks like a file picker row
     public class JobBasketItemLayout : FilePickerItemLayout
     {
-        public JobBasketItemLayout(Context p0, IAttributeSet p1) : base(p0, p1)
+        public JobBasketItemLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }

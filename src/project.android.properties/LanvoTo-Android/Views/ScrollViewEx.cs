@@ -14,7 +14,7 @@ namespace com.lanvoto.app.Views
         }
         private bool _scrollEnabled = true;
 
-        public ScrollViewEx(Context p0, IAttributeSet p1) : base(p0, p1)
+        public ScrollViewEx(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 

@@ -6,7 +6,7 @@ namespace com.lanvoto.app.Views
 {
     public class SpinnerEx : Spinner
     {
-        public SpinnerEx(Context p0, IAttributeSet p1) : base(p0, p1)
+        public SpinnerEx(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }

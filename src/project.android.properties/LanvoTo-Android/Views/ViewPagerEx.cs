@@ -23,11 +23,11 @@ namespace com.lanvoto.app.Views
         }
         private bool _swipeEnabled=true;
 
-        public ViewPagerEx(Context p0) : base(p0)
+        public ViewPagerEx(Context context) : base(context)
         {
         }
 
-        public ViewPagerEx(Context p0, IAttributeSet p1) : base(p0, p1)
+        public ViewPagerEx(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 

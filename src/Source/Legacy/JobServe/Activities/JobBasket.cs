@@ -123,14 +123,14 @@ namespace com.lanvoto.app.Activities
 
 			var intent = new Intent(this, typeof(Apply));
 			intent.PutExtra("jobIDs", jobIDs.ToArray());
-			this.StartActivityForResult(intent, RequestViewJob);
+			this.StartActivityForResult(intent, ActivityCommon.REQUEST_CODE_APPLY_FOR_JOB);
 		}
 
 		protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 
-			if (requestCode == RequestViewJob || requestCode == RequestViewJob)
+			if (requestCode == RequestViewJob || requestCode == ActivityCommon.REQUEST_CODE_APPLY_FOR_JOB)
 			{
 				if (resultCode == Result.Ok && data != null)
 				{
@@ -164,9 +164,9 @@ namespace com.lanvoto.app.Activities
 
 		private async Task PromptReview()
 		{
-			var rateCount = APIClient.ClientSettings.GetLocal<bool>("reviewPrompted", false);
+			var reviewPrompted = APIClient.ClientSettings.GetLocal<bool>("reviewPrompted", false);
 
-			if (!rateCount)
+			if (!reviewPrompted)
 			{
 				var count = await SQLiteData.Instance.GetJobApplicationCount();
 
@@ -176,7 +176,7 @@ namespace com.lanvoto.app.Activities
 					this.RunOnUiThread(() =>
 						{
 							var builder = new AlertDialog.Builder(this);
-							builder.SetPositiveButton(Android.Resource.String.Yes, this.ki);
+							builder.SetPositiveButton(Android.Resource.String.Yes, this.OpenMarket);
 							builder.SetNegativeButton(Android.Resource.String.No, (o, e) => { });
 							builder.SetCancelable(false);
 							builder.SetTitle(Resource.String.Dialog_Title_ReviewThanks);
@@ -188,7 +188,7 @@ namespace com.lanvoto.app.Activities
 			}
 		}
 
-		void ki(object sender, DialogClickEventArgs e)
+		void OpenMarket(object sender, DialogClickEventArgs e)
 		{
 			var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + this.PackageName));
 			this.StartActivity(intent);
@@ -253,8 +253,8 @@ namespace com.lanvoto.app.Activities
 					this.BottomActionBar.EnableDisableActionButton(_selectNoneAction, true);
 					this.BottomActionBar.EnableDisableActionButton(_selectAllAction, true);
 
-					var count2 = this.ListView.CheckedItemPositions.Size();
-					for (var i = 0; i < count2; i++)
+					var checkedPositionCount = this.ListView.CheckedItemPositions.Size();
+					for (var i = 0; i < checkedPositionCount; i++)
 					{
 						if (this.ListView.CheckedItemPositions.ValueAt(i))
 						{

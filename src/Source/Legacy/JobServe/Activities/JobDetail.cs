@@ -28,7 +28,7 @@ namespace com.lanvoto.app.Activities
 		{
 			SearchModel _search;
 
-			public resultAdapter(FragmentManager p0, SearchModel search) : base(p0)
+			public resultAdapter(FragmentManager fm, SearchModel search) : base(fm)
 			{
 				_search = search;
 			}
@@ -42,17 +42,17 @@ namespace com.lanvoto.app.Activities
 				get { return this._search.ResultCount; }
 			}
 
-			public override Android.Support.V4.App.Fragment GetItem(int p0)
+			public override Android.Support.V4.App.Fragment GetItem(int position)
 			{
-				this._search.EnsurePageLoaded(5 + p0);
+				this._search.EnsurePageLoaded(5 + position);
 
-				return JobDetailItem.CreateForSearchResult(this._search.ID, p0);
+				return JobDetailItem.CreateForSearchResult(this._search.ID, position);
 			}
 		}
 
 		private class basketAdapter : FragmentStatePagerAdapter
 		{
-			public basketAdapter(FragmentManager p0) : base(p0)
+			public basketAdapter(FragmentManager fm) : base(fm)
 			{
 			}
 
@@ -71,7 +71,7 @@ namespace com.lanvoto.app.Activities
 		{
 			private readonly LanvoTo.API.Job Job;
 
-			public singleJobAdapter(FragmentManager p0, LanvoTo.API.Job job) : base(p0)
+			public singleJobAdapter(FragmentManager fm, LanvoTo.API.Job job) : base(fm)
 			{
 				Job = job;
 			}
@@ -102,7 +102,7 @@ namespace com.lanvoto.app.Activities
 
 		protected override bool HasBottomActionBar { get { return true; } }
 
-		internal void EnabledDisableApplyAction(bool enabled)
+		internal void EnableDisableApplyAction(bool enabled)
 		{
 			BottomActionBar.EnableDisableActionButton(_applyAction, enabled);
 		}
@@ -185,8 +185,8 @@ namespace com.lanvoto.app.Activities
 			textIntent.SetType("text/plain");
 			if (this.PackageManager != null)
 			{
-				var l = this.PackageManager.QueryIntentActivities(textIntent, 0);
-				return l != null && l.Count > 0;
+				var activities = this.PackageManager.QueryIntentActivities(textIntent, 0);
+				return activities != null && activities.Count > 0;
 			}
 			else
 				return true;

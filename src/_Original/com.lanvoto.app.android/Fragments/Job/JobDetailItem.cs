@@ -361,22 +361,22 @@ namespace com.lanvoto.app.Fragments
     }
 
 		// -----------------------------------
-		public override void OnCreate(Bundle p0) 
+		public override void OnCreate(Bundle savedInstanceState) 
 		{
-			base.OnCreate(p0);
+			base.OnCreate(savedInstanceState);
 
-      Bundle b = p0;
+      Bundle bundle = savedInstanceState;
 
       // If we have another bundle args pass it, this will override the previous bundle
       // args which occur when this activity is restored.
       if (this.Arguments != null)
       {
-        b = this.Arguments;
+        bundle = this.Arguments;
       }
 
-      string searchid = b.GetString(BundleArg_SearchID);
-			_position = b.GetInt(BundleArg_Position);
-      _jobid = b.GetString(BundleArg_JobID);
+      string searchid = bundle.GetString(BundleArg_SearchID);
+			_position = bundle.GetInt(BundleArg_Position);
+      _jobid = bundle.GetString(BundleArg_JobID);
 
       // If this is a search result item!
       if (searchid != null)
@@ -401,10 +401,10 @@ namespace com.lanvoto.app.Fragments
 		}
 
 		// -----------------------------------
-		public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			// Inflate the view for this item
-      var thisview = p0.Inflate(Resource.Layout.jb_job_item, p1, false);
+      var thisview = inflater.Inflate(Resource.Layout.jb_job_item, container, false);
 
 			// Get the layout
 			_layout = new JobDetailItemLayout(thisview);
@@ -490,8 +490,7 @@ namespace com.lanvoto.app.Fragments
 					{
 						LogVerbose("Updating time viewed for job {0}", _job.Job.PermanentID);
 
-						DateTime? newTimeViewed = null;
-						_job.UpdateLastViewedToNow(out newTimeViewed).Wait();
+						_job.UpdateLastViewedToNow(out _).Wait();
 					}
 					else
 					{
@@ -515,10 +514,10 @@ namespace com.lanvoto.app.Fragments
 				// The page on the screen is the one the activity's actions work on
 				if (value)
 				{
-					JobDetail a = JobDetailActivity;
-					if (a != null)
+					JobDetail jobDetail = JobDetailActivity;
+					if (jobDetail != null)
 					{
-						a.CurrentDetailItem = this;
+						jobDetail.CurrentDetailItem = this;
 					}
 
 					if (_job != null)
@@ -549,7 +548,7 @@ namespace com.lanvoto.app.Fragments
 			base.OnActivityResult(requestCode, resultCode, data);
 
 			// We're OK!
-			if (requestCode == 32001)
+			if (requestCode == ActivityCommon.REQUEST_CODE_APPLY_FOR_JOB)
 			{
 				if (resultCode == (int)Result.Ok)
 				{
@@ -559,21 +558,21 @@ namespace com.lanvoto.app.Fragments
 						// This is the basket case
 
 						// Prepare the simple result to pass back
-						Intent newata = new Intent();
+						Intent resultData = new Intent();
 
 						// Pass back the job IDs
-						newata.PutExtra("jobIDs", data.GetStringArrayExtra("jobIDs"));
+						resultData.PutExtra("jobIDs", data.GetStringArrayExtra("jobIDs"));
 
 						// Also include whether or not we auto-registered - we'll also
 						// show a dialog to say so
 						bool autoRegistered = data.GetBooleanExtra("autoRegistered", false);
 						if (autoRegistered)
 						{
-							newata.PutExtra("autoRegistered", autoRegistered);
+							resultData.PutExtra("autoRegistered", autoRegistered);
 						}
 
 						// Set the result
-						Activity.SetResult(Result.Ok, newata);
+						Activity.SetResult(Result.Ok, resultData);
 
 						// Finish and return to the caller
 						Activity.Finish();
@@ -679,13 +678,13 @@ namespace com.lanvoto.app.Fragments
 			var intent = new Intent(Activity, typeof(Apply));
 			intent.PutExtra(Apply.BundleArg_JobIDs, new string[] { _job.PermanentID });
 
-			JobDetail a = JobDetailActivity;
-			if (a != null)
+			JobDetail jobDetail = JobDetailActivity;
+			if (jobDetail != null)
 			{
-				a.SetTrackingInfoOverrideToIntent(intent);
+				jobDetail.SetTrackingInfoOverrideToIntent(intent);
 			}
 
-			StartActivityForResult(intent, 32001);
+			StartActivityForResult(intent, ActivityCommon.REQUEST_CODE_APPLY_FOR_JOB);
 		}
 
 		// -----------------------------------
@@ -830,10 +829,10 @@ namespace com.lanvoto.app.Fragments
 		// -----------------------------------
 		private void EnableDisableApplyButton(bool enabled)
 		{
-      JobDetail a = JobDetailActivity;
-      if (a != null)
+      JobDetail jobDetail = JobDetailActivity;
+      if (jobDetail != null)
       {
-        a.EnabledDisableApplyAction(enabled);
+        jobDetail.EnableDisableApplyAction(enabled);
       } 
 
       _layout.job_btnApply.Enabled = enabled;
@@ -889,15 +888,15 @@ namespace com.lanvoto.app.Fragments
 		}
 
 		// -----------------------------------
-		public override void OnSaveInstanceState(Bundle p0)
+		public override void OnSaveInstanceState(Bundle outState)
 		{
-			base.OnSaveInstanceState(p0);
+			base.OnSaveInstanceState(outState);
 
       if (_search != null)
       {
-        p0.PutString(BundleArg_SearchID, _search.ID);
+        outState.PutString(BundleArg_SearchID, _search.ID);
       }
-			p0.PutInt(BundleArg_Position, _position);
+			outState.PutInt(BundleArg_Position, _position);
 		}
 
     #endregion

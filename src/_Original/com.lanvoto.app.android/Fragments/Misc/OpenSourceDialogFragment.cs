@@ -29,11 +29,11 @@ namespace com.lanvoto.app.Fragments
         return null;
       }
 
-      // Get the change log
-      var changelog = GetChangeLogHtml(resources, assets);
+      // Get the open source licences
+      var licensesHtml = GetOpenSourceLicensesHtml(resources, assets);
 
-      // Need to have a change log to display
-      if (changelog == null)
+      // Need to have the licences to display
+      if (licensesHtml == null)
       {
         return null;
       }
@@ -58,7 +58,7 @@ namespace com.lanvoto.app.Fragments
 
         // Set the content and load
         webView.Settings.DefaultTextEncodingName = "utf-8";
-        webView.LoadDataWithBaseURL(null, changelog, "text/html", "utf-8", null);
+        webView.LoadDataWithBaseURL(null, licensesHtml, "text/html", "utf-8", null);
 
         webView.Dispose();
 
@@ -78,7 +78,7 @@ namespace com.lanvoto.app.Fragments
     }
 
     // -----------------------------------
-    private static string GetChangeLogHtml(Android.Content.Res.Resources resources, AssetManager assets)
+    private static string GetOpenSourceLicensesHtml(Android.Content.Res.Resources resources, AssetManager assets)
     {
       if (resources == null || assets == null)
       {
