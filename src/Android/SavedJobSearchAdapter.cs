@@ -85,7 +85,7 @@ namespace com.lanvoto.app
 			var view = convertView;
 			var needsSetup = convertView == null || !(convertView is RelativeLayout);
 			if(needsSetup) {
-				view = Context.LayoutInflater.Inflate(2130903071, parent, false);
+				view = Context.LayoutInflater.Inflate(Resource.Layout.item_SavedJobSearch, parent, false);
 			} else {
 				// this thing is a handle
 				if(view.Tag != null)
@@ -122,18 +122,18 @@ namespace com.lanvoto.app
 			var holder = (RowHolder)((RelativeLayout)((View)sender).Parent).Tag;
 			if(holder == null) return;
 
-			var del = DeleteSearchRequested;
-			if(del != null) {
-				del(sender, holder.Position);
+			var handler = DeleteSearchRequested;
+			if(handler != null) {
+				handler(sender, holder.Position);
 			}
 		}
 		void btnAlerts_Click(object sender, EventArgs e) {
 			var holder = (RowHolder)((RelativeLayout)((View)sender).Parent).Tag;
 			if(holder == null) return;
 
-			var del = ManageAlertsRequested;
-			if(del != null) {
-				del(sender, holder.Position);
+			var handler = ManageAlertsRequested;
+			if(handler != null) {
+				handler(sender, holder.Position);
 			}
 		}
 

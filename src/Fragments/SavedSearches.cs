@@ -34,15 +34,14 @@ using System.Threading.Tasks;
         return this.Activity as Candidate;
       }
     }
-    public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+    public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
     {
-      var savedSearchLayout = p0.Inflate(Resource.Layout.SavedSearchesLayout, p1, false);
-      return savedSearchLayout;
+      return inflater.Inflate(Resource.Layout.SavedSearchesLayout, container, false);
     }
 
-    public override void OnActivityCreated(Bundle p0)
+    public override void OnActivityCreated(Bundle savedInstanceState)
     {
-      base.OnActivityCreated(p0);
+      base.OnActivityCreated(savedInstanceState);
       ListView.Adapter = _savedJobSearchAdapter = new SavedJobSearchAdapter(Activity);
 
       _savedJobSearchAdapter.NewItemLayoutCreated += _savedJobSearchAdapter_NewItemLayoutCreated;
@@ -52,10 +51,10 @@ using System.Threading.Tasks;
       UpdateEmptyText();
     }
 
-    private void _savedJobSearchAdapter_ManageAlertsRequested(object sender, int e)
+    private void _savedJobSearchAdapter_ManageAlertsRequested(object sender, int position)
     {
-      _contextMenuSavedSearchPosition = e;
-      if (_savedJobSearchAdapter[e].SavingAlerts)
+      _contextMenuSavedSearchPosition = position;
+      if (_savedJobSearchAdapter[position].SavingAlerts)
         return;
       Activity.OpenContextMenu((View)sender);
     }

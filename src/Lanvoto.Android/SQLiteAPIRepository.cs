@@ -55,8 +55,7 @@ namespace com.lanvoto.app
 			get {
 
 				var docPath = System.Environment.GetFolderPath (System.Environment.SpecialFolder.MyDocuments);
-				var dbPath = Path.Combine (docPath, DBName);
-				return dbPath;
+				return Path.Combine (docPath, DBName);
 			}
 		}
 
@@ -71,8 +70,7 @@ namespace com.lanvoto.app
 		protected virtual Task InitialiseDB (SQLiteAsyncConnection connection)
 		{
 			// Create the tables we need
-			var createcachetask = connection.CreateTablesAsync<ObjectCache, CheckedWebServiceVersion> ();
-			return createcachetask;
+			return connection.CreateTablesAsync<ObjectCache, CheckedWebServiceVersion> ();
 		}
 
 		// Pattern to abstract the connection to the DB as

@@ -43,10 +43,10 @@ namespace com.lanvoto.app.Fragments
 
 		protected virtual void OnCancel (object sender, DialogClickEventArgs e)
 		{
-			var tmp = Cancel;
-			if (tmp != null)
+			var handler = Cancel;
+			if (handler != null)
 			{
-				tmp(this, e);
+				handler(this, e);
 			}
 		}
 

@@ -24,10 +24,10 @@ namespace com.lanvoto.app.Fragments
 			get { return _layoutHelper ?? HomeMainLayout.Invalid; }
 		}
 
-		public override View OnCreateView (LayoutInflater p0, ViewGroup p1, Android.OS.Bundle p2)
+		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
 		{
 			this.LogEventVerbose();
-			var view = p0.Inflate (Resource.Layout.CandidateMain, p1, false);
+			var view = inflater.Inflate (Resource.Layout.CandidateMain, container, false);
 			_layoutHelper = new HomeMainLayout(view);
 			Layout.lblLoginStatusSecond.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
 			Layout.btnLogin.Click += btnLogin_Click;

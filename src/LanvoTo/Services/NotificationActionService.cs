@@ -31,19 +31,19 @@ namespace com.lanvoto.app.Services
 			//and not have it go away.
 			try
 			{
-				var n = GetSystemService(Context.NotificationService) as NotificationManager;
-				n.Cancel(1);
+				var notificationManager = GetSystemService(Context.NotificationService) as NotificationManager;
+				notificationManager.Cancel(1);
 			}
 			catch (Exception)
 			{
 
 			}
 
-			var strIDs = intent.GetStringArrayExtra(KEY_IDS);
-			if (strIDs == null || strIDs.Length == 0)
+			var messageIDs = intent.GetStringArrayExtra(KEY_IDS);
+			if (messageIDs == null || messageIDs.Length == 0)
 				return;
 
-			HandleIntentAsync(intent.Action, strIDs).Wait();
+			HandleIntentAsync(intent.Action, messageIDs).Wait();
 		}
 
 		private async Task HandleIntentAsync(string action, string[] messageIDs)
@@ -78,10 +78,10 @@ namespace com.lanvoto.app.Services
 						//We need to find all the messages, and grab the Saved Search IDs, then disable alerts
 						//by clearing the push configuration items and calling save.
 						var msgs = from m in AppModel.Instance.CandidateMessages where m.TheMessage is SavedSearchMessage select m;
-						var ssMsgs = (from m in msgs 
+						var savedSearchMessages = (from m in msgs 
 									  join s in messageIDs on m.TheMessage.ID equals s select (LanvoTo.API.SavedSearchMessage)m.TheMessage).ToArray();
 						var savedSearches = from s in AppModel.Instance.SavedJobSearches
-											join m in ssMsgs on s.ID equals m.SavedSearchID select s;
+											join m in savedSearchMessages on s.ID equals m.SavedSearchID select s;
 						foreach(var s in savedSearches)
 						{
 							s.PushNotifyConfiguration = null;

@@ -11,8 +11,7 @@ namespace com.lanvoto.app
     public abstract class BindableBase<TEventArgs>
         where TEventArgs : PropertyChangedEventArgs
     {
-        private EventHandler<TEventArgs> _propertyChanged;
-        public event EventHandler<TEventArgs> PropertyChanged { add { EventHandler<TEventArgs> handler = _propertyChanged; EventHandler<TEventArgs> current; do { current = handler; var updatedHandler = (EventHandler<TEventArgs>)Delegate.Combine(current, value); handler = Interlocked.CompareExchange(ref _propertyChanged, updatedHandler, current); } while (handler != current); } remove { EventHandler<TEventArgs> handler = _propertyChanged; EventHandler<TEventArgs> current; do { current = handler; var updatedHandler = (EventHandler<TEventArgs>)Delegate.Remove(current, value); handler = Interlocked.CompareExchange(ref _propertyChanged, updatedHandler, current); } while (handler != current); } }
+        public event EventHandler<TEventArgs> PropertyChanged;
 
         protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
@@ -27,7 +26,7 @@ namespace com.lanvoto.app
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
-            EventHandler<TEventArgs> handler = this._propertyChanged;
+            EventHandler<TEventArgs> handler = this.PropertyChanged;
             if (handler != null)
             {
                 handler(this, ConstructPropertyChangedEventArgs(propertyName));

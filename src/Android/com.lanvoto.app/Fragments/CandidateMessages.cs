@@ -111,12 +111,10 @@ namespace com.lanvoto.app.Fragments
 
         private ActionLegacyBarAction CreateDeleteAllMessagesAction()
         {
-            var action = new ActionLegacyBarAction(
+            return new ActionLegacyBarAction(
                 Activity,
                 DeleteAllMessagesAction,
                 Resource.Drawable.delete);
-
-            return action;
         }
 
         private void DeleteAllMessagesAction()
@@ -175,18 +173,17 @@ namespace com.lanvoto.app.Fragments
             coll.DeleteAll().ContinueWith(
                 t =>
                     {
-                        var candVM = CandidateActivity;
-                        if (candVM != null)
+                        var candidateActivity = CandidateActivity;
+                        if (candidateActivity != null)
                         {
-                            candVM.SyncMessagesTab();
+                            candidateActivity.SyncMessagesTab();
                         }
                     });
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View v = inflater.Inflate(Resource.Layout.Fragment_CandidateMessages, container, false);
-            return v;
+            return inflater.Inflate(Resource.Layout.Fragment_CandidateMessages, container, false);
         }
 
         public override void OnActivityCreated(Bundle savedInstanceState)
@@ -224,10 +221,10 @@ namespace com.lanvoto.app.Fragments
             coll.Delete(position).ContinueWith(
                 t =>
                     {
-                        var candVM = CandidateActivity;
-                        if (candVM != null)
+                        var candidateActivity = CandidateActivity;
+                        if (candidateActivity != null)
                         {
-                            candVM.SyncMessagesTab();
+                            candidateActivity.SyncMessagesTab();
                         }
                     });
         }
@@ -291,25 +288,25 @@ namespace com.lanvoto.app.Fragments
                 var clonedSearch = LanvoTo.API.APITypes.CloneAPIObject(savedSearchModel.Search);
                 clonedSearch.SortOrder = AppModel.SearchSortOrder_RecentFirst;
                 var cacheID = AppModel.AddSearchToCache(clonedSearch);
-                var i = new Android.Content.Intent(Activity, typeof(Activities.Search));
-                i.AddFlags(Android.Content.ActivityFlags.ReorderToFront);
-                i.PutExtra("searchid", cacheID);
-                i.PutExtra("formessage", true);
-                i.PutExtra("autorun", true);
+                var intent = new Android.Content.Intent(Activity, typeof(Activities.Search));
+                intent.AddFlags(Android.Content.ActivityFlags.ReorderToFront);
+                intent.PutExtra("searchid", cacheID);
+                intent.PutExtra("formessage", true);
+                intent.PutExtra("autorun", true);
 
                 if (CandidateActivity != null)
                 {
                     if (CandidateActivity.TrackingInfoOverride != null && CandidateActivity.TrackingInfoOverride.Source == "PushNotification")
                     {
-                        CandidateActivity.SetTrackingInfoOverrideToIntent(i, null);
+                        CandidateActivity.SetTrackingInfoOverrideToIntent(intent, null);
                     }
                     else
                     {
-                        CandidateActivity.SetTrackingInfoOverrideToIntent(i, new LanvoTo.API.TrackingInfo() { Source = "Notification" });
+                        CandidateActivity.SetTrackingInfoOverrideToIntent(intent, new LanvoTo.API.TrackingInfo() { Source = "Notification" });
                     }
                 }
 
-                StartActivity(i);
+                StartActivity(intent);
             }
         }
 

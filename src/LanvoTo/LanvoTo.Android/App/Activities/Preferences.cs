@@ -33,27 +33,27 @@ Label = "@string/ActivityLabel_Preferences",
 
       pref = this.FindPreference(this.Resources.GetString(Resource.String.JobsHubPreferencePrefKey_ConfigureNotifications));
 
-      pref.PreferenceClick += pref_PreferenceClick;
+      pref.PreferenceClick += ConfigureNotifications_PreferenceClick;
 
       pref = this.FindPreference(this.Resources.GetString(Resource.String.JobsHubPreferencePrefKey_ChangeLog));
 
-      pref.PreferenceClick += pref2_PreferenceClick;
+      pref.PreferenceClick += ChangeLog_PreferenceClick;
 
       pref = this.FindPreference(this.Resources.GetString(Resource.String.JobsHubPreferencePrefKey_OpenSourceLicenses));
 
-      pref.PreferenceClick += pref3_PreferenceClick;
+      pref.PreferenceClick += OpenSourceLicenses_PreferenceClick;
 
       pref = this.FindPreference(this.Resources.GetString(Resource.String.SettingsEnablePushNotificationsKey));
 
-      pref.PreferenceChange += pref4_PreferenceChange;
+      pref.PreferenceChange += EnablePushNotifications_PreferenceChange;
     }
 
-    private void pref4_PreferenceChange(object sender, Preference.PreferenceChangeEventArgs e)
+    private void EnablePushNotifications_PreferenceChange(object sender, Preference.PreferenceChangeEventArgs e)
     {
       this.AppModel.SetPushNotificationsEnabled((bool)e.NewValue);
     }
 
-    private void pref_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
+    private void ConfigureNotifications_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
     {
       var intent = new Intent(this, typeof(Candidate));
 
@@ -62,7 +62,7 @@ Label = "@string/ActivityLabel_Preferences",
       this.StartActivity(intent);
     }
 
-    private void pref3_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
+    private void OpenSourceLicenses_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
     {
       var dialog = OpenSourceDialogFragment.CreateDialog(this, Resources, Assets);
 
@@ -70,7 +70,7 @@ Label = "@string/ActivityLabel_Preferences",
         dialog.Show();
     }
 
-    private void pref2_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
+    private void ChangeLog_PreferenceClick(object sender, Preference.PreferenceClickEventArgs e)
     {
       var dialog = ChangeLogDialogFragment.CreateDialog(this, Resources, Assets);
 

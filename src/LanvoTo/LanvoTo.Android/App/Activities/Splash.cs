@@ -265,13 +265,13 @@ NoHistory = true)]
 
     async Task LaunchForJobAsync()
     {
-      WebInteropObject obj;
+      WebInteropObject interopObject;
 
       try
       {
-        obj = await GetInteropObject(Intent.DataString);
+        interopObject = await GetInteropObject(Intent.DataString);
 
-        if (obj == null || !obj.Success)
+        if (interopObject == null || !interopObject.Success)
         {
           RunOnUiThreadIfRequired(() =>
           {
@@ -283,7 +283,7 @@ NoHistory = true)]
         else
         {
           var i = default(Intent);
-          var job = obj as WebInteropJob;
+          var job = interopObject as WebInteropJob;
 
           if (job != null)
           {
@@ -295,7 +295,7 @@ NoHistory = true)]
           }
           else
           {
-            var form = obj as WebInteropJobApplicationForm;
+            var form = interopObject as WebInteropJobApplicationForm;
 
             if (form != null)
             {
@@ -313,8 +313,8 @@ NoHistory = true)]
             }
           }
 
-          if (obj.TrackingInfo != null)
-            this.SetTrackingInfoOverrideToIntent(i, obj.TrackingInfo);
+          if (interopObject.TrackingInfo != null)
+            this.SetTrackingInfoOverrideToIntent(i, interopObject.TrackingInfo);
 
           RunOnUiThreadIfRequired(() =>
           {
@@ -331,11 +331,11 @@ NoHistory = true)]
 
     protected Task<WebInteropObject> GetInteropObject(string url)
     {
-      Uri _uri;
-      if (!Uri.TryCreate(url, UriKind.Absolute, out _uri))
+      Uri uri;
+      if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
         return Task.FromResult<WebInteropObject>(null);
 
-      return GetInteropObject(_uri);
+      return GetInteropObject(uri);
     }
 
     protected virtual Task<WebInteropObject> GetInteropObject(Uri url)

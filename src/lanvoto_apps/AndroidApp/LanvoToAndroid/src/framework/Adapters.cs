@@ -235,7 +235,7 @@ namespace com.lanvoto.app
 
 			var item = this[position];
 
-			(textView as TextView).SetText(item, TextView.BufferType.Normal);
+			textView.SetText(item, TextView.BufferType.Normal);
 
 			return textView;
 		}
