@@ -54,12 +54,13 @@ namespace com.lanvoto.app
 		private async Task Load()
 		{
             _isLoading = true;
-            IDCollection ids = AppModel.Instance.JobBasket;
+            IDCollection ids = new IDCollection(AppModel.Instance.JobBasket);
             if (ids == null || ids.Count == 0)
             {
                 Jobs = null;
                 _isLoading = false;
                 OnBasketChanged();
+                ReloadIfChanged(ids);
                 return;
             }
 			try
@@ -96,11 +97,22 @@ namespace com.lanvoto.app
 
 				Jobs = jobModels;
 				OnBasketChanged();
+				ReloadIfChanged(ids.Except(notReturnedIDs));
 			}
 			finally
 			{
 				_isLoading = false;
 			}
+		}
+
+		// a basket change during a load is not taken by Instance_JobBasketChanged: once the load is done, load again unless it loaded the basket as it now stands
+		private void ReloadIfChanged(IEnumerable<string> loadedIDs)
+		{
+			JobsInBasketTask.Task.ContinueWith(t =>
+			{
+				if (!loadedIDs.SequenceEqual(new IDCollection(AppModel.Instance.JobBasket)))
+					JobsInBasketTask.Reset(true);
+			});
 		}
 
 		private bool _isLoading;
