@@ -55,7 +55,7 @@ namespace com.lanvoto.app
 		{
             _isLoading = true;
             IDCollection ids = new IDCollection(AppModel.Instance.JobBasket);
-            if (ids == null || ids.Count == 0)
+            if (ids.Count == 0)
             {
                 Jobs = null;
                 _isLoading = false;
